@@ -1007,7 +1007,7 @@ namespace BelraBex
                     // confirm.
                     if (_selectedUSerIDs.Count > 1)
                     {
-                        if (!SdlCache.UserMayExecute(pUserID, (int)Enums.ExecutableTasks.CASHUP_OTHERS))
+                        if (!SdlCache.UserMayExecute(pActiveUserID, (int)Enums.ExecutableTasks.CASHUP_OTHERS))
                         {
                             return _result;
                         }
@@ -1022,7 +1022,7 @@ namespace BelraBex
                             // the active one.
                             if (_selectedUSerIDs[i] != pActiveUserID)
                             {
-                                if (!SdlCache.UserMayExecute(pUserID, (int)Enums.ExecutableTasks.CASHUP_OTHERS))
+                                if (!SdlCache.UserMayExecute(pActiveUserID, (int)Enums.ExecutableTasks.CASHUP_OTHERS))
                                 {
                                     return _result;
                                 }

@@ -1,0 +1,38 @@
+namespace BelraBex.Enums
+{
+    /// <summary>
+    /// Expense types that the code itself posts. The values are the ExpenseTypeIDs of SdlExpenseTypes.
+    /// </summary>
+    public enum ExpenseTypeConsts
+    {
+        EmployeeCommissionPos = 21,
+        EmployeeCommissionRes = 22,
+        EmployeeCommissionConf = 23
+    }
+
+    /// <summary>
+    /// Rights a user may be given (SdUserTasks.TaskID).
+    /// </summary>
+    public enum ExecutableTasks
+    {
+        CASHUP_OTHERS = 1
+    }
+
+    public enum ActivityCategory
+    {
+        System = 0
+    }
+
+    public enum TransactionTypes
+    {
+        Charge = 0,
+        Expense = 1,
+        Payment = 2
+    }
+
+    public enum CashDenominationType
+    {
+        Note = 0,
+        Coin = 1
+    }
+}

@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using System.Data;
+using BelraBex.Structs;
+using SBase;
+
+namespace BelraBex
+{
+    /// <summary>
+    /// Names of contacts (SdContacts).
+    /// </summary>
+    public class GarletorContact
+    {
+        /// <summary>
+        /// "Title Surname" of the contact; "" for an unknown contact.
+        /// </summary>
+        public static string GetTitleSurname(int pContactID)
+        {
+            DataTable _table = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT Title, Surname FROM " + GarletorCache.GetSharedTableName("SdContacts") + " WHERE ContactID=@ContactID",
+                                   new List<DBParam> { new DBParam { Name = "@ContactID", DBType = DbType.Int32, Value = pContactID } }));
+            return _table.Rows.Count == 0 ? "" : (Utils.SQLObjectGetString(_table.Rows[0][0]) + " " + Utils.SQLObjectGetString(_table.Rows[0][1])).Trim();
+        }
+    }
+
+    /// <summary>
+    /// The contact names under the name the cash-up code uses.
+    /// </summary>
+    public class SdlContact : GarletorContact { }
+}

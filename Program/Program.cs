@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using BelraBex;
+
+namespace ProgramStart
+{
+    /// <summary>
+    /// The start of the program: each job is one command (see README.md).
+    /// </summary>
+    public class Program
+    {
+        private const string Usage = "usage: Program.exe cashup-users | cashup <activeUserId> <cashOnHand> <userId>... | cashup-history [<cashUpId> [<userId>]]"
+                                   + " | cashup-list <userId> <cashUpId> detail|summary | cashup-details <userId> <cashUpId> <heading> [consolidated] | cash-on-hand";
+
+        public static int Main(string[] args)
+        {
+            return Run(args, Console.Out);
+        }
+
+        /// <summary>
+        /// Runs the command of pArgs and writes what it shows to pOut. Wrong or missing arguments
+        /// print the usage line and give 1.
+        /// </summary>
+        public static int Run(string[] pArgs, TextWriter pOut)
+        {
+            try
+            {
+                switch (pArgs.Length > 0 ? pArgs[0] : "")
+                {
+                    case "cashup-users":
+                        return cashupUsers(pOut);
+                    case "cashup":
+                        return cashup(int.Parse(pArgs[1]), decimal.Parse(pArgs[2], CultureInfo.InvariantCulture), pArgs.Skip(3).Select(int.Parse).ToList(), pOut);
+                    case "cashup-history":
+                        return cashupHistory(pArgs.Length > 1 ? int.Parse(pArgs[1]) : -1, pArgs.Length > 2 ? int.Parse(pArgs[2]) : -1, pOut);
+                    case "cashup-list":
+                        if (pArgs[3] != "detail" && pArgs[3] != "summary") break;
+                        return cashupList(int.Parse(pArgs[1]), int.Parse(pArgs[2]), pArgs[3] == "detail", pOut);
+                    case "cashup-details":
+                        return cashupDetails(int.Parse(pArgs[1]), int.Parse(pArgs[2]), pArgs[3], pArgs.Length > 4 && pArgs[4] == "consolidated", pOut);
+                    case "cash-on-hand":
+                        foreach (Cashup.CashOnHandModel _row in Cashup.PopulateCashOnHand())
+                        {
+                            pOut.WriteLine("{0,-10}{1}", _row.NotesValue, _row.CoinsValue);
+                        }
+                        return 0;
+                }
+            }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentOutOfRangeException)
+            {
+            }
+            pOut.WriteLine(Usage);
+            return 1;
+        }
+
+        private static int cashupUsers(TextWriter pOut)
+        {
+            pOut.WriteLine("Outstanding cash-ups: " + (Cashup.AnyOutstandingCashups() ? "yes" : "no"));
+            foreach (Cashup.UsersModel _user in Cashup.LoadCashUpUsers())
+            {
+                pOut.WriteLine("{0} {1}: cash-up {2}; {3}", _user.UserID, _user.Username,
+                               Cashup.CashupButtonEnabled(_user.UserID) ? "enabled" : "disabled",
+                               Cashup.doCashUp(_user.UserID).MessageText.Replace("\n", ""));
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Cashes up the users after showing the confirmation text; two or more cash-ups are
+        /// consolidated into one.
+        /// </summary>
+        private static int cashup(int pActiveUserID, decimal pCashOnHand, List<int> pUserIDs, TextWriter pOut)
+        {
+            if (pUserIDs.Count == 0) throw new FormatException();
+            BelraBex.Structs.CashUpResponseStruct _confirm = pUserIDs.Count == 1
+                ? Cashup.CashupButtonMessage(new List<Cashup.UsersModel>(), true, pActiveUserID, pUserIDs[0])
+                : Cashup.CashupButtonMessage(pUserIDs.Select(U => new Cashup.UsersModel { UserID = U, UserSelected = true }).ToList(), false, pActiveUserID, -1);
+            if (string.IsNullOrEmpty(_confirm.MessageText))
+            {
+                pOut.WriteLine("Nothing to cash up for this user.");
+                return 1;
+            }
+            pOut.WriteLine(_confirm.MessageText);
+
+            List<int> _cashUpIDs = new List<int>();
+            foreach (int _userID in _confirm.UserIDs)
+            {
+                BelraBex.Structs.ResponseStruct _response = Cashup.CashupButton(_confirm.UserIDs, pActiveUserID, _userID, pCashOnHand);
+                pOut.WriteLine(SdlCache.UserDisplayName(_userID) + ": " + (_response.Result ? _response.MessageText + ", cash-up " + _response.ID : "not cashed up: " + _response.MessageText));
+                if (_response.Result) _cashUpIDs.Add(_response.ID);
+            }
+            if (_cashUpIDs.Count > 1)
+            {
+                int _consID = Cashup.getNewConsID();
+                _cashUpIDs.ForEach(C => Cashup.addConsolidatedID(_consID, C, pActiveUserID));
+                pOut.WriteLine("Consolidated cash-up " + _consID + " of cash-ups " + string.Join(", ", _cashUpIDs.Where(Cashup.HasCashupNumber).Select(C => C + " (in " + Cashup.GetConsCashUpID(C) + ")"))
+                               + " by " + SdlCache.UserDisplayName(Cashup.GetUserID(_consID, true)));
+            }
+            return _cashUpIDs.Count == _confirm.UserIDs.Count ? 0 : 1;
+        }
+
+        private static int cashupHistory(int pCashUpID, int pUserID, TextWriter pOut)
+        {
+            Cashup.SearchUserComboModel _user = Cashup.loadCashupSearchUserComboBox().FirstOrDefault(U => U.ID == pUserID);
+            if (_user.Description == null) throw new FormatException();
+            pOut.WriteLine("User: " + _user.Description + (pCashUpID > 0 ? "; cash-up " + pCashUpID + " of " + Cashup.GetCashUpDate(pCashUpID, false).ToString("yyyy-MM-dd HH:mm") : ""));
+            foreach (Cashup.HistoryCashupModel _row in Cashup.LoadHistoryCashups(false, pCashUpID, pUserID))
+            {
+                pOut.WriteLine(_row.CashupText + "  " + _row.UserName);
+            }
+            return 0;
+        }
+
+        private static int cashupList(int pUserID, int pCashUpID, bool pDetail, TextWriter pOut)
+        {
+            foreach (Cashup.TransactionModel _row in Cashup.LoadCashupTransactions(pUserID, pCashUpID, false, pDetail, !pDetail))
+            {
+                pOut.WriteLine(_row.UserLabel != null ? _row.UserLabel : string.Format(CultureInfo.InvariantCulture, "{0,-12}{1,-28}{2,5}{3,12:0.00}", _row.Product, _row.Description, _row.Qty, _row.Amount));
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// The headings of the cash-up with their totals, then the rows of pHeading.
+        /// </summary>
+        private static int cashupDetails(int pUserID, int pCashUpID, string pHeading, bool pConsolidated, TextWriter pOut)
+        {
+            Cashup.CashUpContentModel _model = Cashup.LoadCashUpTransNew(pUserID, pCashUpID, pConsolidated);
+            foreach (Cashup.CashUpHeadingModel _heading in _model.HeaderRows)
+            {
+                pOut.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0,-22}{1,12:0.00}", _heading.Header, _heading.Row.Amount));
+            }
+            Cashup.CashUpHeadingModel _selected = _model.HeaderRows.FirstOrDefault(H => H.Tag.Description == pHeading || H.Header == pHeading);
+            if (_selected.Header == null) throw new FormatException();
+            pOut.WriteLine("-- " + pHeading);
+            foreach (Cashup.TransCashupItem _row in Cashup.PrintCashupTransSubItemData(_selected.Tag))
+            {
+                pOut.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0,-24}{1,-20}{2,-16}{3,-16}{4,-16}{5,12:0.00} {6}{7}", _row.CaptDate.Trim(), _row.ProductName, _row.DescriptionComments,
+                                             _row.Guest, _row.UserName, _row.Amount, _row.ForexCurrSymbol, _row.ForexAmount != 0 ? _row.ForexAmount.ToString("0.00", CultureInfo.InvariantCulture) : ""));
+            }
+            return 0;
+        }
+    }
+}
