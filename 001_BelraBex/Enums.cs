@@ -36,3 +36,19 @@ namespace BelraBex.Enums
         Coin = 1
     }
 }
+
+namespace BelraBex.SdlDBEnums
+{
+    /// <summary>
+    /// The status of a reservation (SdReservations.ReservationStatusID, described in SdlReservationStatus).
+    /// </summary>
+    public enum ReservationStatus
+    {
+        Unknown = 0,
+        CONFIRMED = 1,
+        CheckedIn = 2,
+        CheckedOut = 3,
+        PROVISIONAL = 4,
+        CANCELLED = 5
+    }
+}

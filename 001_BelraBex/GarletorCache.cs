@@ -55,6 +55,69 @@ namespace BelraBex
         }
 
         /// <summary>
+        /// The venue of appSetting "VenueID" (SdVenues).
+        /// </summary>
+        public static GarletorVenueInfo ActiveVenue
+        {
+            get
+            {
+                DataRow _row = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT * FROM SdVenues WHERE VenueID=@VenueID",
+                                   new List<DBParam> { new DBParam { Name = "@VenueID", DBType = DbType.Int32, Value = int.Parse(ConfigurationManager.AppSettings["VenueID"] ?? "1") } })).Rows[0];
+                return new GarletorVenueInfo
+                {
+                    VenueID = Utils.SQLObjectGetId(_row["VenueID"]), Name = Utils.SQLObjectGetString(_row["Name"]), YearEnd = Utils.SQLObjectGetId(_row["YearEnd"]),
+                    PastelDepositCode = Utils.SQLObjectGetString(_row["PastelDepositCode"]), Child1Text = Utils.SQLObjectGetString(_row["Child1Text"]),
+                    Child2Text = Utils.SQLObjectGetString(_row["Child2Text"]), Child3Text = Utils.SQLObjectGetString(_row["Child3Text"])
+                };
+            }
+        }
+
+        /// <summary>
+        /// Every product of SdlProducts.
+        /// </summary>
+        public static List<SdhProduct> Products
+        {
+            get
+            {
+                return HelperClass.GetDataSetTable(HelperClass.GetDataSet1("SELECT ProductID, ProductTypeID, Name, Description, IsActive, IsHidden FROM SdlProducts ORDER BY ProductID", "")).Rows.Cast<DataRow>()
+                       .Select(R => new SdhProduct { ProductID = Utils.SQLObjectGetId(R[0]), ProductTypeID = Utils.SQLObjectGetId(R[1]), Name = Utils.SQLObjectGetString(R[2]),
+                                                     Description = Utils.SQLObjectGetString(R[3]), IsActive = Utils.SQLObjectGetId(R[4]) == 1, IsHidden = Utils.SQLObjectGetId(R[5]) == 1 }).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Every product type of SdlProductTypes.
+        /// </summary>
+        public static List<SdhProductType> ProductTypes
+        {
+            get
+            {
+                return HelperClass.GetDataSetTable(HelperClass.GetDataSet1("SELECT ProductTypeID, Name, ProductTypeType, IsActive, MaxPax FROM SdlProductTypes ORDER BY ProductTypeID", "")).Rows.Cast<DataRow>()
+                       .Select(R => new SdhProductType { ProductTypeID = Utils.SQLObjectGetId(R[0]), Name = Utils.SQLObjectGetString(R[1]), ProductTypeType = Utils.SQLObjectGetId(R[2]),
+                                                         IsActive = Utils.SQLObjectGetId(R[3]) == 1, MaxPax = Utils.SQLObjectGetId(R[4]) }).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Whether the product is of an accommodation type (ProductTypeType 0).
+        /// </summary>
+        public static bool IsAccommodation(int pProductID)
+        {
+            SdhProduct _product = Products.Find(P => P.ProductID == pProductID);
+            return _product != null && ProductTypes.Exists(T => T.ProductTypeID == _product.ProductTypeID && T.ProductTypeType == 0);
+        }
+
+        /// <summary>
+        /// The reservation status with its description (SdlReservationStatus).
+        /// </summary>
+        public static TypeStruct GetReservationStatus(int pStatusID)
+        {
+            DataTable _table = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT Description FROM SdlReservationStatus WHERE ReservationStatusID=@StatusID",
+                                   new List<DBParam> { new DBParam { Name = "@StatusID", DBType = DbType.Int32, Value = pStatusID } }));
+            return new TypeStruct { TypeID = pStatusID, Description = _table.Rows.Count > 0 ? Utils.SQLObjectGetString(_table.Rows[0][0]) : "" };
+        }
+
+        /// <summary>
         /// The user with that id, or null.
         /// </summary>
         public static SdlUser GetUserFromUserID(int pUserID)

@@ -11,11 +11,11 @@ namespace BelraBex
     public class GarletorContact
     {
         /// <summary>
-        /// "Title Surname" of the contact; "" for an unknown contact.
+        /// "Title Lastname" of the contact; "" for an unknown contact.
         /// </summary>
         public static string GetTitleSurname(int pContactID)
         {
-            DataTable _table = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT Title, Surname FROM " + GarletorCache.GetSharedTableName("SdContacts") + " WHERE ContactID=@ContactID",
+            DataTable _table = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT T.Name, C.Lastname FROM " + GarletorCache.GetSharedTableName("SdContacts") + " C LEFT JOIN " + GarletorCache.GetSharedTableName("GarletorTitles") + " T ON T.TitleID=C.TitleID WHERE C.ContactID=@ContactID",
                                    new List<DBParam> { new DBParam { Name = "@ContactID", DBType = DbType.Int32, Value = pContactID } }));
             return _table.Rows.Count == 0 ? "" : (Utils.SQLObjectGetString(_table.Rows[0][0]) + " " + Utils.SQLObjectGetString(_table.Rows[0][1])).Trim();
         }

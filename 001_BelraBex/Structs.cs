@@ -49,3 +49,15 @@ namespace BelraBex.Structs
         public decimal CommissionDue { get; set; }
     }
 }
+
+namespace BelraBex.Structs
+{
+    /// <summary>
+    /// An id with its description, such as a reservation status or a product type.
+    /// </summary>
+    public struct TypeStruct
+    {
+        public int TypeID { get; set; }
+        public string Description { get; set; }
+    }
+}

@@ -3,6 +3,9 @@
 
 CREATE TABLE SdSequences (TableName NVARCHAR(50) PRIMARY KEY, LastValue INT NOT NULL);
 
+CREATE TABLE SdVenues (VenueID INT PRIMARY KEY, Name NVARCHAR(100), YearEnd INT NOT NULL DEFAULT 2, PastelDepositCode NVARCHAR(20),
+    Child1Text NVARCHAR(30), Child2Text NVARCHAR(30), Child3Text NVARCHAR(30));
+
 CREATE TABLE SdUsers (UserID INT PRIMARY KEY, Firstname NVARCHAR(50), Lastname NVARCHAR(50), FloatControl BIT NOT NULL DEFAULT 0,
     FloatAmount DECIMAL(19,4) NOT NULL DEFAULT 0, CommPercOnPosSales DECIMAL(19,4) NOT NULL DEFAULT 0, CommPercOnAccomSales DECIMAL(19,4) NOT NULL DEFAULT 0,
     CommPercOnConfSales DECIMAL(19,4) NOT NULL DEFAULT 0, CommDeductCCPerc DECIMAL(19,4) NOT NULL DEFAULT 0, CommCalculateExclTaxes BIT NOT NULL DEFAULT 0,
@@ -10,25 +13,80 @@ CREATE TABLE SdUsers (UserID INT PRIMARY KEY, Firstname NVARCHAR(50), Lastname N
 CREATE TABLE SdUserTasks (UserID INT NOT NULL, TaskID INT NOT NULL);
 CREATE TABLE SdActivityLog (ActivityID INT PRIMARY KEY, Description NVARCHAR(255), CategoryID INT, LinkID INT, UserID INT, DateCreated DATETIME);
 
-CREATE TABLE SdlProductTypes (ProductTypeID INT PRIMARY KEY, Name NVARCHAR(50), ProductTypeType INT NOT NULL DEFAULT 0);
-CREATE TABLE SdlProducts (ProductID INT PRIMARY KEY, Name NVARCHAR(50), Description NVARCHAR(100), ProductTypeID INT);
+CREATE TABLE SdlProductTypes (ProductTypeID INT PRIMARY KEY, Name NVARCHAR(50), ProductTypeType INT NOT NULL DEFAULT 0, IsActive BIT NOT NULL DEFAULT 1, MaxPax INT NOT NULL DEFAULT 2);
+CREATE TABLE SdlProducts (ProductID INT PRIMARY KEY, Name NVARCHAR(50), Description NVARCHAR(100), ProductTypeID INT, IsActive BIT NOT NULL DEFAULT 1, IsHidden BIT NOT NULL DEFAULT 0);
 CREATE TABLE SdlLevies (LevyID INT PRIMARY KEY, Name NVARCHAR(50), Description NVARCHAR(100));
 CREATE TABLE SdlExpenseTypes (ExpenseTypeID INT PRIMARY KEY, Name NVARCHAR(50), Description NVARCHAR(100), IsPayment BIT NOT NULL DEFAULT 0);
 CREATE TABLE SdlPaymentTypes (PaymentTypeID INT PRIMARY KEY, Name NVARCHAR(50), Description NVARCHAR(100));
+CREATE TABLE SdlReservationStatus (ReservationStatusID INT PRIMARY KEY, Description NVARCHAR(50));
 CREATE TABLE SdlCurrencies (CurrencyID INT PRIMARY KEY, Name NVARCHAR(50), Symbol NVARCHAR(5));
 CREATE TABLE SdlCashDenominations (CashDenominationID INT PRIMARY KEY, CashDenominationType INT NOT NULL, Value DECIMAL(19,4) NOT NULL, IsActive BIT NOT NULL DEFAULT 1);
 
-CREATE TABLE SdContacts (ContactID INT PRIMARY KEY, Title NVARCHAR(20), Firstname NVARCHAR(50), Surname NVARCHAR(50));
-CREATE TABLE SdAccounts (AccountID INT PRIMARY KEY, Name NVARCHAR(100));
-CREATE TABLE SdReservations (ReservationID INT PRIMARY KEY, ContactID INT, AccountID INT);
+CREATE TABLE GarletorTitles (TitleID INT PRIMARY KEY, Name NVARCHAR(20));
+CREATE TABLE SdContacts (
+    ContactID INT PRIMARY KEY
+  , AccountID INT
+  , Firstname NVARCHAR(50)
+  , IsActive BIT NOT NULL DEFAULT 1
+  , Lastname NVARCHAR(50)
+  , TitleID INT
+);
+CREATE TABLE SdAccounts (
+    AccountID INT PRIMARY KEY
+  , IsActive BIT NOT NULL DEFAULT 1
+  , Name NVARCHAR(100)
+);
+CREATE TABLE SdReservations (
+    ReservationID INT PRIMARY KEY
+  , AccountID INT
+  , Conf_ReservationID INT
+  , ContactID INT
+  , DateArrival DATETIME
+  , DateCreated DATETIME
+  , DateDepart DATETIME
+  , IsActive BIT NOT NULL DEFAULT 1
+  , ProductID INT
+  , ReservationStatusID INT NOT NULL DEFAULT 1
+  , UserID INT
+  , VenueID INT NOT NULL DEFAULT 1
+);
 CREATE TABLE SdPosTabs (PosTabID INT PRIMARY KEY, Name NVARCHAR(50), UserID INT, Closed BIT NOT NULL DEFAULT 0, ExternalReservationID INT, ExternalAccountID INT);
 
-CREATE TABLE SdTransactions (TransactionID INT PRIMARY KEY, UserID INT, ChargedByUserID INT, Change_UserID INT, DateCreated DATETIME, DateEffective DATETIME,
-    BankDate DATETIME, ProductID INT, LevyID INT, ExpenseTypeID INT, PaymentTypeID INT, Quantity SMALLINT NOT NULL DEFAULT 1,
-    Amount DECIMAL(19,4) NOT NULL DEFAULT 0, Tax1 DECIMAL(19,4) NOT NULL DEFAULT 0, ForexCurrencyID INT, ForexAmount DECIMAL(19,4) NOT NULL DEFAULT 0,
-    Comments NVARCHAR(255), ReservationID INT, Conf_ReservationID INT, AccountID INT, PosTabID INT, Cancel_TransactionID INT,
-    CashUpNumber INT, Reversed_CashUpNumber INT, DateCashedUp DATETIME);
+CREATE TABLE SdTransactions (
+    TransactionID INT PRIMARY KEY
+  , AccountID INT
+  , Amount DECIMAL(19,4) NOT NULL DEFAULT 0
+  , BankDate DATETIME
+  , Cancel_TransactionID INT
+  , CashUpNumber INT
+  , Change_UserID INT
+  , ChargedByUserID INT
+  , Comments NVARCHAR(255)
+  , Conf_ReservationID INT
+  , DateCashedUp DATETIME
+  , DateCreated DATETIME
+  , DateEffective DATETIME
+  , ExpenseTypeID INT
+  , ForexAmount DECIMAL(19,4) NOT NULL DEFAULT 0
+  , ForexCurrencyID INT
+  , LevyID INT
+  , PaymentTypeID INT
+  , PosTabID INT
+  , ProductID INT
+  , Quantity SMALLINT NOT NULL DEFAULT 1
+  , ReservationID INT
+  , Reversed_CashUpNumber INT
+  , Tax1 DECIMAL(19,4) NOT NULL DEFAULT 0
+  , UserID INT
+);
 CREATE TABLE SxInvoiceTransaction (LinkID INT PRIMARY KEY, InvoiceID INT, TransactionID INT, Amount DECIMAL(19,4), IsCancelled BIT NOT NULL DEFAULT 0);
 
 CREATE TABLE SxConsCashup (LinkID INT PRIMARY KEY, ConsCashUpNumber INT, CashUpNumber INT, CashUp_UserID INT, DateCashedUp DATETIME);
 CREATE TABLE SXCashUps (LinkID INT PRIMARY KEY, CashUpNumber INT, FloatReceived DECIMAL(19,4), Total DECIMAL(19,4));
+
+-- The look-up tables under the names the reports use.
+CREATE VIEW GarletorProductTypes AS SELECT * FROM SdlProductTypes;
+CREATE VIEW GarletorProducts AS SELECT * FROM SdlProducts;
+CREATE VIEW GarletorLevies AS SELECT * FROM SdlLevies;
+CREATE VIEW GarletorExpenseTypes AS SELECT * FROM SdlExpenseTypes;
+CREATE VIEW GarletorPaymentTypes AS SELECT * FROM SdlPaymentTypes;

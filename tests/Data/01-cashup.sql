@@ -15,9 +15,13 @@ INSERT INTO SdlCurrencies (CurrencyID, Name, Symbol) VALUES (1, 'Rand', 'R'), (2
 INSERT INTO SdlCashDenominations (CashDenominationID, CashDenominationType, Value, IsActive) VALUES
  (1, 0, 10, 1), (2, 0, 20, 1), (3, 0, 50, 1), (4, 0, 100, 1), (5, 0, 200, 1), (6, 1, 1, 1), (7, 1, 2, 1), (8, 1, 5, 1), (9, 1, 0.5, 0);
 
-INSERT INTO SdContacts (ContactID, Title, Firstname, Surname) VALUES (1, 'Mr', 'John', 'Smith'), (2, 'Ms', 'Mary', 'Jones');
+INSERT INTO SdVenues (VenueID, Name, YearEnd, PastelDepositCode, Child1Text, Child2Text, Child3Text) VALUES (1, 'Seaside Lodge', 2, 'DEP001', 'Child 0-2', 'Child 3-12', 'Child 13-17');
+INSERT INTO SdlReservationStatus (ReservationStatusID, Description) VALUES (0, 'Unknown'), (1, 'Confirmed'), (2, 'Checked in'), (3, 'Checked out'), (4, 'Provisional'), (5, 'Cancelled');
+INSERT INTO GarletorTitles (TitleID, Name) VALUES (1, 'Mr'), (2, 'Ms'), (3, 'Dr');
+INSERT INTO SdContacts (ContactID, TitleID, Firstname, Lastname) VALUES (1, 1, 'John', 'Smith'), (2, 2, 'Mary', 'Jones');
 INSERT INTO SdAccounts (AccountID, Name) VALUES (1, 'Acme Travel');
-INSERT INTO SdReservations (ReservationID, ContactID, AccountID) VALUES (1, 1, NULL), (2, 2, 1);
+INSERT INTO SdReservations (ReservationID, ContactID, AccountID, ProductID, ReservationStatusID, DateArrival, DateDepart, DateCreated) VALUES
+ (1, 1, NULL, 1, 3, '2026-12-11 14:00:00', '2026-12-12 10:00:00', '2026-11-20 09:00:00'), (2, 2, 1, 1, 3, '2026-12-11 14:00:00', '2026-12-12 10:00:00', '2026-11-21 09:00:00');
 INSERT INTO SdPosTabs (PosTabID, Name, UserID, Closed, ExternalReservationID) VALUES (1, 'Table 4', 3, 0, NULL), (2, 'Table 1', 1, 1, NULL), (3, 'Table 2', 1, 1, NULL);
 
 -- Cash-ups 1 (Anna) and 2 (Ben), consolidated as 1; transaction 1 was cancelled by Anna afterwards.
