@@ -16,9 +16,9 @@ namespace SqlServer
             // Table hints: WITH (NOLOCK) and the older (NOLOCK) are dropped.
             pSql = Replace(pSql, @"(\bWITH\s*)?\(\s*NOLOCK\s*\)", m => "");
             pSql = Replace(pSql, @"\bISNULL\s*\(", m => "IFNULL(");
-            // CONVERT(VARCHAR, x, 120) is the text yyyy-mm-dd hh:mi:ss, the form dates are stored in.
-            pSql = Replace(pSql, @"\bCONVERT\s*\(\s*N?VARCHAR\s*(\(\s*\d+\s*\))?\s*,\s*([^,()]+?)\s*,\s*120\s*\)",
-                           m => "strftime('%Y-%m-%d %H:%M:%S'," + m.Groups[2].Value + ")");
+            // CONVERT(VARCHAR[(n)], x, 120) is the text yyyy-mm-dd hh:mi:ss (its first n characters), the form dates are stored in.
+            pSql = Replace(pSql, @"\bCONVERT\s*\(\s*N?VARCHAR\s*(\(\s*(\d+)\s*\))?\s*,\s*([^,()]+?)\s*,\s*120\s*\)",
+                           m => "substr(strftime('%Y-%m-%d %H:%M:%S'," + m.Groups[3].Value + "),1," + (m.Groups[2].Success ? m.Groups[2].Value : "30") + ")");
             // An aggregate of the outer query inside a subquery (...=MAX(C.ContactID)) needs its own SELECT in SQLite.
             pSql = Replace(pSql, @"=\s*(MAX\s*\([^()]*\))", m => "=(SELECT " + m.Groups[1].Value + ")");
             // String concatenation: + beside a string literal.
