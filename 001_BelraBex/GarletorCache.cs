@@ -138,6 +138,11 @@ namespace BelraBex
             return pUser == null ? "" : (pUser.Firstname + " " + pUser.Lastname).Trim();
         }
 
+        public static string GetUserFirstLastName(int pUserID)
+        {
+            return UserDisplayName(pUserID);
+        }
+
         /// <summary>
         /// Whether the user has been given the right pTaskID (Enums.ExecutableTasks).
         /// </summary>

@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using BelraBex;
+using TorteBex;
 
 namespace ProgramStart
 {
@@ -13,7 +14,8 @@ namespace ProgramStart
     public class Program
     {
         private const string Usage = "usage: Program.exe cashup-users | cashup <activeUserId> <cashOnHand> <userId>... | cashup-history [<cashUpId> [<userId>]]"
-                                   + " | cashup-list <userId> <cashUpId> detail|summary | cashup-details <userId> <cashUpId> <heading> [consolidated] | cash-on-hand";
+                                   + " | cashup-list <userId> <cashUpId> detail|summary | cashup-details <userId> <cashUpId> <heading> [consolidated] | cash-on-hand"
+                                   + " | report cashup <userId> <cashUpId> [consolidated] <out.xlsx>";
 
         public static int Main(string[] args)
         {
@@ -41,6 +43,10 @@ namespace ProgramStart
                         return cashupList(int.Parse(pArgs[1]), int.Parse(pArgs[2]), pArgs[3] == "detail", pOut);
                     case "cashup-details":
                         return cashupDetails(int.Parse(pArgs[1]), int.Parse(pArgs[2]), pArgs[3], pArgs.Length > 4 && pArgs[4] == "consolidated", pOut);
+                    case "report":
+                        report(pArgs[1], pArgs.Skip(2).Take(pArgs.Length - 3).ToArray()).SaveAs(pArgs[pArgs.Length - 1]);
+                        pOut.WriteLine("Saved " + pArgs[pArgs.Length - 1]);
+                        return 0;
                     case "cash-on-hand":
                         foreach (Cashup.CashOnHandModel _row in Cashup.PopulateCashOnHand())
                         {
@@ -54,6 +60,26 @@ namespace ProgramStart
             }
             pOut.WriteLine(Usage);
             return 1;
+        }
+
+        /// <summary>
+        /// Builds the report pName from its arguments (the path of the .xlsx is not among them).
+        /// </summary>
+        private static Report report(string pName, string[] pArgs)
+        {
+            switch (pName)
+            {
+                case "cashup":
+                    bool _consolidated = pArgs.Length > 2 && pArgs[2] == "consolidated";
+                    return new TorteBex.Cashup.CashUpNewReport().CashupReportNewView(int.Parse(pArgs[0]), int.Parse(pArgs[1]), _consolidated,
+                                                                                     Cashup.LoadCashUpTransNew(int.Parse(pArgs[0]), int.Parse(pArgs[1]), _consolidated));
+            }
+            throw new FormatException();
+        }
+
+        private static DateTime date(string pText)
+        {
+            return DateTime.ParseExact(pText, "yyyy-MM-dd", CultureInfo.InvariantCulture);
         }
 
         private static int cashupUsers(TextWriter pOut)

@@ -70,7 +70,7 @@ namespace SBase
         /// </summary>
         public static string SQLSetDateNoTimeStr(string pField)
         {
-            return "CONVERT(DATE, " + pField + ")";
+            return "CONVERT(VARCHAR(10), " + pField + ", 120)";
         }
 
         /// <summary>

@@ -7,9 +7,10 @@ using BelraBex;
 namespace TorteBex.Cashup
 {
     using ReportConverter;
-    using BelraBex.Cashup;
+    using static BelraBex.Cashup;
     using System.Drawing;
     using Utils = SBase.Utils;
+    using HelperClass = SBase.HelperClass;
 
     /// <summary>
     /// Lays a cash-up out on a ClosedXML sheet one row at a time and then turns the sheet into a

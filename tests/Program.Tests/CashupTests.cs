@@ -1,0 +1,78 @@
+using System;
+using System.Linq;
+using BelraBex;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// The cash-up jobs of BelraBex.Cashup through the start's commands, on the seed data.
+    /// </summary>
+    public class CashupTests : TestDatabase
+    {
+        [Fact]
+        public void UsersWithOpenRowsAreListedWithTheirPrompt()
+        {
+            var _run = Run("cashup-users");
+            Assert.Equal(0, _run.Code);
+            string[] _lines = Lines(_run.Output);
+            Assert.Equal("Outstanding cash-ups: yes", _lines[0]);
+            Assert.Equal(new[] { "1 Anna Manager", "2 Ben Waiter", "3 Cara Barkeeper", "4 Dan Porter" }, _lines.Skip(1).Select(L => L.Substring(0, L.IndexOf(':'))));
+            Assert.Contains("cash-up enabled; You have an outstanding cashup Do you want to cashup now ?", _lines[1]);
+        }
+
+        [Fact]
+        public void CashingUpStampsTheRowsWritesTheFloatAndPostsTheCommission()
+        {
+            var _run = Run("cashup 1 650 1");
+            Assert.Equal(0, _run.Code);
+            Assert.StartsWith("The following user will now be cashed-up:\r\nAnna Manager", _run.Output);
+            Assert.Contains("Anna Manager: User Successfully Cashed Up, cash-up 3", _run.Output);
+            Assert.Equal(13L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM SdTransactions WHERE CashUpNumber=3 AND UserID=1")));
+            Assert.Equal(3, Convert.ToInt32(Scalar("SELECT Reversed_CashUpNumber FROM SdTransactions WHERE TransactionID=1")));
+            Assert.Equal(500m, Convert.ToDecimal(Scalar("SELECT FloatReceived FROM SXCashUps WHERE CashUpNumber=3")));
+            Assert.Equal(650m, Convert.ToDecimal(Scalar("SELECT Total FROM SXCashUps WHERE CashUpNumber=3")));
+            Assert.Equal(-1m, Convert.ToDecimal(Scalar("SELECT FloatAmount FROM SdUsers WHERE UserID=1")));
+            // 10% of the POS sales on tabs 2 and 3 (60 + 40).
+            Assert.Equal(10m, Convert.ToDecimal(Scalar("SELECT Amount FROM SdTransactions WHERE ExpenseTypeID=21 AND UserID=1")));
+            Assert.Equal("User cashed up: Anna Manager", Scalar("SELECT Description FROM SdActivityLog"));
+        }
+
+        [Fact]
+        public void CashUpIsRefusedForOpenTablesAndWithoutTheRight()
+        {
+            var _tables = Run("cashup 1 0 3");
+            Assert.Equal(1, _tables.Code);
+            Assert.Contains("Cara Barkeeper: not cashed up: Please Close Open tables in pos", _tables.Output);
+            var _noRight = Run("cashup 2 0 1");
+            Assert.Equal(1, _noRight.Code);
+            Assert.Equal("Nothing to cash up for this user.", Lines(_noRight.Output)[0]);
+            Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM SdTransactions WHERE CashUpNumber > 2")));
+        }
+
+        [Fact]
+        public void SeveralUsersAreConsolidatedIntoOneCashUp()
+        {
+            var _run = Run("cashup 1 0 2 4");
+            Assert.Equal(0, _run.Code);
+            Assert.Contains("Consolidated cash-up 2 of cash-ups 3 (in 2), 4 (in 2) by Anna Manager", _run.Output);
+            Assert.True(Cashup.HasCashupNumber(4));
+            Assert.Equal(2, Cashup.GetConsCashUpID(3));
+        }
+
+        [Fact]
+        public void HistoryListsAllAndSearchesByNumberAndUser()
+        {
+            string[] _all = Lines(Run("cashup-history").Output);
+            Assert.Equal("User: < ALL >", _all[0]);
+            Assert.StartsWith("2 - ", _all[1]);
+            Assert.EndsWith("(Consolidated - 1)  Ben Waiter", _all[1]);
+            Assert.Equal(3, _all.Length);
+            Assert.Single(Lines(Run("cashup-history 1").Output).Skip(1));
+            string[] _ben = Lines(Run("cashup-history -1 2").Output);
+            Assert.Equal("User: Ben Waiter", _ben[0]);
+            Assert.Single(_ben.Skip(1));
+            Assert.Equal(1, Run("cashup-history -1 99").Code);
+        }
+    }
+}
