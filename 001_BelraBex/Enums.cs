@@ -35,6 +35,27 @@ namespace BelraBex.Enums
         Note = 0,
         Coin = 1
     }
+
+    /// <summary>
+    /// Payment types the code itself tells apart. The values are the PaymentTypeIDs of SdlPaymentTypes:
+    /// Cash is the cash bucket of the cash-up, AccountsTransfer its payout bucket (supplier payouts).
+    /// </summary>
+    public enum PaymentTypes
+    {
+        Cash = 1,
+        AccountsTransfer = 20
+    }
+
+    /// <summary>
+    /// The kinds of reversal a day end lists: those of products, levies or expenses, or all of them.
+    /// </summary>
+    public enum ReversalTypes
+    {
+        Products,
+        Levies,
+        Expenses,
+        All
+    }
 }
 
 namespace BelraBex.SdlDBEnums

@@ -44,6 +44,7 @@ CREATE TABLE SdReservations (
   , DateArrival DATETIME
   , DateCreated DATETIME
   , DateDepart DATETIME
+  , GroupName NVARCHAR(100)
   , IsActive BIT NOT NULL DEFAULT 1
   , ProductID INT
   , ReservationStatusID INT NOT NULL DEFAULT 1
@@ -60,29 +61,42 @@ CREATE TABLE SdTransactions (
   , Cancel_TransactionID INT
   , CashUpNumber INT
   , Change_UserID INT
+  , ChangeReason NVARCHAR(255)
   , ChargedByUserID INT
   , Comments NVARCHAR(255)
   , Conf_ReservationID INT
   , DateCashedUp DATETIME
+  , DateChanged DATETIME
   , DateCreated DATETIME
   , DateEffective DATETIME
+  , ExcludeMonthEnds BIT NOT NULL DEFAULT 0
   , ExpenseTypeID INT
   , ForexAmount DECIMAL(19,4) NOT NULL DEFAULT 0
   , ForexCurrencyID INT
+  , ForexSymbol NVARCHAR(5)
   , LevyID INT
   , PaymentTypeID INT
+  , PayoutReason NVARCHAR(255)
   , PosTabID INT
   , ProductID INT
   , Quantity SMALLINT NOT NULL DEFAULT 1
   , ReservationID INT
   , Reversed_CashUpNumber INT
+  , Reversed_SalesReconID INT
+  , SalesReconID INT
+  , Tax DECIMAL(19,4) NOT NULL DEFAULT 0
   , Tax1 DECIMAL(19,4) NOT NULL DEFAULT 0
+  , Tax2 DECIMAL(19,4) NOT NULL DEFAULT 0
+  , Tax3 DECIMAL(19,4) NOT NULL DEFAULT 0
+  , Tax4 DECIMAL(19,4) NOT NULL DEFAULT 0
+  , Tax5 DECIMAL(19,4) NOT NULL DEFAULT 0
   , UserID INT
 );
 CREATE TABLE SxInvoiceTransaction (LinkID INT PRIMARY KEY, InvoiceID INT, TransactionID INT, Amount DECIMAL(19,4), IsCancelled BIT NOT NULL DEFAULT 0);
 
 CREATE TABLE SxConsCashup (LinkID INT PRIMARY KEY, ConsCashUpNumber INT, CashUpNumber INT, CashUp_UserID INT, DateCashedUp DATETIME);
 CREATE TABLE SXCashUps (LinkID INT PRIMARY KEY, CashUpNumber INT, FloatReceived DECIMAL(19,4), Total DECIMAL(19,4));
+CREATE TABLE SdSalesRecon (SalesReconID INT PRIMARY KEY, SalesReconDate DATETIME);
 
 -- The look-up tables under the names the reports use.
 CREATE VIEW GarletorProductTypes AS SELECT * FROM SdlProductTypes;
