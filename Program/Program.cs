@@ -15,7 +15,7 @@ namespace ProgramStart
     {
         private const string Usage = "usage: Program.exe cashup-users | cashup <activeUserId> <cashOnHand> <userId>... | cashup-history [<cashUpId> [<userId>]]"
                                    + " | cashup-list <userId> <cashUpId> detail|summary | cashup-details <userId> <cashUpId> <heading> [consolidated] | cash-on-hand"
-                                   + " | report cashup <userId> <cashUpId> [consolidated] <out.xlsx>";
+                                   + " | report cashup <userId> <cashUpId> [consolidated] <out.xlsx> | report day-end <reconId> summarised|detailed <out.xlsx>";
 
         public static int Main(string[] args)
         {
@@ -73,6 +73,9 @@ namespace ProgramStart
                     bool _consolidated = pArgs.Length > 2 && pArgs[2] == "consolidated";
                     return new TorteBex.Cashup.CashUpNewReport().CashupReportNewView(int.Parse(pArgs[0]), int.Parse(pArgs[1]), _consolidated,
                                                                                      Cashup.LoadCashUpTransNew(int.Parse(pArgs[0]), int.Parse(pArgs[1]), _consolidated));
+                case "day-end":
+                    if (pArgs[1] != "summarised" && pArgs[1] != "detailed") break;
+                    return new TorteBex.Day_End.DayEnd().doDayEnd(int.Parse(pArgs[0]), pArgs[1] == "summarised");
             }
             throw new FormatException();
         }

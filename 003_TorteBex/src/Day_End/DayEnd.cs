@@ -1,12 +1,10 @@
 using ClosedXML;
 using DatabaseHandlers;
 using DatabaseHandlers.DatabaseInterface;
-using Excel;
 using SBase;
 using TorteBex.ReportConverter;
 using BelraBex;
 using BelraBex.Structs;
-using SHDClasses;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -17,8 +15,6 @@ namespace TorteBex.Day_End
 {
     public class DayEnd
     {
-        ReportBuilder mBuilder;
-
         GarletorVenueInfo mActiveVenue = GarletorCache.ActiveVenue;
         DateTime mReconDate;
         int mPeriod = 1;
