@@ -433,7 +433,8 @@ namespace TorteBex.Day_End
                         mExcelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetDateTime(dr[1]).ToString("dd/MM/yyyy"));
                         mExcelView.setCellFormat(mRow, mCol, "dd/MM/yyyy");
                         mExcelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetDateTime(dr[2]).ToString("dd/MM/yyyy"));
-                        mExcelView.setCellValue(mRow, mCol++, "");
+                        // Column 4 shows the levy name under the "Code" header.
+                        mExcelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetString(dr[3]).Trim());
                         mExcelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetString(dr[4]).Trim());
                         mExcelView.setCellValue(mRow, mCol++, (Utils.SQLObjectGetId(dr[5]) != -1) ? Utils.SQLObjectGetId(dr[5]).ToString() : "");
                         mExcelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetString(dr[6]).Trim());
@@ -765,7 +766,8 @@ namespace TorteBex.Day_End
 
                     string tmpPaymentTypeComment = "";
                     bool firstRecord = true;
-                    int groupFrom = 0;
+                    // The first group starts on the first data row, the row below the header.
+                    int groupFrom = mRow + 1;
 
                     // Columns 10 to 12 are narrowed to 12 here. This overrides the widths set up
                     // in doDayEnd for the detailed layout.
@@ -906,7 +908,7 @@ namespace TorteBex.Day_End
 
                     // The last group's subtotal is written after the loop, because no change of
                     // user follows it. If the query returned no rows, this writes a zero subtotal
-                    // and groups from row 0.
+                    // and the group holds only the subtotal and the total row.
                     mRow++;
                     mExcelView.setRowFontBold(mRow);
                     mExcelView.setCellValue(mRow, 10, TotalTax);
@@ -1279,8 +1281,10 @@ namespace TorteBex.Day_End
                         // A name cell is written only when its value is not null. When one is
                         // skipped, every later value in the row shifts one column left of its
                         // header.
+                        // The code is the name of the row's product (3), levy (4), payment type (5)
+                        // or expense type (6). A row has only one of them; the other three are empty.
                         if (Utils.SQLObjectGetString(dr[3]) != null)
-                            mExcelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetString(dr[3]).Trim());
+                            mExcelView.setCellValue(mRow, mCol++, (Utils.SQLObjectGetString(dr[3]) + Utils.SQLObjectGetString(dr[4]) + Utils.SQLObjectGetString(dr[5]) + Utils.SQLObjectGetString(dr[6])).Trim());
                         if (Utils.SQLObjectGetString(dr[7]) != null)
                             mExcelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetString(dr[7]).Trim());
                         if (Utils.SQLObjectGetString(dr[8]) != null)
