@@ -26,9 +26,11 @@ CREATE TABLE GarletorTitles (TitleID INT PRIMARY KEY, Name NVARCHAR(20));
 CREATE TABLE SdContacts (
     ContactID INT PRIMARY KEY
   , AccountID INT
+  , CountryID INT
   , Firstname NVARCHAR(50)
   , IsActive BIT NOT NULL DEFAULT 1
   , Lastname NVARCHAR(50)
+  , MarketCategoryID INT
   , TitleID INT
 );
 CREATE TABLE SdAccounts (
@@ -39,14 +41,23 @@ CREATE TABLE SdAccounts (
 CREATE TABLE SdReservations (
     ReservationID INT PRIMARY KEY
   , AccountID INT
+  , Adults INT NOT NULL DEFAULT 0
+  , Agent_AccountID INT
+  , Child1 INT NOT NULL DEFAULT 0
+  , Child2 INT NOT NULL DEFAULT 0
+  , Child3 INT NOT NULL DEFAULT 0
   , Conf_ReservationID INT
   , ContactID INT
   , DateArrival DATETIME
   , DateCreated DATETIME
   , DateDepart DATETIME
   , IsActive BIT NOT NULL DEFAULT 1
+  , NoShow BIT NOT NULL DEFAULT 0
+  , Other_AccountID INT
   , ProductID INT
+  , ReferalID INT
   , ReservationStatusID INT NOT NULL DEFAULT 1
+  , ReservationTypeID INT
   , UserID INT
   , VenueID INT NOT NULL DEFAULT 1
 );
@@ -83,6 +94,10 @@ CREATE TABLE SxInvoiceTransaction (LinkID INT PRIMARY KEY, InvoiceID INT, Transa
 
 CREATE TABLE SxConsCashup (LinkID INT PRIMARY KEY, ConsCashUpNumber INT, CashUpNumber INT, CashUp_UserID INT, DateCashedUp DATETIME);
 CREATE TABLE SXCashUps (LinkID INT PRIMARY KEY, CashUpNumber INT, FloatReceived DECIMAL(19,4), Total DECIMAL(19,4));
+
+CREATE TABLE SdlReservationTypes (ReservationTypeID INT PRIMARY KEY, Name NVARCHAR(50), IsComplimentary BIT NOT NULL DEFAULT 0, IsActive BIT NOT NULL DEFAULT 1);
+CREATE TABLE SlCountries (CountryID INT PRIMARY KEY, Name NVARCHAR(50));
+CREATE TABLE SdlMarketCategories (MarketCategoryID INT PRIMARY KEY, Name NVARCHAR(50));
 
 -- The look-up tables under the names the reports use.
 CREATE VIEW GarletorProductTypes AS SELECT * FROM SdlProductTypes;
