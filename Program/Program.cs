@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using BelraBex;
 using TorteBex;
+using TorteBex.Key_Statistics;
 
 namespace ProgramStart
 {
@@ -15,7 +16,7 @@ namespace ProgramStart
     {
         private const string Usage = "usage: Program.exe cashup-users | cashup <activeUserId> <cashOnHand> <userId>... | cashup-history [<cashUpId> [<userId>]]"
                                    + " | cashup-list <userId> <cashUpId> detail|summary | cashup-details <userId> <cashUpId> <heading> [consolidated] | cash-on-hand"
-                                   + " | report cashup <userId> <cashUpId> [consolidated] <out.xlsx>";
+                                   + " | report cashup <userId> <cashUpId> [consolidated] <out.xlsx> | report occupancy <start> <end> <out.xlsx> | occupancy <start> <end>";
 
         public static int Main(string[] args)
         {
@@ -43,6 +44,15 @@ namespace ProgramStart
                         return cashupList(int.Parse(pArgs[1]), int.Parse(pArgs[2]), pArgs[3] == "detail", pOut);
                     case "cashup-details":
                         return cashupDetails(int.Parse(pArgs[1]), int.Parse(pArgs[2]), pArgs[3], pArgs.Length > 4 && pArgs[4] == "consolidated", pOut);
+                    case "report" when pArgs[1] == "occupancy":
+                        // The occupancy graph hands back the workbook's bytes, not a Report.
+                        var _graph = period(pArgs[2], pArgs[3]);
+                        File.WriteAllBytes(pArgs[4], new OccupancyGraph(_graph.Start, _graph.End, occupancyFilters()).GetBytes());
+                        pOut.WriteLine("Saved " + pArgs[4]);
+                        return 0;
+                    case "occupancy":
+                        var _figures = period(pArgs[1], pArgs[2]);
+                        return occupancy(_figures.Start, _figures.End, pOut);
                     case "report":
                         report(pArgs[1], pArgs.Skip(2).Take(pArgs.Length - 3).ToArray()).SaveAs(pArgs[pArgs.Length - 1]);
                         pOut.WriteLine("Saved " + pArgs[pArgs.Length - 1]);
@@ -80,6 +90,42 @@ namespace ProgramStart
         private static DateTime date(string pText)
         {
             return DateTime.ParseExact(pText, "yyyy-MM-dd", CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// The days pStart to pEnd; an end before the start is a wrong argument.
+        /// </summary>
+        private static (DateTime Start, DateTime End) period(string pStart, string pEnd)
+        {
+            DateTime _start = date(pStart), _end = date(pEnd);
+            if (_end < _start) throw new FormatException();
+            return (_start, _end);
+        }
+
+        /// <summary>
+        /// The occupancy graph's filters with none set: every room, every reservation.
+        /// </summary>
+        private static OccupancyGraph.OccGraphStruct occupancyFilters()
+        {
+            return new OccupancyGraph.OccGraphStruct
+            {
+                Product = true, Room = -1, ProductTypes = new List<BelraBex.Structs.TypeStruct>(), Type = -1, BusSource = -1, Nationality = -1,
+                ReservationStatus = -1, BookedBy = -1, PayResp = -1, ResText1 = -1
+            };
+        }
+
+        /// <summary>
+        /// The occupancy figures of the period (CalcOccupancyGraph).
+        /// </summary>
+        private static int occupancy(DateTime pStart, DateTime pEnd, TextWriter pOut)
+        {
+            OccupancyGraph.OccGraphStruct _filters = occupancyFilters();
+            OccupancyGraph.OccGraphStruct _occ = new OccupancyGraph(pStart, pEnd, _filters).CalcOccupancyGraph(pStart, pEnd, _filters);
+            pOut.WriteLine(string.Format(CultureInfo.InvariantCulture, "Rooms {0}, beds {1}", _occ.TotalRooms, _occ.TotalBeds));
+            pOut.WriteLine(string.Format(CultureInfo.InvariantCulture, "Room nights {0}, bed nights {1} (adults {2}, children {3})", _occ.RoomNights, _occ.BedNights, _occ.AdultNight, _occ.ChildrenNight));
+            pOut.WriteLine(string.Format(CultureInfo.InvariantCulture, "Room occupancy {0:0.00} %, bed occupancy {1:0.00} %", _occ.RoomOcc, _occ.BedOcc));
+            pOut.WriteLine(string.Format(CultureInfo.InvariantCulture, "Accommodation value {0:0.00}", _occ.AccValue));
+            return 0;
         }
 
         private static int cashupUsers(TextWriter pOut)
