@@ -136,7 +136,7 @@ namespace BelraBex
             public decimal ShortOver;
             public decimal GrandTotal;
         }
-        private enum TranType
+        internal enum TranType
         {
             All = 0,
             Active = 1,
@@ -148,7 +148,7 @@ namespace BelraBex
             public Int32 AccountID;
             public string Description;
         }
-        private enum paymentTranType
+        internal enum paymentTranType
         {
             Cash = 0,
             CreditCard = 1,
@@ -172,8 +172,8 @@ namespace BelraBex
             totalexpenses = 10,
         }
 
-        private static Cashup.DisplayFinalTotal mReportTotals;
-        private static string mConsCashupWhereStr = "";
+        internal static Cashup.DisplayFinalTotal mReportTotals;
+        internal static string mConsCashupWhereStr = "";
         public static BelraBex.Cashup.DisplayData mDisplayItems = new DisplayData();
         #region Public Methods
 
@@ -281,7 +281,7 @@ namespace BelraBex
         /// link. A Reversals row was changed by the user (Change_UserID), is already cashed up, has
         /// a cancel link, and has no reversal number yet. All ORs the two groups together.
         /// </summary>
-        private static string getNewCashupString(string pWhere, string pTableName, int pUserID, TranType pTranType = TranType.Active)
+        internal static string getNewCashupString(string pWhere, string pTableName, int pUserID, TranType pTranType = TranType.Active)
         {
             string _str = " " + pWhere + " (";
             // A pUserID of zero or less means every user listed in SdUsers, not one user.
@@ -1634,7 +1634,7 @@ namespace BelraBex
 
         #region Private Methods
 
-        private static List<int> getConsCashUpIDs(int pCashUpID)
+        internal static List<int> getConsCashUpIDs(int pCashUpID)
         {
             List<int> _IDs = new List<int>();
             String _sql = "";
@@ -1663,7 +1663,7 @@ namespace BelraBex
             return _IDs;
         }
 
-        private static DataModel getChargeDataForCashUpView(Int32 pUserID, Int32 pCashUpID, bool pPosted, Boolean pIsConsolidated = false)
+        internal static DataModel getChargeDataForCashUpView(Int32 pUserID, Int32 pCashUpID, bool pPosted, Boolean pIsConsolidated = false)
         {
             DataModel _retData;
 
@@ -1757,7 +1757,7 @@ namespace BelraBex
 
 
 
-        private static DataModel getExpenseDataForCashUpView(Int32 pUserID, Int32 pCashUpID, bool pPosted, Boolean pIsConsolidated = false)
+        internal static DataModel getExpenseDataForCashUpView(Int32 pUserID, Int32 pCashUpID, bool pPosted, Boolean pIsConsolidated = false)
         {
             DataModel _retData;
 
@@ -1834,7 +1834,7 @@ namespace BelraBex
 
 
 
-        private static DataModel getGratuitiesDataForCashUpView(Int32 pUserID, Int32 pCashUpID, bool pPosted, Boolean pIsConsolidated = false)
+        internal static DataModel getGratuitiesDataForCashUpView(Int32 pUserID, Int32 pCashUpID, bool pPosted, Boolean pIsConsolidated = false)
         {
             DataModel _retData;
 
@@ -1898,7 +1898,7 @@ namespace BelraBex
         }
 
 
-        private static DataModel getEmployeeCommissionsDataForCashUpView(Int32 pUserID, Int32 pCashUpID, Boolean pIsConsolidated = false)
+        internal static DataModel getEmployeeCommissionsDataForCashUpView(Int32 pUserID, Int32 pCashUpID, Boolean pIsConsolidated = false)
         {
             DataModel _retData;
 
@@ -1952,7 +1952,7 @@ namespace BelraBex
 
 
 
-        private static DataModel getPaymentDataForCashUpView(Int32 pUserID, Int32 pCashUpID, bool pPosted, paymentTranType pPaymentType, Boolean pIsConsolidated = false)
+        internal static DataModel getPaymentDataForCashUpView(Int32 pUserID, Int32 pCashUpID, bool pPosted, paymentTranType pPaymentType, Boolean pIsConsolidated = false)
         {
             DataModel _retData;
 
