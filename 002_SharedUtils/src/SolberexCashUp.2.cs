@@ -3,8 +3,8 @@ using System.Windows.Forms;
 using SdlBase;
 using System.Drawing;
 using System;
-using ShMSOffice;
-using Elegant.Ui;
+using static BelraBex.Cashup;
+using TagStruct = BelraBex.Cashup.TransTagStruct;
 
 namespace SharedUtils
 {

@@ -6,7 +6,8 @@ using System.Windows.Forms;
 using System.Data.SqlClient;
 using System.Web; // HttpUtility
 using SdlBase;
-using ShMSOffice;
+using static BelraBex.Cashup;
+using TagStruct = BelraBex.Cashup.TransTagStruct;
 
 namespace SharedUtils
 {

@@ -103,7 +103,6 @@ namespace SharedUtils
             this.Controls.Add(this.AccNoLabel);
             this.DoubleBuffered = true;
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.Sizable;
-            this.MdiChildrenMinimizedAnchorBottom = false;
             this.Name = "SolberexCashUp";
             this.Text = "";
             this.Controls.SetChildIndex(this._reportPanel1, 0);

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using SdlBase;
-using SdlBase.SemperWCF;
+using static BelraBex.Cashup;
+using CashupItem = BelraBex.Cashup.TransCashupItem;
+using SdhCurrency = BelraBex.SdhCurrency;
 
 namespace SharedUtils
 {
