@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using BelraBex;
 
 namespace ProgramStart
@@ -13,8 +14,10 @@ namespace ProgramStart
     public class Program
     {
         private const string Usage = "usage: Program.exe cashup-users | cashup <activeUserId> <cashOnHand> <userId>... | cashup-history [<cashUpId> [<userId>]]"
-                                   + " | cashup-list <userId> <cashUpId> detail|summary | cashup-details <userId> <cashUpId> <heading> [consolidated] | cash-on-hand";
+                                   + " | cashup-list <userId> <cashUpId> detail|summary | cashup-details <userId> <cashUpId> <heading> [consolidated] | cash-on-hand"
+                                   + " | cashup-view <userId> <cashUpId> [consolidated]";
 
+        [STAThread]
         public static int Main(string[] args)
         {
             return Run(args, Console.Out);
@@ -47,6 +50,8 @@ namespace ProgramStart
                             pOut.WriteLine("{0,-10}{1}", _row.NotesValue, _row.CoinsValue);
                         }
                         return 0;
+                    case "cashup-view":
+                        return cashupView(int.Parse(pArgs[1]), int.Parse(pArgs[2]), pArgs.Length > 3 && pArgs[3] == "consolidated");
                 }
             }
             catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentOutOfRangeException)
@@ -141,6 +146,17 @@ namespace ProgramStart
                 pOut.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0,-24}{1,-20}{2,-16}{3,-16}{4,-16}{5,12:0.00} {6}{7}", _row.CaptDate.Trim(), _row.ProductName, _row.DescriptionComments,
                                              _row.Guest, _row.UserName, _row.Amount, _row.ForexCurrSymbol, _row.ForexAmount != 0 ? _row.ForexAmount.ToString("0.00", CultureInfo.InvariantCulture) : ""));
             }
+            return 0;
+        }
+
+        /// <summary>
+        /// Opens the cash-up window on the cash-up.
+        /// </summary>
+        private static int cashupView(int pUserID, int pCashUpID, bool pConsolidated)
+        {
+            SharedUtils.SolberexCashUp _form = new SharedUtils.SolberexCashUp();
+            _form.PrintCashUpDisplay(pUserID, pCashUpID, pConsolidated);
+            Application.Run(_form);
             return 0;
         }
     }
