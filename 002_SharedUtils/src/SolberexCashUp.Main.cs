@@ -30,11 +30,12 @@ namespace SharedUtils
             mListView.View = View.Details;
             mListView.FullRowSelect = true;
             mListView.MultiSelect = false;
-            foreach (string _column in new[] { "Capt Date", "Eff Date", "Bank Date", "Folio", "Table", "Invoice", "Name", "Description", "Amount", "Forex Amount", "Guest", "User Name", "Original User" })
+            string[] _columns = { "Capt Date", "Eff Date", "Bank Date", "Folio", "Table", "Invoice", "Name", "Description", "Amount", "Forex Amount", "Guest", "User Name", "Original User" };
+            int[] _widths = { 160, 100, 80, 45, 60, 55, 110, 110, 80, 90, 100, 100, 100 };
+            for (int i = 0; i < _columns.Length; i++)
             {
-                mListView.Columns.Add(_column, 100);
+                mListView.Columns.Add(_columns[i], _widths[i]);
             }
-            mListView.Columns[0].Width = 180;
             mListView.SelectedIndexChanged += mListView_SelectedIndexChanged;
             _reportPanel1.Controls.Add(mListView);
         }
