@@ -74,5 +74,48 @@ namespace Program.Tests
             Assert.Single(_ben.Skip(1));
             Assert.Equal(1, Run("cashup-history -1 99").Code);
         }
+        [Fact]
+        public void ClassicListGivesDetailRowsAndSummaryTotals()
+        {
+            string _detail = Run("cashup-list 1 -1 detail").Output;
+            Assert.StartsWith("Cash Up Anna Manager", _detail);
+            Assert.Contains("Room        Double room                     1     1000.00", _detail);
+            Assert.Contains("Sales       Total Sales                           1120.00", _detail);
+            Assert.Contains("Payments    Total Payments Received              -1400.00", _detail);
+            string[] _summary = Lines(Run("cashup-list 1 1 summary").Output);
+            Assert.StartsWith("Cash Up 1 - ", _summary[0]);
+            Assert.Contains("Sales       Total Sales                             40.00", _summary);
+            Assert.Equal(1, Run("cashup-list 1 1 both").Code);
+        }
+
+        [Fact]
+        public void DetailsGiveTheSectionTotalsAndTheRowsOfAHeading()
+        {
+            string[] _lines = Lines(Run("cashup-details 1 -1 Cash").Output);
+            Assert.Contains("Sales                      1120.00", _lines);
+            Assert.Contains("Cash On Hand                650.00", _lines);
+            Assert.Contains("Balance                    -415.00", _lines);
+            string[] _rows = _lines.SkipWhile(L => L != "-- Cash").Skip(1).ToArray();
+            Assert.Equal(2, _rows.Length);
+            // NULL reservation, account and tab: a casual sale; the forex amount comes with its symbol.
+            Assert.Contains("Casual Sale", _rows[1]);
+            Assert.EndsWith("-150.00 $-10.00", _rows[1]);
+        }
+
+        [Fact]
+        public void ConsolidatedDetailsCoverTheMembersOrElseAllOpenRows()
+        {
+            string[] _members = Lines(Run("cashup-details 1 1 Sales consolidated").Output);
+            Assert.Contains("Sales                        90.00", _members);
+            Assert.Equal(3, _members.SkipWhile(L => L != "-- Sales").Count() - 1);
+            // A consolidation without members falls back to the open rows of every user.
+            Assert.Contains("Sales                      1205.00", Lines(Run("cashup-details 1 9 Sales consolidated").Output));
+        }
+
+        [Fact]
+        public void CashOnHandPairsActiveNotesAndCoins()
+        {
+            Assert.Equal(new[] { "10        1", "20        2", "50        5", "100", "200" }, Lines(Run("cash-on-hand").Output).Select(L => L.Trim()));
+        }
     }
 }
