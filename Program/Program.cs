@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using BelraBex;
 using TorteBex;
+using TorteBex.Key_Statistics;
 
 namespace ProgramStart
 {
@@ -15,8 +17,9 @@ namespace ProgramStart
     {
         private const string Usage = "usage: Program.exe cashup-users | cashup <activeUserId> <cashOnHand> <userId>... | cashup-history [<cashUpId> [<userId>]]"
                                    + " | cashup-list <userId> <cashUpId> detail|summary | cashup-details <userId> <cashUpId> <heading> [consolidated] | cash-on-hand"
-                                   + " | report cashup <userId> <cashUpId> [consolidated] <out.xlsx> | report day-end <reconId> summarised|detailed <out.xlsx>";
+                                   + " | cashup-view <userId> <cashUpId> [consolidated] | report cashup <userId> <cashUpId> [consolidated] <out.xlsx> | report day-end <reconId> summarised|detailed <out.xlsx> | report occupancy <start> <end> <out.xlsx> | occupancy <start> <end>";
 
+        [STAThread]
         public static int Main(string[] args)
         {
             return Run(args, Console.Out);
@@ -43,6 +46,15 @@ namespace ProgramStart
                         return cashupList(int.Parse(pArgs[1]), int.Parse(pArgs[2]), pArgs[3] == "detail", pOut);
                     case "cashup-details":
                         return cashupDetails(int.Parse(pArgs[1]), int.Parse(pArgs[2]), pArgs[3], pArgs.Length > 4 && pArgs[4] == "consolidated", pOut);
+                    case "report" when pArgs[1] == "occupancy":
+                        // The occupancy graph hands back the workbook's bytes, not a Report.
+                        var _graph = period(pArgs[2], pArgs[3]);
+                        File.WriteAllBytes(pArgs[4], new OccupancyGraph(_graph.Start, _graph.End, occupancyFilters()).GetBytes());
+                        pOut.WriteLine("Saved " + pArgs[4]);
+                        return 0;
+                    case "occupancy":
+                        var _figures = period(pArgs[1], pArgs[2]);
+                        return occupancy(_figures.Start, _figures.End, pOut);
                     case "report":
                         report(pArgs[1], pArgs.Skip(2).Take(pArgs.Length - 3).ToArray()).SaveAs(pArgs[pArgs.Length - 1]);
                         pOut.WriteLine("Saved " + pArgs[pArgs.Length - 1]);
@@ -53,6 +65,8 @@ namespace ProgramStart
                             pOut.WriteLine("{0,-10}{1}", _row.NotesValue, _row.CoinsValue);
                         }
                         return 0;
+                    case "cashup-view":
+                        return cashupView(int.Parse(pArgs[1]), int.Parse(pArgs[2]), pArgs.Length > 3 && pArgs[3] == "consolidated");
                 }
             }
             catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentOutOfRangeException)
@@ -83,6 +97,42 @@ namespace ProgramStart
         private static DateTime date(string pText)
         {
             return DateTime.ParseExact(pText, "yyyy-MM-dd", CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// The days pStart to pEnd; an end before the start is a wrong argument.
+        /// </summary>
+        private static (DateTime Start, DateTime End) period(string pStart, string pEnd)
+        {
+            DateTime _start = date(pStart), _end = date(pEnd);
+            if (_end < _start) throw new FormatException();
+            return (_start, _end);
+        }
+
+        /// <summary>
+        /// The occupancy graph's filters with none set: every room, every reservation.
+        /// </summary>
+        private static OccupancyGraph.OccGraphStruct occupancyFilters()
+        {
+            return new OccupancyGraph.OccGraphStruct
+            {
+                Product = true, Room = -1, ProductTypes = new List<BelraBex.Structs.TypeStruct>(), Type = -1, BusSource = -1, Nationality = -1,
+                ReservationStatus = -1, BookedBy = -1, PayResp = -1, ResText1 = -1
+            };
+        }
+
+        /// <summary>
+        /// The occupancy figures of the period (CalcOccupancyGraph).
+        /// </summary>
+        private static int occupancy(DateTime pStart, DateTime pEnd, TextWriter pOut)
+        {
+            OccupancyGraph.OccGraphStruct _filters = occupancyFilters();
+            OccupancyGraph.OccGraphStruct _occ = new OccupancyGraph(pStart, pEnd, _filters).CalcOccupancyGraph(pStart, pEnd, _filters);
+            pOut.WriteLine(string.Format(CultureInfo.InvariantCulture, "Rooms {0}, beds {1}", _occ.TotalRooms, _occ.TotalBeds));
+            pOut.WriteLine(string.Format(CultureInfo.InvariantCulture, "Room nights {0}, bed nights {1} (adults {2}, children {3})", _occ.RoomNights, _occ.BedNights, _occ.AdultNight, _occ.ChildrenNight));
+            pOut.WriteLine(string.Format(CultureInfo.InvariantCulture, "Room occupancy {0:0.00} %, bed occupancy {1:0.00} %", _occ.RoomOcc, _occ.BedOcc));
+            pOut.WriteLine(string.Format(CultureInfo.InvariantCulture, "Accommodation value {0:0.00}", _occ.AccValue));
+            return 0;
         }
 
         private static int cashupUsers(TextWriter pOut)
@@ -170,6 +220,17 @@ namespace ProgramStart
                 pOut.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0,-24}{1,-20}{2,-16}{3,-16}{4,-16}{5,12:0.00} {6}{7}", _row.CaptDate.Trim(), _row.ProductName, _row.DescriptionComments,
                                              _row.Guest, _row.UserName, _row.Amount, _row.ForexCurrSymbol, _row.ForexAmount != 0 ? _row.ForexAmount.ToString("0.00", CultureInfo.InvariantCulture) : ""));
             }
+            return 0;
+        }
+
+        /// <summary>
+        /// Opens the cash-up window on the cash-up.
+        /// </summary>
+        private static int cashupView(int pUserID, int pCashUpID, bool pConsolidated)
+        {
+            SharedUtils.SolberexCashUp _form = new SharedUtils.SolberexCashUp();
+            _form.PrintCashUpDisplay(pUserID, pCashUpID, pConsolidated);
+            Application.Run(_form);
             return 0;
         }
     }
