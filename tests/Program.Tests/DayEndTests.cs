@@ -42,12 +42,13 @@ namespace Program.Tests
             IXLRow _levy = row(_sheet, 1, "5004");
             Assert.Equal(new[] { "Tourism", "Tourism levy", "5001", "Brown Peter", "Harbour Group" }, Enumerable.Range(4, 5).Select(C => _levy.Cell(C).GetString()));
             Assert.Equal(new object[] { 104.35, 15.65, 120.0 }, cells(row(_sheet, 9, "Total Sales (Charges)"), 10, 12));
-            // Receipts by user: Cara's card and cash, then Dan's cash and invoice transfer, each user with a subtotal and a cash total.
-            IXLRow _cara = row(_sheet, 1, "5008");
-            Assert.Equal(new[] { "Barkeeper Cara", "5007" }, new[] { _cara.Cell(14), _cara.RowBelow().Cell(1) }.Select(C => C.GetString()));
-            Assert.Equal(-150.0, _cara.RowBelow(2).Cell(12).GetDouble());
-            Assert.Equal(new object[] { "Cash Total", -100.0 }, new object[] { _cara.RowBelow(4).Cell(10).GetString(), _cara.RowBelow(4).Cell(12).GetDouble() });
-            Assert.Equal(1, _cara.OutlineLevel);
+            // Receipts by user (the rows without one first), each user with a subtotal and a cash total.
+            IXLRow _dan = row(_sheet, 1, "5011");
+            Assert.Equal(new[] { "5008", "5009", "5007", "" }, Enumerable.Range(0, 4).Select(I => row(_sheet, 1, "5008").RowBelow(I).Cell(1).GetString()));
+            Assert.Equal(new object[] { -210.0, -100.0 }, new object[] { _dan.RowAbove(4).Cell(12).GetDouble(), _dan.RowAbove(2).Cell(12).GetDouble() });
+            Assert.Equal(new object[] { "Porter Dan", "Manager Anna", "Porter Dan", "Cash Total", -40.0 },
+                         new object[] { _dan.Cell(14).GetString(), _dan.Cell(15).GetString(), _dan.RowBelow().Cell(14).GetString(), _dan.RowBelow(3).Cell(10).GetString(), _dan.RowBelow(3).Cell(12).GetDouble() });
+            Assert.Equal(new[] { 1, 1, 0 }, new[] { _dan.RowAbove(4), _dan.RowBelow(3), _dan.RowBelow(4) }.Select(R => R.OutlineLevel));
             Assert.Equal("Invoice 5001", row(_sheet, 1, "5009").Cell(5).GetString());
             Assert.Equal("Fresh produce", row(_sheet, 1, "5010").Cell(5).GetString());
             Assert.Equal(XLColor.Red, row(_sheet, 1, "5003").Cell(1).Style.Font.FontColor);
