@@ -99,6 +99,52 @@ namespace BelraBex
         }
 
         /// <summary>
+        /// Every levy of SdlLevies.
+        /// </summary>
+        public static List<LevyInfo> Levies
+        {
+            get
+            {
+                return HelperClass.GetDataSetTable(HelperClass.GetDataSet1("SELECT LevyID, Name FROM SdlLevies ORDER BY LevyID", "")).Rows.Cast<DataRow>()
+                       .Select(R => new LevyInfo { mLevyID = Utils.SQLObjectGetId(R[0]), mName = Utils.SQLObjectGetString(R[1]) }).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Every payment type of SdlPaymentTypes.
+        /// </summary>
+        public static List<GarletorPaymentType> PaymentTypes
+        {
+            get
+            {
+                return HelperClass.GetDataSetTable(HelperClass.GetDataSet1("SELECT PaymentTypeID, Name FROM SdlPaymentTypes ORDER BY PaymentTypeID", "")).Rows.Cast<DataRow>()
+                       .Select(R => new GarletorPaymentType { PaymentTypeID = Utils.SQLObjectGetId(R[0]), Name = Utils.SQLObjectGetString(R[1]) }).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Every expense type of SdlExpenseTypes.
+        /// </summary>
+        public static List<GarletorExpenseType> ExpenseTypes
+        {
+            get
+            {
+                return HelperClass.GetDataSetTable(HelperClass.GetDataSet1("SELECT ExpenseTypeID, Name FROM SdlExpenseTypes ORDER BY ExpenseTypeID", "")).Rows.Cast<DataRow>()
+                       .Select(R => new GarletorExpenseType { ExpenseTypeID = Utils.SQLObjectGetId(R[0]), Name = Utils.SQLObjectGetString(R[1]) }).ToList();
+            }
+        }
+
+        /// <summary>
+        /// The SQL test (no leading AND) of a deposit among the rows of pTableName: a payment on a
+        /// reservation that is banked on a day before the day it takes effect.
+        /// </summary>
+        public static string GetIsDepositString(string pTableName)
+        {
+            return pTableName + ".PaymentTypeID IS NOT NULL AND " + pTableName + ".ReservationID IS NOT NULL AND "
+                   + Utils.SQLSetDateNoTimeStr(pTableName + ".DateEffective") + " > " + Utils.SQLSetDateNoTimeStr(pTableName + ".BankDate");
+        }
+
+        /// <summary>
         /// Whether the product is of an accommodation type (ProductTypeType 0).
         /// </summary>
         public static bool IsAccommodation(int pProductID)
