@@ -59,6 +59,8 @@ CREATE TABLE SdTransactions (
   , BankDate DATETIME
   , Cancel_TransactionID INT
   , CashUpNumber INT
+  , CategoryID INT
+  , ChangeReason NVARCHAR(255)
   , Change_UserID INT
   , ChargedByUserID INT
   , Comments NVARCHAR(255)
@@ -69,20 +71,30 @@ CREATE TABLE SdTransactions (
   , ExpenseTypeID INT
   , ForexAmount DECIMAL(19,4) NOT NULL DEFAULT 0
   , ForexCurrencyID INT
+  , IsCashSale BIT NOT NULL DEFAULT 0
   , LevyID INT
   , PaymentTypeID INT
+  , POSReceipt NVARCHAR(50)
+  , POSRevenueID INT
   , PosTabID INT
   , ProductID INT
   , Quantity SMALLINT NOT NULL DEFAULT 1
   , ReservationID INT
   , Reversed_CashUpNumber INT
   , Tax1 DECIMAL(19,4) NOT NULL DEFAULT 0
+  , Tax2 DECIMAL(19,4) NOT NULL DEFAULT 0
+  , Tax3 DECIMAL(19,4) NOT NULL DEFAULT 0
+  , Tax4 DECIMAL(19,4) NOT NULL DEFAULT 0
+  , Tax5 DECIMAL(19,4) NOT NULL DEFAULT 0
   , UserID INT
+  , VenueID INT NOT NULL DEFAULT 1
 );
 CREATE TABLE SxInvoiceTransaction (LinkID INT PRIMARY KEY, InvoiceID INT, TransactionID INT, Amount DECIMAL(19,4), IsCancelled BIT NOT NULL DEFAULT 0);
 
 CREATE TABLE SxConsCashup (LinkID INT PRIMARY KEY, ConsCashUpNumber INT, CashUpNumber INT, CashUp_UserID INT, DateCashedUp DATETIME);
 CREATE TABLE SXCashUps (LinkID INT PRIMARY KEY, CashUpNumber INT, FloatReceived DECIMAL(19,4), Total DECIMAL(19,4));
+CREATE TABLE GarletorPOSRevenueCentres (POSRevenueID INT PRIMARY KEY, Name NVARCHAR(50));
+CREATE TABLE GarletorGLCodes (GLAccount NVARCHAR(20), ProductID INT, LevyID INT, PaymentTypeID INT, ExpenseTypeID INT);
 
 -- The look-up tables under the names the reports use.
 CREATE VIEW GarletorProductTypes AS SELECT * FROM SdlProductTypes;
