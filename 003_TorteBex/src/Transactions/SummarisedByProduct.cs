@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using DatabaseHandlers;
 using BelraBex;
 using BelraBex.Structs;
+using HelperClass = SBase.HelperClass;
 using TorteBex;
 using TorteBex.ReportHandler;
 
@@ -699,7 +700,7 @@ namespace TorteBex.Transactions
                     + "AND SdTransactions.ReservationID "
                     + "IN  (SELECT ReservationID FROM SdReservations WITH (NOLOCK) WHERE "
                     + " IsActive = " + DatabaseHandlers.DatabaseHandler.SQLBoolean(true)
-                    + "     AND ReservationStatusID = " + ((int)Filters.Enums.RESERVATION_STATUS.CheckedIn).ToString()
+                    + "     AND ReservationStatusID = " + ((int)BelraBex.SdlDBEnums.ReservationStatus.CheckedIn).ToString()
                     + "     AND ProductID IN (SELECT ProductID FROM GarletorProducts "
                     + "                       WITH (NOLOCK) RIGHT OUTER JOIN GarletorProductTypes WITH (NOLOCK) ON GarletorProducts.ProductTypeID = GarletorProductTypes.ProductTypeID "
                     + "                       WHERE GarletorProductTypes.ProductTypeType = " + ((int)Filters.Enums.PRODUCT_TYPE.Accomodation).ToString()

@@ -4,6 +4,7 @@ using System.Data;
 using System.Windows.Forms;
 using HelperClass=SBase.HelperClass;
 using Utils=SBase.Utils;
+using Structs=BelraBex.Structs;
 using TorteBex.ReportConverter;
 using BelraBex;
 
