@@ -220,9 +220,9 @@ namespace TorteBex.Transactions
 
                 _param.Name = "@DateEffective";
                 _param.DBType = DbType.DateTime;
-                // Truncated to midnight, so with "<=" a transaction effective later on the cutoff
-                // day is excluded. A cutoff of 5 March 15:30 compares against 5 March 00:00.
-                _param.Value = pDate.Date;
+                // The last second of the cutoff day, so with "<=" a transaction effective at any
+                // time on the cutoff day is included.
+                _param.Value = pDate.Date.AddDays(1).AddSeconds(-1);
                 param.Add(_param);
 
                 DataRowCollection _Rows = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(query, param)).Rows;

@@ -634,9 +634,9 @@ namespace TorteBex.Transactions
                 aParam = new DBParam();
                 aParam.Name = "@DateEffective";
                 aParam.DBType = DbType.DateTime;
-                // Only the date part is passed, so with <= only transactions effective up to
-                // midnight at the start of that day match, unless they carry no time part.
-                aParam.Value = pDate.Date;
+                // The last second of that day is passed, so with <= the transactions effective at
+                // any time on that day match, as the title "up to and including" says.
+                aParam.Value = pDate.Date.AddDays(1).AddSeconds(-1);
                 param.Add(aParam);
 
 

@@ -682,8 +682,8 @@ namespace TorteBex.Transactions
         /// <summary>
         /// Sums Amount over uncancelled rows of the active venue that belong to reservations that
         /// are active, checked in and booked on an accommodation product. Dates are compared with
-        /// DateEffective only, against midnight at the start of pDate's day, and there is no lower
-        /// date bound.
+        /// DateEffective only, against the last second of pDate's day, and there is no lower date
+        /// bound.
         /// </summary>
         private void getInhouseDebtorDetails(DateTime pDate, string pWhereStr, out decimal pAmount)
         {
@@ -712,7 +712,7 @@ namespace TorteBex.Transactions
                 DBParam lParam = new DBParam();
                 lParam.Name = "@DateEffective";
                 lParam.DBType = DbType.DateTime;
-                lParam.Value = pDate.Date;
+                lParam.Value = pDate.Date.AddDays(1).AddSeconds(-1);
                 lParams.Add(lParam);
 
                 DataTable lTable = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(lSelectStr, lParams));
