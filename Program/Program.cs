@@ -15,7 +15,9 @@ namespace ProgramStart
     {
         private const string Usage = "usage: Program.exe cashup-users | cashup <activeUserId> <cashOnHand> <userId>... | cashup-history [<cashUpId> [<userId>]]"
                                    + " | cashup-list <userId> <cashUpId> detail|summary | cashup-details <userId> <cashUpId> <heading> [consolidated] | cash-on-hand"
-                                   + " | report cashup <userId> <cashUpId> [consolidated] <out.xlsx>";
+                                   + " | report cashup <userId> <cashUpId> [consolidated] <out.xlsx> | report in-house <date> <out.xlsx>"
+                                   + " | report by-product-type <start> <end> <mainCategory true|false> <out.xlsx> | report by-product <start> <end> <out.xlsx>"
+                                   + " | report transactions-log <start> <end> <accountId> <out.xlsx>";
 
         public static int Main(string[] args)
         {
@@ -73,6 +75,14 @@ namespace ProgramStart
                     bool _consolidated = pArgs.Length > 2 && pArgs[2] == "consolidated";
                     return new TorteBex.Cashup.CashUpNewReport().CashupReportNewView(int.Parse(pArgs[0]), int.Parse(pArgs[1]), _consolidated,
                                                                                      Cashup.LoadCashUpTransNew(int.Parse(pArgs[0]), int.Parse(pArgs[1]), _consolidated));
+                case "in-house":
+                    return new TorteBex.Transactions.InHouseReservation().InHouseReport(date(pArgs[0]));
+                case "by-product-type":
+                    return new TorteBex.Transactions.SummarisedByProdType().GetSummarisedByProdTypeReport(date(pArgs[0]), date(pArgs[1]), bool.Parse(pArgs[2]));
+                case "by-product":
+                    return new TorteBex.Transactions.SummarisedByProduct().GetSummarisedByProductReport(date(pArgs[0]), date(pArgs[1]));
+                case "transactions-log":
+                    return new TorteBex.Transactions.TransactionsLog().GetTransactionLogReport(date(pArgs[0]), date(pArgs[1]), int.Parse(pArgs[2]));
             }
             throw new FormatException();
         }
