@@ -2,6 +2,9 @@
 // CAST, a sum of columns, ...) has no declared type in SQLite, and its values come back as Int64, Double or String
 // from row to row; such a column's field type is given as Object, so a DataTable filled from the reader keeps each
 // value as it is instead of converting every row to the first row's type (12.5 would become 12 in an Int64 column).
+// No column is given as a key and every column may be NULL, as SQL Server's reader gives a join without KeyInfo: a
+// DataTable filled from a join would otherwise take a table's key as its own and keep one row per key, or refuse the
+// NULLs of an outer join in a NOT NULL column.
 using System;
 using System.Collections;
 using System.Data;
@@ -30,9 +33,15 @@ namespace SqlServer
         {
             DataTable _schema = mReader.GetSchemaTable();
             _schema.Columns["DataType"].ReadOnly = false;
+            _schema.Columns["IsKey"].ReadOnly = false;
+            _schema.Columns["IsUnique"].ReadOnly = false;
+            _schema.Columns["AllowDBNull"].ReadOnly = false;
             foreach (DataRow _row in _schema.Rows)
             {
                 _row["DataType"] = GetFieldType(Convert.ToInt32(_row["ColumnOrdinal"]));
+                _row["IsKey"] = false;
+                _row["IsUnique"] = false;
+                _row["AllowDBNull"] = true;
             }
             return _schema;
         }
