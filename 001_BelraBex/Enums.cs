@@ -18,6 +18,15 @@ namespace BelraBex.Enums
         CASHUP_OTHERS = 1
     }
 
+    /// <summary>
+    /// The rules by which the month end's transactions are exported to the accounting system.
+    /// </summary>
+    public enum ReportAccountingType
+    {
+        Financial,
+        Management
+    }
+
     public enum ActivityCategory
     {
         System = 0

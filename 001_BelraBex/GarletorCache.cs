@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using BelraBex.Structs;
 using SBase;
 
@@ -108,6 +110,16 @@ namespace BelraBex
         }
 
         /// <summary>
+        /// Whether the product is of a general expense type (ProductTypeType 3): bought in for the
+        /// venue's own use, not for sale.
+        /// </summary>
+        public static bool IsGeneralExpense(int pProductID)
+        {
+            SdhProduct _product = Products.Find(P => P.ProductID == pProductID);
+            return _product != null && ProductTypes.Exists(T => T.ProductTypeID == _product.ProductTypeID && T.ProductTypeType == 3);
+        }
+
+        /// <summary>
         /// The reservation status with its description (SdlReservationStatus).
         /// </summary>
         public static TypeStruct GetReservationStatus(int pStatusID)
@@ -177,6 +189,20 @@ namespace BelraBex
         public static bool ListIsNullOrEmpty<T>(List<T> pList)
         {
             return pList == null || pList.Count == 0;
+        }
+
+        /// <summary>
+        /// A copy of pObject that shares no object with it (its types are [Serializable]).
+        /// </summary>
+        public static T DeepCopy<T>(T pObject)
+        {
+            using (MemoryStream _stream = new MemoryStream())
+            {
+                BinaryFormatter _formatter = new BinaryFormatter();
+                _formatter.Serialize(_stream, pObject);
+                _stream.Position = 0;
+                return (T)_formatter.Deserialize(_stream);
+            }
         }
     }
 

@@ -70,19 +70,32 @@ CREATE TABLE SdTransactions (
   , ForexAmount DECIMAL(19,4) NOT NULL DEFAULT 0
   , ForexCurrencyID INT
   , LevyID INT
+  , MonthEndID INT
   , PaymentTypeID INT
   , PosTabID INT
   , ProductID INT
   , Quantity SMALLINT NOT NULL DEFAULT 1
   , ReservationID INT
   , Reversed_CashUpNumber INT
+  , Reversed_MonthEndID INT
   , Tax1 DECIMAL(19,4) NOT NULL DEFAULT 0
+  , TaxPercentage DECIMAL(19,4) NOT NULL DEFAULT 0
   , UserID INT
 );
 CREATE TABLE SxInvoiceTransaction (LinkID INT PRIMARY KEY, InvoiceID INT, TransactionID INT, Amount DECIMAL(19,4), IsCancelled BIT NOT NULL DEFAULT 0);
 
 CREATE TABLE SxConsCashup (LinkID INT PRIMARY KEY, ConsCashUpNumber INT, CashUpNumber INT, CashUp_UserID INT, DateCashedUp DATETIME);
 CREATE TABLE SXCashUps (LinkID INT PRIMARY KEY, CashUpNumber INT, FloatReceived DECIMAL(19,4), Total DECIMAL(19,4));
+
+-- Month ends and what they export to the accounting system: GL codes of products, levies, payment and expense types,
+-- and the suppliers' GRV invoices (discounts are negative).
+CREATE TABLE SdMonthEnds (MonthEndID INT PRIMARY KEY, CloseDate DATETIME, Debtor NVARCHAR(20));
+CREATE TABLE GarletorGLCodes (GLCodeID INT PRIMARY KEY, GLAccount NVARCHAR(20), Description NVARCHAR(100), ProductID INT, LevyID INT, PaymentTypeID INT, ExpenseTypeID INT);
+CREATE TABLE SdGRVInvoices (GRVInvoiceID INT PRIMARY KEY, SupplierID INT, MonthEndID INT, Amount DECIMAL(19,4) NOT NULL DEFAULT 0,
+    DeliveryFee DECIMAL(19,4) NOT NULL DEFAULT 0, Discount DECIMAL(19,4) NOT NULL DEFAULT 0);
+CREATE TABLE SdGRVInvoiceDetails (GRVInvoiceDetailID INT PRIMARY KEY, GRVInvoiceID INT, ProductID INT, UnitPrice DECIMAL(19,4) NOT NULL DEFAULT 0,
+    UnitsReceived DECIMAL(19,4) NOT NULL DEFAULT 0, UnitsReturned DECIMAL(19,4) NOT NULL DEFAULT 0, Discount DECIMAL(19,4) NOT NULL DEFAULT 0,
+    TaxPercentage DECIMAL(19,4) NOT NULL DEFAULT 0);
 
 -- The look-up tables under the names the reports use.
 CREATE VIEW GarletorProductTypes AS SELECT * FROM SdlProductTypes;
