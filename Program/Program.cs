@@ -15,7 +15,8 @@ namespace ProgramStart
     {
         private const string Usage = "usage: Program.exe cashup-users | cashup <activeUserId> <cashOnHand> <userId>... | cashup-history [<cashUpId> [<userId>]]"
                                    + " | cashup-list <userId> <cashUpId> detail|summary | cashup-details <userId> <cashUpId> <heading> [consolidated] | cash-on-hand"
-                                   + " | report cashup <userId> <cashUpId> [consolidated] <out.xlsx>";
+                                   + " | report cashup <userId> <cashUpId> [consolidated] <out.xlsx>"
+                                   + " | report month-end <monthEndId> <out.xlsx>";
 
         public static int Main(string[] args)
         {
@@ -73,6 +74,8 @@ namespace ProgramStart
                     bool _consolidated = pArgs.Length > 2 && pArgs[2] == "consolidated";
                     return new TorteBex.Cashup.CashUpNewReport().CashupReportNewView(int.Parse(pArgs[0]), int.Parse(pArgs[1]), _consolidated,
                                                                                      Cashup.LoadCashUpTransNew(int.Parse(pArgs[0]), int.Parse(pArgs[1]), _consolidated));
+                case "month-end":
+                    return new TorteBex.Month_End.ExportSelected().doExportMonthEnd(int.Parse(pArgs[0]));
             }
             throw new FormatException();
         }

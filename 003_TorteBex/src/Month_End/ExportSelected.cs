@@ -5,7 +5,6 @@ using BelraBex;
 using BelraBex.Enums;
 using BelraBex.Structs;
 using System.Linq;
-using SHDClasses;
 using DatabaseHandlers;
 
 using ClosedXML.Excel;
