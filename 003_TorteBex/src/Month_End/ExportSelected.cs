@@ -73,8 +73,10 @@ namespace TorteBex.Month_End
                 {
                     columnNumber = 1;
                     // When the GL code changes, the open group is closed at the previous row so
-                    // that groups never span two GL codes.
-                    if (startOfLastGL > 0 && !string.IsNullOrEmpty(lastGLCode.GLCode) && mItems[i].Tag.GLCode != lastGLCode.GLCode)
+                    // that groups never span two GL codes. Supplier lines carry "Suplliers" under
+                    // their "Suppliers" heading and stay in its group.
+                    if (startOfLastGL > 0 && !string.IsNullOrEmpty(lastGLCode.GLCode) && mItems[i].Tag.GLCode != lastGLCode.GLCode &&
+                        !(mItems[i].Tag.GLCode == "Suplliers" && lastGLCode.GLCode == "Suppliers"))
                     {
                         excelview.group(startOfLastGL, rowNumber - 1);
                         startOfLastGL = -1;
@@ -168,6 +170,10 @@ namespace TorteBex.Month_End
                     
                     rowNumber++;
                 }
+
+                // The last heading's group is closed at the last row.
+                if (startOfLastGL > 0)
+                    excelview.group(startOfLastGL, rowNumber - 1);
             }
             catch (Exception exc)
             {
