@@ -15,12 +15,22 @@ namespace ProgramStart
     /// </summary>
     public class Program
     {
-        private const string Usage = "usage: Program.exe cashup-users | cashup <activeUserId> <cashOnHand> <userId>... | cashup-history [<cashUpId> [<userId>]]"
-                                   + " | cashup-list <userId> <cashUpId> detail|summary | cashup-details <userId> <cashUpId> <heading> [consolidated] | cash-on-hand"
-                                   + " | cashup-view <userId> <cashUpId> [consolidated] | report cashup <userId> <cashUpId> [consolidated] <out.xlsx>"
-                                   + " | report occupancy <start> <end> <out.xlsx> | occupancy <start> <end> | report in-house <date> <out.xlsx>"
-                                   + " | report by-product-type <start> <end> <mainCategory true|false> <out.xlsx> | report by-product <start> <end> <out.xlsx>"
-                                   + " | report transactions-log <start> <end> <accountId> <out.xlsx>";
+        private const string Usage = "usage: Program.exe "
+                                   + "cashup-users"
+                                   + " | cashup <activeUserId> <cashOnHand> <userId>..."
+                                   + " | cashup-history [<cashUpId> [<userId>]]"
+                                   + " | cashup-list <userId> <cashUpId> detail|summary"
+                                   + " | cashup-details <userId> <cashUpId> <heading> [consolidated]"
+                                   + " | cash-on-hand"
+                                   + " | cashup-view <userId> <cashUpId> [consolidated]"
+                                   + " | report cashup <userId> <cashUpId> [consolidated] <out.xlsx>"
+                                   + " | report occupancy <start> <end> <out.xlsx>"
+                                   + " | occupancy <start> <end>"
+                                   + " | report in-house <date> <out.xlsx>"
+                                   + " | report by-product-type <start> <end> <mainCategory true|false> <out.xlsx>"
+                                   + " | report by-product <start> <end> <out.xlsx>"
+                                   + " | report transactions-log <start> <end> <accountId> <out.xlsx>"
+                                   + " | report month-end <monthEndId> <out.xlsx>";
 
         [STAThread]
         public static int Main(string[] args)
@@ -98,6 +108,8 @@ namespace ProgramStart
                     return new TorteBex.Transactions.SummarisedByProduct().GetSummarisedByProductReport(date(pArgs[0]), date(pArgs[1]));
                 case "transactions-log":
                     return new TorteBex.Transactions.TransactionsLog().GetTransactionLogReport(date(pArgs[0]), date(pArgs[1]), int.Parse(pArgs[2]));
+                case "month-end":
+                    return new TorteBex.Month_End.ExportSelected().doExportMonthEnd(int.Parse(pArgs[0]));
             }
             throw new FormatException();
         }

@@ -8,7 +8,7 @@ INSERT INTO SdReservations (ReservationID, ContactID, AccountID, ProductID, Rese
  (11001, 11001, NULL, 1, 2, '2026-07-10 14:00:00', '2026-07-14 10:00:00', '2026-07-01 09:00:00'),
  (11002, 11002, 11001, 1, 2, '2026-07-11 14:00:00', '2026-07-13 10:00:00', '2026-07-02 09:00:00'),
  (11003, 11002, NULL, 1, 3, '2026-07-05 14:00:00', '2026-07-07 10:00:00', '2026-07-03 09:00:00');
-INSERT INTO GarletorGLCodes (GLAccount, ProductID, LevyID, PaymentTypeID, ExpenseTypeID) VALUES ('ACC4000', 1, NULL, NULL, NULL), ('LEV2200', NULL, 1, NULL, NULL), ('BNK8400', NULL, NULL, 4, NULL);
+INSERT INTO GarletorGLCodes (GLCodeID, GLAccount, ProductID, LevyID, PaymentTypeID, ExpenseTypeID) VALUES (11000, 'ACC4000', 1, NULL, NULL, NULL), (11001, 'LEV2200', NULL, 1, NULL, NULL), (11002, 'BNK8400', NULL, NULL, 4, NULL);
 INSERT INTO SdTransactions (TransactionID, DateCreated, DateEffective, BankDate, ProductID, LevyID, PaymentTypeID, ExpenseTypeID, Quantity, Amount, Tax1, ReservationID, AccountID, Comments, IsCashSale, CategoryID, ForexCurrencyID, ForexAmount, Cancel_TransactionID, Change_UserID, ChangeReason) VALUES
  (11001, '2026-07-10 22:00:00', '2026-07-10 22:00:00', NULL, 1, NULL, NULL, NULL, 1, 1150, 150, 11001, NULL, 'Room night', 0, NULL, NULL, 0, NULL, NULL, NULL),
  (11002, '2026-07-11 22:00:00', '2026-07-11 22:00:00', NULL, 1, NULL, NULL, NULL, 1, 1150, 150, 11001, NULL, 'Room night', 0, NULL, NULL, 0, NULL, NULL, NULL),
