@@ -15,9 +15,23 @@ namespace ProgramStart
     /// </summary>
     public class Program
     {
-        private const string Usage = "usage: Program.exe cashup-users | cashup <activeUserId> <cashOnHand> <userId>... | cashup-history [<cashUpId> [<userId>]]"
-                                   + " | cashup-list <userId> <cashUpId> detail|summary | cashup-details <userId> <cashUpId> <heading> [consolidated] | cash-on-hand"
-                                   + " | cashup-view <userId> <cashUpId> [consolidated] | report cashup <userId> <cashUpId> [consolidated] <out.xlsx> | report day-end <reconId> summarised|detailed <out.xlsx> | report occupancy <start> <end> <out.xlsx> | occupancy <start> <end>";
+        private const string Usage = "usage: Program.exe "
+                                   + "cashup-users"
+                                   + " | cashup <activeUserId> <cashOnHand> <userId>..."
+                                   + " | cashup-history [<cashUpId> [<userId>]]"
+                                   + " | cashup-list <userId> <cashUpId> detail|summary"
+                                   + " | cashup-details <userId> <cashUpId> <heading> [consolidated]"
+                                   + " | cash-on-hand"
+                                   + " | cashup-view <userId> <cashUpId> [consolidated]"
+                                   + " | report cashup <userId> <cashUpId> [consolidated] <out.xlsx>"
+                                   + " | report day-end <reconId> summarised|detailed <out.xlsx>"
+                                   + " | report occupancy <start> <end> <out.xlsx>"
+                                   + " | occupancy <start> <end>"
+                                   + " | report in-house <date> <out.xlsx>"
+                                   + " | report by-product-type <start> <end> <mainCategory true|false> <out.xlsx>"
+                                   + " | report by-product <start> <end> <out.xlsx>"
+                                   + " | report transactions-log <start> <end> <accountId> <out.xlsx>"
+                                   + " | report month-end <monthEndId> <out.xlsx>";
 
         [STAThread]
         public static int Main(string[] args)
@@ -90,6 +104,16 @@ namespace ProgramStart
                 case "day-end":
                     if (pArgs[1] != "summarised" && pArgs[1] != "detailed") break;
                     return new TorteBex.Day_End.DayEnd().doDayEnd(int.Parse(pArgs[0]), pArgs[1] == "summarised");
+                case "in-house":
+                    return new TorteBex.Transactions.InHouseReservation().InHouseReport(date(pArgs[0]));
+                case "by-product-type":
+                    return new TorteBex.Transactions.SummarisedByProdType().GetSummarisedByProdTypeReport(date(pArgs[0]), date(pArgs[1]), bool.Parse(pArgs[2]));
+                case "by-product":
+                    return new TorteBex.Transactions.SummarisedByProduct().GetSummarisedByProductReport(date(pArgs[0]), date(pArgs[1]));
+                case "transactions-log":
+                    return new TorteBex.Transactions.TransactionsLog().GetTransactionLogReport(date(pArgs[0]), date(pArgs[1]), int.Parse(pArgs[2]));
+                case "month-end":
+                    return new TorteBex.Month_End.ExportSelected().doExportMonthEnd(int.Parse(pArgs[0]));
             }
             throw new FormatException();
         }
