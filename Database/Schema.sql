@@ -63,6 +63,8 @@ CREATE TABLE SdTransactions (
   , ChargedByUserID INT
   , Comments NVARCHAR(255)
   , Conf_ReservationID INT
+  , ContactID INT
+  , CreditNote_InvoiceID INT
   , DateCashedUp DATETIME
   , DateCreated DATETIME
   , DateEffective DATETIME
@@ -83,6 +85,9 @@ CREATE TABLE SxInvoiceTransaction (LinkID INT PRIMARY KEY, InvoiceID INT, Transa
 
 CREATE TABLE SxConsCashup (LinkID INT PRIMARY KEY, ConsCashUpNumber INT, CashUpNumber INT, CashUp_UserID INT, DateCashedUp DATETIME);
 CREATE TABLE SXCashUps (LinkID INT PRIMARY KEY, CashUpNumber INT, FloatReceived DECIMAL(19,4), Total DECIMAL(19,4));
+
+CREATE TABLE SdInvoices (InvoiceID INT PRIMARY KEY, IssueDate DATETIME, DateCreated DATETIME, UserID INT, ReservationID INT, AccountID INT,
+    IsCancelled BIT NOT NULL DEFAULT 0, CancelDate DATETIME, Cancel_UserID INT, CancelReason NVARCHAR(255));
 
 -- The look-up tables under the names the reports use.
 CREATE VIEW GarletorProductTypes AS SELECT * FROM SdlProductTypes;

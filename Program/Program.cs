@@ -15,7 +15,8 @@ namespace ProgramStart
     {
         private const string Usage = "usage: Program.exe cashup-users | cashup <activeUserId> <cashOnHand> <userId>... | cashup-history [<cashUpId> [<userId>]]"
                                    + " | cashup-list <userId> <cashUpId> detail|summary | cashup-details <userId> <cashUpId> <heading> [consolidated] | cash-on-hand"
-                                   + " | report cashup <userId> <cashUpId> [consolidated] <out.xlsx>";
+                                   + " | report cashup <userId> <cashUpId> [consolidated] <out.xlsx>"
+                                   + " | report invoices|cancelled-invoices <start> <end> <byDate 0|1|2> <out.xlsx> | report credit-notes <start> <end> <out.xlsx>";
 
         public static int Main(string[] args)
         {
@@ -73,6 +74,12 @@ namespace ProgramStart
                     bool _consolidated = pArgs.Length > 2 && pArgs[2] == "consolidated";
                     return new TorteBex.Cashup.CashUpNewReport().CashupReportNewView(int.Parse(pArgs[0]), int.Parse(pArgs[1]), _consolidated,
                                                                                      Cashup.LoadCashUpTransNew(int.Parse(pArgs[0]), int.Parse(pArgs[1]), _consolidated));
+                case "invoices":
+                    return new TorteBex.Invoices.InvoiceDetails().GetInvoiceDetailsReport(date(pArgs[0]), date(pArgs[1]), byDate(pArgs[2]));
+                case "cancelled-invoices":
+                    return new TorteBex.Invoices.CancelledInvoiceDetails().GetCancelledInvoiceDetailsReport(date(pArgs[0]), date(pArgs[1]), byDate(pArgs[2]));
+                case "credit-notes":
+                    return new TorteBex.Invoices.CreditNoteDetails().GetCreditNotesDetailsReport(date(pArgs[0]), date(pArgs[1]));
             }
             throw new FormatException();
         }
@@ -80,6 +87,16 @@ namespace ProgramStart
         private static DateTime date(string pText)
         {
             return DateTime.ParseExact(pText, "yyyy-MM-dd", CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// The invoice date a period applies to: 0 effective, 1 created, 2 cancelled.
+        /// </summary>
+        private static int byDate(string pText)
+        {
+            int _byDate = int.Parse(pText);
+            if (_byDate < 0 || _byDate > 2) throw new FormatException();
+            return _byDate;
         }
 
         private static int cashupUsers(TextWriter pOut)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Data.SqlTypes;
-using TorteBex.InterfaceUtils;
 using TorteBex.ReportConverter;
 using BelraBex;
 using BelraBex.Structs;
