@@ -120,7 +120,7 @@ namespace TorteBex.Invoices
             // Columns 4 and 5 are fixed to Account Name and Amount in the header order.
             mExcelView.setCellValue(this.mRow, 4, "Totals"); // totals
             mExcelView.setCellValue(this.mRow, 5, vTotalAmount); // amount
-            mExcelView.setCellFormat(this.mRow, this.mCol, mExcelView.getCurrencyFormat());
+            mExcelView.setCellFormat(this.mRow, 5, mExcelView.getCurrencyFormat());
         }
     }
 }
