@@ -26,9 +26,29 @@ CREATE TABLE GarletorTitles (TitleID INT PRIMARY KEY, Name NVARCHAR(20));
 CREATE TABLE SdContacts (
     ContactID INT PRIMARY KEY
   , AccountID INT
+  , AddressHomeCity NVARCHAR(50)
+  , AddressPostalCity NVARCHAR(50)
+  , AddressPostalCntryID INT
+  , AddressPostalProv NVARCHAR(50)
+  , AddressWorkAddress NVARCHAR(255)
+  , AnniversaryDate DATETIME
+  , Birthdate DATETIME
+  , Comment NVARCHAR(255)
+  , ContactText1ID INT
+  , ContactText2ID INT
+  , ContactTypeID INT
+  , CountryID INT
+  , DateCreated DATETIME
+  , EmailAddress NVARCHAR(100)
+  , FaxNumberWork NVARCHAR(30)
   , Firstname NVARCHAR(50)
+  , IDNo NVARCHAR(30)
   , IsActive BIT NOT NULL DEFAULT 1
   , Lastname NVARCHAR(50)
+  , PassportNo NVARCHAR(30)
+  , RedFlag BIT NOT NULL DEFAULT 0
+  , TelNumberCell NVARCHAR(30)
+  , TelNumberWork NVARCHAR(30)
   , TitleID INT
 );
 CREATE TABLE SdAccounts (
@@ -45,6 +65,7 @@ CREATE TABLE SdReservations (
   , DateCreated DATETIME
   , DateDepart DATETIME
   , IsActive BIT NOT NULL DEFAULT 1
+  , NoShow BIT NOT NULL DEFAULT 0
   , ProductID INT
   , ReservationStatusID INT NOT NULL DEFAULT 1
   , UserID INT
@@ -72,6 +93,7 @@ CREATE TABLE SdTransactions (
   , ForexAmount DECIMAL(19,4) NOT NULL DEFAULT 0
   , ForexCurrencyID INT
   , LevyID INT
+  , Pastel_ExportID INT
   , PaymentTypeID INT
   , PosTabID INT
   , ProductID INT
@@ -88,6 +110,10 @@ CREATE TABLE SXCashUps (LinkID INT PRIMARY KEY, CashUpNumber INT, FloatReceived 
 
 CREATE TABLE SdInvoices (InvoiceID INT PRIMARY KEY, IssueDate DATETIME, DateCreated DATETIME, UserID INT, ReservationID INT, AccountID INT,
     IsCancelled BIT NOT NULL DEFAULT 0, CancelDate DATETIME, Cancel_UserID INT, CancelReason NVARCHAR(255));
+CREATE TABLE GarletorContactTypes (ContactTypeID INT PRIMARY KEY, Name NVARCHAR(50));
+CREATE TABLE SlCountries (CountryID INT PRIMARY KEY, Name NVARCHAR(50));
+CREATE TABLE SxContactProfileInstance (ContactID INT NOT NULL, ProfileInstanceID INT NOT NULL);
+CREATE TABLE SxReservationContacts (ContactID INT NOT NULL, ReservationID INT NOT NULL);
 
 -- The look-up tables under the names the reports use.
 CREATE VIEW GarletorProductTypes AS SELECT * FROM SdlProductTypes;

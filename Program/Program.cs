@@ -16,7 +16,9 @@ namespace ProgramStart
         private const string Usage = "usage: Program.exe cashup-users | cashup <activeUserId> <cashOnHand> <userId>... | cashup-history [<cashUpId> [<userId>]]"
                                    + " | cashup-list <userId> <cashUpId> detail|summary | cashup-details <userId> <cashUpId> <heading> [consolidated] | cash-on-hand"
                                    + " | report cashup <userId> <cashUpId> [consolidated] <out.xlsx>"
-                                   + " | report invoices|cancelled-invoices <start> <end> <byDate 0|1|2> <out.xlsx> | report credit-notes <start> <end> <out.xlsx>";
+                                   + " | report invoices|cancelled-invoices <start> <end> <byDate 0|1|2> <out.xlsx> | report credit-notes <start> <end> <out.xlsx>"
+                                   + " | report contacts <start> <end> <venueId> [<field>=<value>...] <out.xlsx>"
+                                   + " | report deposits <closeNo> <closeDate> <openingBalance> <previousCloseDate> <out.xlsx>";
 
         public static int Main(string[] args)
         {
@@ -80,6 +82,20 @@ namespace ProgramStart
                     return new TorteBex.Invoices.CancelledInvoiceDetails().GetCancelledInvoiceDetailsReport(date(pArgs[0]), date(pArgs[1]), byDate(pArgs[2]));
                 case "credit-notes":
                     return new TorteBex.Invoices.CreditNoteDetails().GetCreditNotesDetailsReport(date(pArgs[0]), date(pArgs[1]));
+                case "contacts":
+                    // Each <field>=<value> sets that field of the report's filter model, e.g. CustomerCheckBox=true or CountryID=3.
+                    object _filter = new TorteBex.Contact_And_Accounts.Contacts.ContactReportModel();
+                    foreach (string[] _pair in pArgs.Skip(3).Select(P => P.Split('=')))
+                    {
+                        System.Reflection.FieldInfo _field = _filter.GetType().GetField(_pair[0]);
+                        if (_field == null || _pair.Length != 2) throw new FormatException();
+                        _field.SetValue(_filter, _field.FieldType == typeof(bool) ? bool.Parse(_pair[1]) : (object)int.Parse(_pair[1]));
+                    }
+                    return new TorteBex.Contact_And_Accounts.Contacts().GetContactsReport(date(pArgs[0]), date(pArgs[1]), int.Parse(pArgs[2]),
+                                                                                          (TorteBex.Contact_And_Accounts.Contacts.ContactReportModel)_filter);
+                case "deposits":
+                    return new TorteBex.Accounting_Close_and_Post.DepositsReceivedAndApplied().DepositsReceivedAndAppliedReport(int.Parse(pArgs[0]), date(pArgs[1]),
+                                                                                          decimal.Parse(pArgs[2], CultureInfo.InvariantCulture), date(pArgs[3]));
             }
             throw new FormatException();
         }

@@ -4,7 +4,6 @@ using System.Data;
 using System.Windows.Forms;
 
 using SBase;
-using Base;
 
 using DatabaseHandlers;
 using ClosedXML;

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using ClosedXML.Excel;
 using TorteBex;
 using DatabaseHandlers;
+using HelperClass = SBase.HelperClass;
 using System.Data;
 using System.Data.SqlClient;
 using System.Data.SqlTypes;
