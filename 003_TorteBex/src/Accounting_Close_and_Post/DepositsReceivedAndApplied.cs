@@ -111,7 +111,8 @@ namespace TorteBex.Accounting_Close_and_Post
 
             mRow++;
             int mInvoiceID;
-            int mColFlag = 0, mColTotalFlag;
+            // The totals start in column 5 (Company Allocation), also when a section has no rows.
+            int mColFlag = 5, mColTotalFlag;
             // Received deposits: exported on this close or an earlier one, with an effective date
             // after the current close date. Both date arguments are the current close date because
             // the query reads only the end date here.
