@@ -286,10 +286,11 @@ namespace TorteBex.Contact_And_Accounts
                 }
 
                 // The row counter has not moved past the header, so the query returned nothing.
-                // The message goes in the first empty row.
+                // The message goes in the first empty row, in column 2: column 1 (Contact ID) is
+                // hidden.
                 if (origRow == mRow)
                 {
-                    mExcelView.setCellValue(mRow, 1, "No results were found!");
+                    mExcelView.setCellValue(mRow, 2, "No results were found!");
                 }
             }
             catch (Exception ex)
