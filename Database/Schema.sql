@@ -45,6 +45,7 @@ CREATE TABLE SdContacts (
   , IDNo NVARCHAR(30)
   , IsActive BIT NOT NULL DEFAULT 1
   , Lastname NVARCHAR(50)
+  , MarketCategoryID INT
   , PassportNo NVARCHAR(30)
   , RedFlag BIT NOT NULL DEFAULT 0
   , TelNumberCell NVARCHAR(30)
@@ -59,6 +60,11 @@ CREATE TABLE SdAccounts (
 CREATE TABLE SdReservations (
     ReservationID INT PRIMARY KEY
   , AccountID INT
+  , Adults INT NOT NULL DEFAULT 0
+  , Agent_AccountID INT
+  , Child1 INT NOT NULL DEFAULT 0
+  , Child2 INT NOT NULL DEFAULT 0
+  , Child3 INT NOT NULL DEFAULT 0
   , Conf_ReservationID INT
   , ContactID INT
   , DateArrival DATETIME
@@ -66,8 +72,11 @@ CREATE TABLE SdReservations (
   , DateDepart DATETIME
   , IsActive BIT NOT NULL DEFAULT 1
   , NoShow BIT NOT NULL DEFAULT 0
+  , Other_AccountID INT
   , ProductID INT
+  , ReferalID INT
   , ReservationStatusID INT NOT NULL DEFAULT 1
+  , ReservationTypeID INT
   , UserID INT
   , VenueID INT NOT NULL DEFAULT 1
 );
@@ -80,6 +89,8 @@ CREATE TABLE SdTransactions (
   , BankDate DATETIME
   , Cancel_TransactionID INT
   , CashUpNumber INT
+  , CategoryID INT
+  , ChangeReason NVARCHAR(255)
   , Change_UserID INT
   , ChargedByUserID INT
   , Comments NVARCHAR(255)
@@ -92,26 +103,39 @@ CREATE TABLE SdTransactions (
   , ExpenseTypeID INT
   , ForexAmount DECIMAL(19,4) NOT NULL DEFAULT 0
   , ForexCurrencyID INT
+  , IsCashSale BIT NOT NULL DEFAULT 0
   , LevyID INT
   , Pastel_ExportID INT
   , PaymentTypeID INT
+  , POSReceipt NVARCHAR(50)
+  , POSRevenueID INT
   , PosTabID INT
   , ProductID INT
   , Quantity SMALLINT NOT NULL DEFAULT 1
   , ReservationID INT
   , Reversed_CashUpNumber INT
   , Tax1 DECIMAL(19,4) NOT NULL DEFAULT 0
+  , Tax2 DECIMAL(19,4) NOT NULL DEFAULT 0
+  , Tax3 DECIMAL(19,4) NOT NULL DEFAULT 0
+  , Tax4 DECIMAL(19,4) NOT NULL DEFAULT 0
+  , Tax5 DECIMAL(19,4) NOT NULL DEFAULT 0
   , UserID INT
+  , VenueID INT NOT NULL DEFAULT 1
 );
 CREATE TABLE SxInvoiceTransaction (LinkID INT PRIMARY KEY, InvoiceID INT, TransactionID INT, Amount DECIMAL(19,4), IsCancelled BIT NOT NULL DEFAULT 0);
 
 CREATE TABLE SxConsCashup (LinkID INT PRIMARY KEY, ConsCashUpNumber INT, CashUpNumber INT, CashUp_UserID INT, DateCashedUp DATETIME);
 CREATE TABLE SXCashUps (LinkID INT PRIMARY KEY, CashUpNumber INT, FloatReceived DECIMAL(19,4), Total DECIMAL(19,4));
+CREATE TABLE GarletorPOSRevenueCentres (POSRevenueID INT PRIMARY KEY, Name NVARCHAR(50));
+CREATE TABLE GarletorGLCodes (GLAccount NVARCHAR(20), ProductID INT, LevyID INT, PaymentTypeID INT, ExpenseTypeID INT);
+
+CREATE TABLE SdlReservationTypes (ReservationTypeID INT PRIMARY KEY, Name NVARCHAR(50), IsComplimentary BIT NOT NULL DEFAULT 0, IsActive BIT NOT NULL DEFAULT 1);
+CREATE TABLE SlCountries (CountryID INT PRIMARY KEY, Name NVARCHAR(50));
+CREATE TABLE SdlMarketCategories (MarketCategoryID INT PRIMARY KEY, Name NVARCHAR(50));
 
 CREATE TABLE SdInvoices (InvoiceID INT PRIMARY KEY, IssueDate DATETIME, DateCreated DATETIME, UserID INT, ReservationID INT, AccountID INT,
     IsCancelled BIT NOT NULL DEFAULT 0, CancelDate DATETIME, Cancel_UserID INT, CancelReason NVARCHAR(255));
 CREATE TABLE GarletorContactTypes (ContactTypeID INT PRIMARY KEY, Name NVARCHAR(50));
-CREATE TABLE SlCountries (CountryID INT PRIMARY KEY, Name NVARCHAR(50));
 CREATE TABLE SxContactProfileInstance (ContactID INT NOT NULL, ProfileInstanceID INT NOT NULL);
 CREATE TABLE SxReservationContacts (ContactID INT NOT NULL, ReservationID INT NOT NULL);
 
