@@ -26,11 +26,30 @@ CREATE TABLE GarletorTitles (TitleID INT PRIMARY KEY, Name NVARCHAR(20));
 CREATE TABLE SdContacts (
     ContactID INT PRIMARY KEY
   , AccountID INT
+  , AddressHomeCity NVARCHAR(50)
+  , AddressPostalCity NVARCHAR(50)
+  , AddressPostalCntryID INT
+  , AddressPostalProv NVARCHAR(50)
+  , AddressWorkAddress NVARCHAR(255)
+  , AnniversaryDate DATETIME
+  , Birthdate DATETIME
+  , Comment NVARCHAR(255)
+  , ContactText1ID INT
+  , ContactText2ID INT
+  , ContactTypeID INT
   , CountryID INT
+  , DateCreated DATETIME
+  , EmailAddress NVARCHAR(100)
+  , FaxNumberWork NVARCHAR(30)
   , Firstname NVARCHAR(50)
+  , IDNo NVARCHAR(30)
   , IsActive BIT NOT NULL DEFAULT 1
   , Lastname NVARCHAR(50)
   , MarketCategoryID INT
+  , PassportNo NVARCHAR(30)
+  , RedFlag BIT NOT NULL DEFAULT 0
+  , TelNumberCell NVARCHAR(30)
+  , TelNumberWork NVARCHAR(30)
   , TitleID INT
 );
 CREATE TABLE SdAccounts (
@@ -77,6 +96,8 @@ CREATE TABLE SdTransactions (
   , ChargedByUserID INT
   , Comments NVARCHAR(255)
   , Conf_ReservationID INT
+  , ContactID INT
+  , CreditNote_InvoiceID INT
   , DateCashedUp DATETIME
   , DateChanged DATETIME
   , DateCreated DATETIME
@@ -89,6 +110,7 @@ CREATE TABLE SdTransactions (
   , IsCashSale BIT NOT NULL DEFAULT 0
   , LevyID INT
   , MonthEndID INT
+  , Pastel_ExportID INT
   , PaymentTypeID INT
   , PayoutReason NVARCHAR(255)
   , POSReceipt NVARCHAR(50)
@@ -131,6 +153,12 @@ CREATE TABLE SdGRVInvoices (GRVInvoiceID INT PRIMARY KEY, SupplierID INT, MonthE
 CREATE TABLE SdGRVInvoiceDetails (GRVInvoiceDetailID INT PRIMARY KEY, GRVInvoiceID INT, ProductID INT, UnitPrice DECIMAL(19,4) NOT NULL DEFAULT 0,
     UnitsReceived DECIMAL(19,4) NOT NULL DEFAULT 0, UnitsReturned DECIMAL(19,4) NOT NULL DEFAULT 0, Discount DECIMAL(19,4) NOT NULL DEFAULT 0,
     TaxPercentage DECIMAL(19,4) NOT NULL DEFAULT 0);
+
+CREATE TABLE SdInvoices (InvoiceID INT PRIMARY KEY, IssueDate DATETIME, DateCreated DATETIME, UserID INT, ReservationID INT, AccountID INT,
+    IsCancelled BIT NOT NULL DEFAULT 0, CancelDate DATETIME, Cancel_UserID INT, CancelReason NVARCHAR(255));
+CREATE TABLE GarletorContactTypes (ContactTypeID INT PRIMARY KEY, Name NVARCHAR(50));
+CREATE TABLE SxContactProfileInstance (ContactID INT NOT NULL, ProfileInstanceID INT NOT NULL);
+CREATE TABLE SxReservationContacts (ContactID INT NOT NULL, ReservationID INT NOT NULL);
 
 -- The look-up tables under the names the reports use.
 CREATE VIEW GarletorProductTypes AS SELECT * FROM SdlProductTypes;

@@ -31,7 +31,11 @@ namespace ProgramStart
                                    + " | report by-product-type <start> <end> <mainCategory true|false> <out.xlsx>"
                                    + " | report by-product <start> <end> <out.xlsx>"
                                    + " | report transactions-log <start> <end> <accountId> <out.xlsx>"
-                                   + " | report month-end <monthEndId> <out.xlsx>";
+                                   + " | report month-end <monthEndId> <out.xlsx>"
+                                   + " | report invoices|cancelled-invoices <start> <end> <byDate 0|1|2> <out.xlsx>"
+                                   + " | report credit-notes <start> <end> <out.xlsx>"
+                                   + " | report contacts <start> <end> <venueId> [<field>=<value>...] <out.xlsx>"
+                                   + " | report deposits <closeNo> <closeDate> <openingBalance> <previousCloseDate> <out.xlsx>";
 
         [STAThread]
         public static int Main(string[] args)
@@ -114,6 +118,26 @@ namespace ProgramStart
                     return new TorteBex.Transactions.TransactionsLog().GetTransactionLogReport(date(pArgs[0]), date(pArgs[1]), int.Parse(pArgs[2]));
                 case "month-end":
                     return new TorteBex.Month_End.ExportSelected().doExportMonthEnd(int.Parse(pArgs[0]));
+                case "invoices":
+                    return new TorteBex.Invoices.InvoiceDetails().GetInvoiceDetailsReport(date(pArgs[0]), date(pArgs[1]), byDate(pArgs[2]));
+                case "cancelled-invoices":
+                    return new TorteBex.Invoices.CancelledInvoiceDetails().GetCancelledInvoiceDetailsReport(date(pArgs[0]), date(pArgs[1]), byDate(pArgs[2]));
+                case "credit-notes":
+                    return new TorteBex.Invoices.CreditNoteDetails().GetCreditNotesDetailsReport(date(pArgs[0]), date(pArgs[1]));
+                case "contacts":
+                    // Each <field>=<value> sets that field of the report's filter model, e.g. CustomerCheckBox=true or CountryID=3.
+                    object _filter = new TorteBex.Contact_And_Accounts.Contacts.ContactReportModel();
+                    foreach (string[] _pair in pArgs.Skip(3).Select(P => P.Split('=')))
+                    {
+                        System.Reflection.FieldInfo _field = _filter.GetType().GetField(_pair[0]);
+                        if (_field == null || _pair.Length != 2) throw new FormatException();
+                        _field.SetValue(_filter, _field.FieldType == typeof(bool) ? bool.Parse(_pair[1]) : (object)int.Parse(_pair[1]));
+                    }
+                    return new TorteBex.Contact_And_Accounts.Contacts().GetContactsReport(date(pArgs[0]), date(pArgs[1]), int.Parse(pArgs[2]),
+                                                                                          (TorteBex.Contact_And_Accounts.Contacts.ContactReportModel)_filter);
+                case "deposits":
+                    return new TorteBex.Accounting_Close_and_Post.DepositsReceivedAndApplied().DepositsReceivedAndAppliedReport(int.Parse(pArgs[0]), date(pArgs[1]),
+                                                                                          decimal.Parse(pArgs[2], CultureInfo.InvariantCulture), date(pArgs[3]));
             }
             throw new FormatException();
         }
@@ -121,6 +145,16 @@ namespace ProgramStart
         private static DateTime date(string pText)
         {
             return DateTime.ParseExact(pText, "yyyy-MM-dd", CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// The invoice date a period applies to: 0 effective, 1 created, 2 cancelled.
+        /// </summary>
+        private static int byDate(string pText)
+        {
+            int _byDate = int.Parse(pText);
+            if (_byDate < 0 || _byDate > 2) throw new FormatException();
+            return _byDate;
         }
 
         /// <summary>
