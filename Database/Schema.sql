@@ -39,14 +39,24 @@ CREATE TABLE SdAccounts (
 CREATE TABLE SdReservations (
     ReservationID INT PRIMARY KEY
   , AccountID INT
+  , Adults INT
+  , CancelDate DATETIME
+  , CancelReason NVARCHAR(255)
   , Conf_ReservationID INT
+  , ConferenceTypeID INT
   , ContactID INT
   , DateArrival DATETIME
   , DateCreated DATETIME
   , DateDepart DATETIME
+  , GroupName NVARCHAR(100)
   , IsActive BIT NOT NULL DEFAULT 1
+  , IsConference BIT NOT NULL DEFAULT 0
+  , IsConfRoom BIT NOT NULL DEFAULT 0
+  , Other_AccountID INT
   , ProductID INT
+  , Remarks NVARCHAR(255)
   , ReservationStatusID INT NOT NULL DEFAULT 1
+  , Responsible_UserID INT
   , UserID INT
   , VenueID INT NOT NULL DEFAULT 1
 );
@@ -84,9 +94,39 @@ CREATE TABLE SxInvoiceTransaction (LinkID INT PRIMARY KEY, InvoiceID INT, Transa
 CREATE TABLE SxConsCashup (LinkID INT PRIMARY KEY, ConsCashUpNumber INT, CashUpNumber INT, CashUp_UserID INT, DateCashedUp DATETIME);
 CREATE TABLE SXCashUps (LinkID INT PRIMARY KEY, CashUpNumber INT, FloatReceived DECIMAL(19,4), Total DECIMAL(19,4));
 
+CREATE TABLE GarletorConferenceTypes (ConferenceTypeID INT PRIMARY KEY, Name NVARCHAR(50));
+
 -- The look-up tables under the names the reports use.
 CREATE VIEW GarletorProductTypes AS SELECT * FROM SdlProductTypes;
 CREATE VIEW GarletorProducts AS SELECT * FROM SdlProducts;
 CREATE VIEW GarletorLevies AS SELECT * FROM SdlLevies;
 CREATE VIEW GarletorExpenseTypes AS SELECT * FROM SdlExpenseTypes;
 CREATE VIEW GarletorPaymentTypes AS SELECT * FROM SdlPaymentTypes;
+GO
+
+-- The conference functions (IsConference rows) arriving from @DateArrivalStart to @DateArrivalEnd, both whole days:
+-- the cancelled (inactive) ones for @IsCancelled 1, the active ones for 0, further filtered by @WhereStr (" AND ...",
+-- on the function's own columns). One row a function; column 11 holds its conference rooms as "-Hall-Foyer".
+CREATE PROCEDURE CMSReports
+    @DateArrivalStart DATETIME,
+    @DateArrivalEnd DATETIME,
+    @WhereStr NVARCHAR(MAX) = '',
+    @IsCancelled BIT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    DECLARE @sql NVARCHAR(MAX);
+    SET @sql = N'SELECT R.DateArrival, R.Conf_ReservationID, R.Adults, R.ContactID, R.Other_AccountID, R.Responsible_UserID, R.ReservationStatusID, R.CancelReason, R.GroupName,'
+        + N' (SELECT T.Name FROM GarletorConferenceTypes T WHERE T.ConferenceTypeID = R.ConferenceTypeID),'
+        + N' R.Remarks,'
+        + N' (SELECT ''-'' + prod.Name FROM SdReservations p INNER JOIN GarletorProducts prod ON prod.ProductID = p.ProductID'
+        + N' WHERE p.Conf_ReservationID = R.ReservationID AND p.IsConference = 0 AND p.IsConfRoom = 1 ORDER BY p.ReservationID FOR XML PATH('''')),'
+        + N' R.CancelDate'
+        + N' FROM SdReservations R WHERE R.IsConference = 1 AND R.IsActive <> @IsCancelled'
+        + N' AND CONVERT(VARCHAR(10), R.DateArrival, 120) >= CONVERT(VARCHAR(10), @DateArrivalStart, 120)'
+        + N' AND CONVERT(VARCHAR(10), R.DateArrival, 120) <= CONVERT(VARCHAR(10), @DateArrivalEnd, 120)'
+        + ISNULL(@WhereStr, N'')
+        + N' ORDER BY R.DateArrival, R.Conf_ReservationID';
+    EXEC sp_executesql @sql, N'@DateArrivalStart DATETIME, @DateArrivalEnd DATETIME, @IsCancelled BIT', @DateArrivalStart, @DateArrivalEnd, @IsCancelled;
+END
+GO

@@ -19,7 +19,7 @@ namespace SqlServer
         /// like any CommandText. The procedures of Database/Schema.sql are added here.
         /// </summary>
         public static readonly Dictionary<string, Func<SqlServerCommand, string>> Procedures =
-            new Dictionary<string, Func<SqlServerCommand, string>>(StringComparer.OrdinalIgnoreCase);
+            new Dictionary<string, Func<SqlServerCommand, string>>(StringComparer.OrdinalIgnoreCase) { { "CMSReports", StoredProcedures.CMSReports } };
 
         readonly DbParameterCollection mParameters = new SqliteCommand().Parameters;
 

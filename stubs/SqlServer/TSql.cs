@@ -25,6 +25,16 @@ namespace SqlServer
             pSql = Replace(pSql, @"(?<='\s*)\+|\+(?=\s*')", m => "||");
             // A number run into the next word (CashUpNumber=5AND) is split as SQL Server does.
             pSql = Replace(pSql, @"(?<![\w@$.])\d+(?=[A-Za-z_])", m => m.Value + " ");
+            // (SELECT x FROM ... FOR XML PATH('')) joins the subquery's values into one text, in the subquery's order.
+            Match _xml;
+            while ((_xml = Find(pSql, @"\s*\bFOR\s+XML\s+PATH\s*\(\s*''\s*\)\s*\)")) != null)
+            {
+                int _open = _xml.Index;
+                while (pSql[--_open] != '(' || End(pSql, _open + 1) != _xml.Index + _xml.Length - 1) { }
+                Match _select = Regex.Match(pSql.Substring(_open + 1, _xml.Index - _open - 1), @"^\s*SELECT\s+(.+?)\s+FROM\s+(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                pSql = pSql.Substring(0, _open) + "(SELECT group_concat(XmlPath, '') FROM (SELECT " + _select.Groups[1].Value + " AS XmlPath FROM " + _select.Groups[2].Value + "))"
+                       + pSql.Substring(_xml.Index + _xml.Length);
+            }
             // SELECT TOP n ... becomes SELECT ... LIMIT n, at the end of the same (sub)query.
             Match _top;
             while ((_top = Find(pSql, @"\bTOP\s+(\d+)\s*")) != null)
