@@ -19,6 +19,16 @@ namespace BelraBex
                                    new List<DBParam> { new DBParam { Name = "@ContactID", DBType = DbType.Int32, Value = pContactID } }));
             return _table.Rows.Count == 0 ? "" : (Utils.SQLObjectGetString(_table.Rows[0][0]) + " " + Utils.SQLObjectGetString(_table.Rows[0][1])).Trim();
         }
+
+        /// <summary>
+        /// "Firstname Lastname" of the contact; "" for an unknown contact.
+        /// </summary>
+        public static string GetNameSurname(int pContactID)
+        {
+            DataTable _table = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT Firstname, Lastname FROM " + GarletorCache.GetSharedTableName("SdContacts") + " WHERE ContactID=@ContactID",
+                                   new List<DBParam> { new DBParam { Name = "@ContactID", DBType = DbType.Int32, Value = pContactID } }));
+            return _table.Rows.Count == 0 ? "" : (Utils.SQLObjectGetString(_table.Rows[0][0]) + " " + Utils.SQLObjectGetString(_table.Rows[0][1])).Trim();
+        }
     }
 
     /// <summary>
