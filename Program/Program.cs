@@ -15,7 +15,9 @@ namespace ProgramStart
     {
         private const string Usage = "usage: Program.exe cashup-users | cashup <activeUserId> <cashOnHand> <userId>... | cashup-history [<cashUpId> [<userId>]]"
                                    + " | cashup-list <userId> <cashUpId> detail|summary | cashup-details <userId> <cashUpId> <heading> [consolidated] | cash-on-hand"
-                                   + " | report cashup <userId> <cashUpId> [consolidated] <out.xlsx>";
+                                   + " | report cashup <userId> <cashUpId> [consolidated] <out.xlsx>"
+                                   + " | report cancelled-functions <start> <end> <out.xlsx>"
+                                   + " | report function-forecast <start> <end> <outOfService true|false> <status> <out.xlsx>";
 
         public static int Main(string[] args)
         {
@@ -73,6 +75,10 @@ namespace ProgramStart
                     bool _consolidated = pArgs.Length > 2 && pArgs[2] == "consolidated";
                     return new TorteBex.Cashup.CashUpNewReport().CashupReportNewView(int.Parse(pArgs[0]), int.Parse(pArgs[1]), _consolidated,
                                                                                      Cashup.LoadCashUpTransNew(int.Parse(pArgs[0]), int.Parse(pArgs[1]), _consolidated));
+                case "cancelled-functions":
+                    return new TorteBex.Conference.CancelledFunctions().GetCancelledFunctionsReport(date(pArgs[0]), date(pArgs[1]));
+                case "function-forecast":
+                    return new TorteBex.Conference.FunctionForecast().FunctionForecastReport(date(pArgs[0]), date(pArgs[1]), bool.Parse(pArgs[2]), int.Parse(pArgs[3]));
             }
             throw new FormatException();
         }

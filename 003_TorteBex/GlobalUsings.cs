@@ -1,0 +1,2 @@
+// The reservation status enum under the other names the reports give it.
+global using ReservationStatuss = BelraBex.SdlDBEnums.ReservationStatus;
