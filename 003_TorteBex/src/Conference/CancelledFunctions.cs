@@ -127,10 +127,9 @@ namespace TorteBex.Conference
 
                         mExcelView.setCellValue(mRow, 1, Utils.SQLObjectGetDateTime(r[0]).ToString()); // DateArrival
                         mExcelView.setCellValue(mRow, 2, reservationid); // RefNo.
-                        // Column 5 is tested for null, but columns 8 and 9 are written, so an
-                        // empty name or type still shows as blank rather than the fallback text.
-                        mExcelView.setCellValue(mRow, 3, Utils.SQLObjectGetString(r[5]) == null ? "Unknown" : Utils.SQLObjectGetString(r[8])); // Function Name
-                        mExcelView.setCellValue(mRow, 4, Utils.SQLObjectGetString(r[5]) == null ? "Unspecified" : Utils.SQLObjectGetString(r[9])); // Function Type;
+                        // An empty name or type shows the fallback text.
+                        mExcelView.setCellValue(mRow, 3, Utils.SQLObjectGetString(r[8]) == "" ? "Unknown" : Utils.SQLObjectGetString(r[8])); // Function Name
+                        mExcelView.setCellValue(mRow, 4, Utils.SQLObjectGetString(r[9]) == "" ? "Unspecified" : Utils.SQLObjectGetString(r[9])); // Function Type;
                         // An id of -1 marks a missing pax count and is written as 0; other values
                         // must fit in Int16, so a pax above 32767 throws.
                         if (Utils.SQLObjectGetId(r[2]) == -1)

@@ -219,9 +219,9 @@ namespace TorteBex.Conference
                         {
                             mExcelView.setCellValue(mRow, 1, Utils.SQLObjectGetDateTime(r[0]).ToString()); // DateArrival
                             mExcelView.setCellValue(mRow, 3, reservationid); // RefNo.
-                            mExcelView.setCellValue(mRow, 4, Utils.SQLObjectGetString(r[5]) == null ? "Unknown" : Utils.SQLObjectGetString(r[8])); // Function Name
+                            mExcelView.setCellValue(mRow, 4, Utils.SQLObjectGetString(r[8]) == "" ? "Unknown" : Utils.SQLObjectGetString(r[8])); // Function Name
                             mExcelView.setCellValue(mRow, 5, Utils.SQLObjectGetString(r[11])); // Venue
-                            mExcelView.setCellValue(mRow, 6, Utils.SQLObjectGetString(r[5]) == null ? "Unspecified" : Utils.SQLObjectGetString(r[9])); // Function Type;
+                            mExcelView.setCellValue(mRow, 6, Utils.SQLObjectGetString(r[9]) == "" ? "Unspecified" : Utils.SQLObjectGetString(r[9])); // Function Type;
                             if (Utils.SQLObjectGetId(r[2]) == -1)
                                 mExcelView.setCellValue(mRow, 7, 0);
                             else
@@ -242,8 +242,8 @@ namespace TorteBex.Conference
                         {
                             mExcelView.setCellValue(mRow, 1, Utils.SQLObjectGetDateTime(r[0]).ToString()); // DateArrival
                             mExcelView.setCellValue(mRow, 2, reservationid); // RefNo.
-                            mExcelView.setCellValue(mRow, 3, Utils.SQLObjectGetString(r[5]) == null ? "Unknown" : Utils.SQLObjectGetString(r[8])); // Function Name
-                            mExcelView.setCellValue(mRow, 4, Utils.SQLObjectGetString(r[5]) == null ? "Unspecified" : Utils.SQLObjectGetString(r[9])); // Function Type;
+                            mExcelView.setCellValue(mRow, 3, Utils.SQLObjectGetString(r[8]) == "" ? "Unknown" : Utils.SQLObjectGetString(r[8])); // Function Name
+                            mExcelView.setCellValue(mRow, 4, Utils.SQLObjectGetString(r[9]) == "" ? "Unspecified" : Utils.SQLObjectGetString(r[9])); // Function Type;
                             if (Utils.SQLObjectGetId(r[2]) == -1)
                                 mExcelView.setCellValue(mRow, 5, 0);
                             else
