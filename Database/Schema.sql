@@ -40,8 +40,13 @@ CREATE TABLE SdReservations (
     ReservationID INT PRIMARY KEY
   , AccountID INT
   , Adults INT
+  , BalanceCompany DECIMAL(19,4) NOT NULL DEFAULT 0
+  , BalanceGuest DECIMAL(19,4) NOT NULL DEFAULT 0
   , CancelDate DATETIME
   , CancelReason NVARCHAR(255)
+  , Child1 INT NOT NULL DEFAULT 0
+  , Child2 INT NOT NULL DEFAULT 0
+  , Child3 INT NOT NULL DEFAULT 0
   , Conf_ReservationID INT
   , ConferenceTypeID INT
   , ContactID INT
@@ -52,8 +57,10 @@ CREATE TABLE SdReservations (
   , IsActive BIT NOT NULL DEFAULT 1
   , IsConference BIT NOT NULL DEFAULT 0
   , IsConfRoom BIT NOT NULL DEFAULT 0
+  , NoShow BIT NOT NULL DEFAULT 0
   , Other_AccountID INT
   , ProductID INT
+  , ReferalID INT
   , Remarks NVARCHAR(255)
   , ReservationStatusID INT NOT NULL DEFAULT 1
   , Responsible_UserID INT
@@ -95,6 +102,7 @@ CREATE TABLE SxConsCashup (LinkID INT PRIMARY KEY, ConsCashUpNumber INT, CashUpN
 CREATE TABLE SXCashUps (LinkID INT PRIMARY KEY, CashUpNumber INT, FloatReceived DECIMAL(19,4), Total DECIMAL(19,4));
 
 CREATE TABLE GarletorConferenceTypes (ConferenceTypeID INT PRIMARY KEY, Name NVARCHAR(50));
+CREATE TABLE GarletorReferals (ReferalID INT PRIMARY KEY, Name NVARCHAR(50));
 
 -- The look-up tables under the names the reports use.
 CREATE VIEW GarletorProductTypes AS SELECT * FROM SdlProductTypes;
