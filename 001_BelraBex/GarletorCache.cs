@@ -178,6 +178,14 @@ namespace BelraBex
         {
             return pList == null || pList.Count == 0;
         }
+
+        /// <summary>
+        /// Whether the amount is zero.
+        /// </summary>
+        public static bool IsZero(decimal pAmount)
+        {
+            return pAmount == 0m;
+        }
     }
 
     /// <summary>

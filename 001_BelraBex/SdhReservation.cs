@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using BelraBex.Structs;
 using SBase;
 
@@ -29,6 +31,34 @@ namespace BelraBex
                                    " AND (ProductID IS NOT NULL OR LevyID IS NOT NULL) AND Cancel_TransactionID IS NULL",
                                    new List<DBParam> { new DBParam { Name = "@ConfReservationID", DBType = DbType.Int32, Value = pConfReservationID } }));
             return Utils.SQLObjectGetDecimal(_table.Rows[0][0]);
+        }
+
+        /// <summary>
+        /// The active reservations of status pReservationStatus arriving from pStartDate to pEndDate (whole days), with
+        /// product, guest, booking company and their stored guest and company balances, in order of arrival.
+        /// </summary>
+        public static List<OutstandingBalanceReportData> GetOutstandingBalanceReportData(DateTime pStartDate, DateTime pEndDate, int pReservationStatus)
+        {
+            string _contacts = GarletorCache.GetSharedTableName("SdContacts");
+            string _accounts = GarletorCache.GetSharedTableName("SdAccounts");
+            string _sql = "SELECT R.ReservationID, (SELECT P.Name FROM GarletorProducts P WHERE P.ProductID=R.ProductID), R.DateArrival, R.DateDepart," +
+                          " (SELECT ISNULL(C.Firstname,'') + ' ' + ISNULL(C.Lastname,'') FROM " + _contacts + " C WHERE C.ContactID=R.ContactID)," +
+                          " (SELECT A.Name FROM " + _accounts + " A WHERE A.AccountID=R.Other_AccountID), R.BalanceGuest, R.BalanceCompany" +
+                          " FROM SdReservations R WHERE R.IsActive=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(true) + " AND R.ReservationStatusID=@StatusID" +
+                          " AND R.DateArrival>=@StartDate AND R.DateArrival<=@EndDate ORDER BY R.DateArrival, R.ReservationID";
+            List<DBParam> _params = new List<DBParam>
+            {
+                new DBParam { Name = "@StatusID", DBType = DbType.Int32, Value = pReservationStatus },
+                new DBParam { Name = "@StartDate", DBType = DbType.DateTime, Value = pStartDate.Date },
+                new DBParam { Name = "@EndDate", DBType = DbType.DateTime, Value = pEndDate.Date.AddDays(1).AddSeconds(-1) }
+            };
+            return HelperClass.GetDataSetTable(HelperClass.GetDataSet2(_sql, _params)).Rows.Cast<DataRow>()
+                   .Select(R => new OutstandingBalanceReportData
+                   {
+                       ReservationID = Utils.SQLObjectGetId(R[0]), ProductName = Utils.SQLObjectGetString(R[1]), DateArrival = Utils.SQLObjectGetDateTime(R[2]),
+                       DateDepart = Utils.SQLObjectGetDateTime(R[3]), GuestName = Utils.SQLObjectGetString(R[4]).Trim(), Company = Utils.SQLObjectGetString(R[5]),
+                       BalanceGuest = Utils.SQLObjectGetDecimal(R[6]), BalanceCompany = Utils.SQLObjectGetDecimal(R[7])
+                   }).ToList();
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
 
@@ -59,5 +60,20 @@ namespace BelraBex.Structs
     {
         public int TypeID { get; set; }
         public string Description { get; set; }
+    }
+
+    /// <summary>
+    /// A reservation with its balances, as the outstanding balances report lists it. Names are "" when there is none.
+    /// </summary>
+    public struct OutstandingBalanceReportData
+    {
+        public int ReservationID { get; set; }
+        public string ProductName { get; set; }
+        public DateTime DateArrival { get; set; }
+        public DateTime DateDepart { get; set; }
+        public string GuestName { get; set; }
+        public string Company { get; set; }
+        public decimal BalanceGuest { get; set; }
+        public decimal BalanceCompany { get; set; }
     }
 }
