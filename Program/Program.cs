@@ -17,7 +17,11 @@ namespace ProgramStart
                                    + " | cashup-list <userId> <cashUpId> detail|summary | cashup-details <userId> <cashUpId> <heading> [consolidated] | cash-on-hand"
                                    + " | report cashup <userId> <cashUpId> [consolidated] <out.xlsx>"
                                    + " | report cancelled-functions <start> <end> <out.xlsx>"
-                                   + " | report function-forecast <start> <end> <outOfService true|false> <status> <out.xlsx>";
+                                   + " | report function-forecast <start> <end> <outOfService true|false> <status> <out.xlsx>"
+                                   + " | report in-house-balances <out.xlsx>"
+                                   + " | report newly-created <start> <end> <out.xlsx>"
+                                   + " | report no-shows <start> <end> <out.xlsx>"
+                                   + " | report outstanding-balances <start> <end> <status> <out.xlsx>";
 
         public static int Main(string[] args)
         {
@@ -79,6 +83,14 @@ namespace ProgramStart
                     return new TorteBex.Conference.CancelledFunctions().GetCancelledFunctionsReport(date(pArgs[0]), date(pArgs[1]));
                 case "function-forecast":
                     return new TorteBex.Conference.FunctionForecast().FunctionForecastReport(date(pArgs[0]), date(pArgs[1]), bool.Parse(pArgs[2]), int.Parse(pArgs[3]));
+                case "in-house-balances":
+                    return new TorteBex.Reservations.InHouseGuestBalance().InHouseGuestBalanceReport();
+                case "newly-created":
+                    return new TorteBex.Reservations.NewlyCreated().NewlyCreatedReport(date(pArgs[0]), date(pArgs[1]));
+                case "no-shows":
+                    return new TorteBex.Reservations.NoShows().NoShowsReport(date(pArgs[0]), date(pArgs[1]));
+                case "outstanding-balances":
+                    return new TorteBex.Reservations.OutstandingBalances().OutstandingBalancesReport(date(pArgs[0]), date(pArgs[1]), int.Parse(pArgs[2]));
             }
             throw new FormatException();
         }

@@ -9,7 +9,6 @@ using DatabaseHandlers;
 using BelraBex;
 using BelraBex.Structs;
 using SBase;
-using DataIOExcel;
 
 namespace TorteBex.Reservations
 {

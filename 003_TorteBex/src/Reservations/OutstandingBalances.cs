@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 // REPORTS
 using DatabaseHandlers;
-using DataIOExcel;
 using BelraBex;
 using BelraBex.Structs;
 using SBase;
