@@ -26,9 +26,11 @@ CREATE TABLE GarletorTitles (TitleID INT PRIMARY KEY, Name NVARCHAR(20));
 CREATE TABLE SdContacts (
     ContactID INT PRIMARY KEY
   , AccountID INT
+  , CountryID INT
   , Firstname NVARCHAR(50)
   , IsActive BIT NOT NULL DEFAULT 1
   , Lastname NVARCHAR(50)
+  , MarketCategoryID INT
   , TitleID INT
 );
 CREATE TABLE SdAccounts (
@@ -39,7 +41,8 @@ CREATE TABLE SdAccounts (
 CREATE TABLE SdReservations (
     ReservationID INT PRIMARY KEY
   , AccountID INT
-  , Adults INT
+  , Adults INT NOT NULL DEFAULT 0
+  , Agent_AccountID INT
   , BalanceCompany DECIMAL(19,4) NOT NULL DEFAULT 0
   , BalanceGuest DECIMAL(19,4) NOT NULL DEFAULT 0
   , CancelDate DATETIME
@@ -63,6 +66,7 @@ CREATE TABLE SdReservations (
   , ReferalID INT
   , Remarks NVARCHAR(255)
   , ReservationStatusID INT NOT NULL DEFAULT 1
+  , ReservationTypeID INT
   , Responsible_UserID INT
   , UserID INT
   , VenueID INT NOT NULL DEFAULT 1
@@ -101,6 +105,9 @@ CREATE TABLE SxInvoiceTransaction (LinkID INT PRIMARY KEY, InvoiceID INT, Transa
 CREATE TABLE SxConsCashup (LinkID INT PRIMARY KEY, ConsCashUpNumber INT, CashUpNumber INT, CashUp_UserID INT, DateCashedUp DATETIME);
 CREATE TABLE SXCashUps (LinkID INT PRIMARY KEY, CashUpNumber INT, FloatReceived DECIMAL(19,4), Total DECIMAL(19,4));
 
+CREATE TABLE SdlReservationTypes (ReservationTypeID INT PRIMARY KEY, Name NVARCHAR(50), IsComplimentary BIT NOT NULL DEFAULT 0, IsActive BIT NOT NULL DEFAULT 1);
+CREATE TABLE SlCountries (CountryID INT PRIMARY KEY, Name NVARCHAR(50));
+CREATE TABLE SdlMarketCategories (MarketCategoryID INT PRIMARY KEY, Name NVARCHAR(50));
 CREATE TABLE GarletorConferenceTypes (ConferenceTypeID INT PRIMARY KEY, Name NVARCHAR(50));
 CREATE TABLE GarletorReferals (ReferalID INT PRIMARY KEY, Name NVARCHAR(50));
 
