@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using BelraBex.Structs;
 using SBase;
 
@@ -99,12 +101,68 @@ namespace BelraBex
         }
 
         /// <summary>
+        /// Every levy of SdlLevies.
+        /// </summary>
+        public static List<LevyInfo> Levies
+        {
+            get
+            {
+                return HelperClass.GetDataSetTable(HelperClass.GetDataSet1("SELECT LevyID, Name FROM SdlLevies ORDER BY LevyID", "")).Rows.Cast<DataRow>()
+                       .Select(R => new LevyInfo { mLevyID = Utils.SQLObjectGetId(R[0]), mName = Utils.SQLObjectGetString(R[1]) }).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Every payment type of SdlPaymentTypes.
+        /// </summary>
+        public static List<GarletorPaymentType> PaymentTypes
+        {
+            get
+            {
+                return HelperClass.GetDataSetTable(HelperClass.GetDataSet1("SELECT PaymentTypeID, Name FROM SdlPaymentTypes ORDER BY PaymentTypeID", "")).Rows.Cast<DataRow>()
+                       .Select(R => new GarletorPaymentType { PaymentTypeID = Utils.SQLObjectGetId(R[0]), Name = Utils.SQLObjectGetString(R[1]) }).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Every expense type of SdlExpenseTypes.
+        /// </summary>
+        public static List<GarletorExpenseType> ExpenseTypes
+        {
+            get
+            {
+                return HelperClass.GetDataSetTable(HelperClass.GetDataSet1("SELECT ExpenseTypeID, Name FROM SdlExpenseTypes ORDER BY ExpenseTypeID", "")).Rows.Cast<DataRow>()
+                       .Select(R => new GarletorExpenseType { ExpenseTypeID = Utils.SQLObjectGetId(R[0]), Name = Utils.SQLObjectGetString(R[1]) }).ToList();
+            }
+        }
+
+        /// <summary>
+        /// The SQL test (no leading AND) of a deposit among the rows of pTableName: a payment on a
+        /// reservation that is banked on a day before the day it takes effect.
+        /// </summary>
+        public static string GetIsDepositString(string pTableName)
+        {
+            return pTableName + ".PaymentTypeID IS NOT NULL AND " + pTableName + ".ReservationID IS NOT NULL AND "
+                   + Utils.SQLSetDateNoTimeStr(pTableName + ".DateEffective") + " > " + Utils.SQLSetDateNoTimeStr(pTableName + ".BankDate");
+        }
+
+        /// <summary>
         /// Whether the product is of an accommodation type (ProductTypeType 0).
         /// </summary>
         public static bool IsAccommodation(int pProductID)
         {
             SdhProduct _product = Products.Find(P => P.ProductID == pProductID);
             return _product != null && ProductTypes.Exists(T => T.ProductTypeID == _product.ProductTypeID && T.ProductTypeType == 0);
+        }
+
+        /// <summary>
+        /// Whether the product is of a general expense type (ProductTypeType 3): bought in for the
+        /// venue's own use, not for sale.
+        /// </summary>
+        public static bool IsGeneralExpense(int pProductID)
+        {
+            SdhProduct _product = Products.Find(P => P.ProductID == pProductID);
+            return _product != null && ProductTypes.Exists(T => T.ProductTypeID == _product.ProductTypeID && T.ProductTypeType == 3);
         }
 
         /// <summary>
@@ -177,6 +235,20 @@ namespace BelraBex
         public static bool ListIsNullOrEmpty<T>(List<T> pList)
         {
             return pList == null || pList.Count == 0;
+        }
+
+        /// <summary>
+        /// A copy of pObject that shares no object with it (its types are [Serializable]).
+        /// </summary>
+        public static T DeepCopy<T>(T pObject)
+        {
+            using (MemoryStream _stream = new MemoryStream())
+            {
+                BinaryFormatter _formatter = new BinaryFormatter();
+                _formatter.Serialize(_stream, pObject);
+                _stream.Position = 0;
+                return (T)_formatter.Deserialize(_stream);
+            }
         }
 
         /// <summary>

@@ -1,3 +1,6 @@
+// The names some reports give to classes of BelraBex.
+global using SdlPaymentType = BelraBex.GarletorPaymentType;
+global using SdlExpenseType = BelraBex.GarletorExpenseType;
 // The reservation status enum under the other names the reports give it.
 global using ReservationStatuss = BelraBex.SdlDBEnums.ReservationStatus;
 global using ReservationStatus = BelraBex.SdlDBEnums.ReservationStatus;
