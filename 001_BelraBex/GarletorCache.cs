@@ -250,6 +250,14 @@ namespace BelraBex
                 return (T)_formatter.Deserialize(_stream);
             }
         }
+
+        /// <summary>
+        /// Whether the amount is zero.
+        /// </summary>
+        public static bool IsZero(decimal pAmount)
+        {
+            return pAmount == 0m;
+        }
     }
 
     /// <summary>

@@ -62,22 +62,31 @@ CREATE TABLE SdReservations (
   , AccountID INT
   , Adults INT NOT NULL DEFAULT 0
   , Agent_AccountID INT
+  , BalanceCompany DECIMAL(19,4) NOT NULL DEFAULT 0
+  , BalanceGuest DECIMAL(19,4) NOT NULL DEFAULT 0
+  , CancelDate DATETIME
+  , CancelReason NVARCHAR(255)
   , Child1 INT NOT NULL DEFAULT 0
   , Child2 INT NOT NULL DEFAULT 0
   , Child3 INT NOT NULL DEFAULT 0
   , Conf_ReservationID INT
+  , ConferenceTypeID INT
   , ContactID INT
   , DateArrival DATETIME
   , DateCreated DATETIME
   , DateDepart DATETIME
   , GroupName NVARCHAR(100)
   , IsActive BIT NOT NULL DEFAULT 1
+  , IsConference BIT NOT NULL DEFAULT 0
+  , IsConfRoom BIT NOT NULL DEFAULT 0
   , NoShow BIT NOT NULL DEFAULT 0
   , Other_AccountID INT
   , ProductID INT
   , ReferalID INT
+  , Remarks NVARCHAR(255)
   , ReservationStatusID INT NOT NULL DEFAULT 1
   , ReservationTypeID INT
+  , Responsible_UserID INT
   , UserID INT
   , VenueID INT NOT NULL DEFAULT 1
 );
@@ -143,6 +152,8 @@ CREATE TABLE SdlReservationTypes (ReservationTypeID INT PRIMARY KEY, Name NVARCH
 CREATE TABLE SlCountries (CountryID INT PRIMARY KEY, Name NVARCHAR(50));
 CREATE TABLE SdlMarketCategories (MarketCategoryID INT PRIMARY KEY, Name NVARCHAR(50));
 CREATE TABLE SdSalesRecon (SalesReconID INT PRIMARY KEY, SalesReconDate DATETIME);
+CREATE TABLE GarletorConferenceTypes (ConferenceTypeID INT PRIMARY KEY, Name NVARCHAR(50));
+CREATE TABLE GarletorReferals (ReferalID INT PRIMARY KEY, Name NVARCHAR(50));
 
 -- Month ends and what they export to the accounting system: GL codes of products, levies, payment and expense types,
 -- and the suppliers' GRV invoices (discounts are negative).
@@ -166,3 +177,31 @@ CREATE VIEW GarletorProducts AS SELECT * FROM SdlProducts;
 CREATE VIEW GarletorLevies AS SELECT * FROM SdlLevies;
 CREATE VIEW GarletorExpenseTypes AS SELECT * FROM SdlExpenseTypes;
 CREATE VIEW GarletorPaymentTypes AS SELECT * FROM SdlPaymentTypes;
+GO
+
+-- The conference functions (IsConference rows) arriving from @DateArrivalStart to @DateArrivalEnd, both whole days:
+-- the cancelled (inactive) ones for @IsCancelled 1, the active ones for 0, further filtered by @WhereStr (" AND ...",
+-- on the function's own columns). One row a function; column 11 holds its conference rooms as "-Hall-Foyer".
+CREATE PROCEDURE CMSReports
+    @DateArrivalStart DATETIME,
+    @DateArrivalEnd DATETIME,
+    @WhereStr NVARCHAR(MAX) = '',
+    @IsCancelled BIT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    DECLARE @sql NVARCHAR(MAX);
+    SET @sql = N'SELECT R.DateArrival, R.Conf_ReservationID, R.Adults, R.ContactID, R.Other_AccountID, R.Responsible_UserID, R.ReservationStatusID, R.CancelReason, R.GroupName,'
+        + N' (SELECT T.Name FROM GarletorConferenceTypes T WHERE T.ConferenceTypeID = R.ConferenceTypeID),'
+        + N' R.Remarks,'
+        + N' (SELECT ''-'' + prod.Name FROM SdReservations p INNER JOIN GarletorProducts prod ON prod.ProductID = p.ProductID'
+        + N' WHERE p.Conf_ReservationID = R.ReservationID AND p.IsConference = 0 AND p.IsConfRoom = 1 ORDER BY p.ReservationID FOR XML PATH('''')),'
+        + N' R.CancelDate'
+        + N' FROM SdReservations R WHERE R.IsConference = 1 AND R.IsActive <> @IsCancelled'
+        + N' AND CONVERT(VARCHAR(10), R.DateArrival, 120) >= CONVERT(VARCHAR(10), @DateArrivalStart, 120)'
+        + N' AND CONVERT(VARCHAR(10), R.DateArrival, 120) <= CONVERT(VARCHAR(10), @DateArrivalEnd, 120)'
+        + ISNULL(@WhereStr, N'')
+        + N' ORDER BY R.DateArrival, R.Conf_ReservationID';
+    EXEC sp_executesql @sql, N'@DateArrivalStart DATETIME, @DateArrivalEnd DATETIME, @IsCancelled BIT', @DateArrivalStart, @DateArrivalEnd, @IsCancelled;
+END
+GO

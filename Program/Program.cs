@@ -35,7 +35,13 @@ namespace ProgramStart
                                    + " | report invoices|cancelled-invoices <start> <end> <byDate 0|1|2> <out.xlsx>"
                                    + " | report credit-notes <start> <end> <out.xlsx>"
                                    + " | report contacts <start> <end> <venueId> [<field>=<value>...] <out.xlsx>"
-                                   + " | report deposits <closeNo> <closeDate> <openingBalance> <previousCloseDate> <out.xlsx>";
+                                   + " | report deposits <closeNo> <closeDate> <openingBalance> <previousCloseDate> <out.xlsx>"
+                                   + " | report cancelled-functions <start> <end> <out.xlsx>"
+                                   + " | report function-forecast <start> <end> <outOfService true|false> <status> <out.xlsx>"
+                                   + " | report in-house-balances <out.xlsx>"
+                                   + " | report newly-created <start> <end> <out.xlsx>"
+                                   + " | report no-shows <start> <end> <out.xlsx>"
+                                   + " | report outstanding-balances <start> <end> <status> <out.xlsx>";
 
         [STAThread]
         public static int Main(string[] args)
@@ -138,6 +144,18 @@ namespace ProgramStart
                 case "deposits":
                     return new TorteBex.Accounting_Close_and_Post.DepositsReceivedAndApplied().DepositsReceivedAndAppliedReport(int.Parse(pArgs[0]), date(pArgs[1]),
                                                                                           decimal.Parse(pArgs[2], CultureInfo.InvariantCulture), date(pArgs[3]));
+                case "cancelled-functions":
+                    return new TorteBex.Conference.CancelledFunctions().GetCancelledFunctionsReport(date(pArgs[0]), date(pArgs[1]));
+                case "function-forecast":
+                    return new TorteBex.Conference.FunctionForecast().FunctionForecastReport(date(pArgs[0]), date(pArgs[1]), bool.Parse(pArgs[2]), int.Parse(pArgs[3]));
+                case "in-house-balances":
+                    return new TorteBex.Reservations.InHouseGuestBalance().InHouseGuestBalanceReport();
+                case "newly-created":
+                    return new TorteBex.Reservations.NewlyCreated().NewlyCreatedReport(date(pArgs[0]), date(pArgs[1]));
+                case "no-shows":
+                    return new TorteBex.Reservations.NoShows().NoShowsReport(date(pArgs[0]), date(pArgs[1]));
+                case "outstanding-balances":
+                    return new TorteBex.Reservations.OutstandingBalances().OutstandingBalancesReport(date(pArgs[0]), date(pArgs[1]), int.Parse(pArgs[2]));
             }
             throw new FormatException();
         }
