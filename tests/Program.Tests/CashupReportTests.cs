@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using ClosedXML.Excel;
 using Xunit;
@@ -18,21 +17,12 @@ namespace Program.Tests
         [Fact]
         public void CashUpReportHoldsTheSectionsTheFloatAndTheTotals()
         {
-            string _path = Path.Combine(TempDir, "cashup.xlsx");
-            Assert.Equal(0, Run("report cashup 1 1 " + _path).Code);
-            using (XLWorkbook _book = new XLWorkbook(_path))
-            {
-                IXLWorksheet _sheet = _book.Worksheets.First();
-                Assert.Equal("40", value(_sheet, "Sales", 1));
-                Assert.Equal("-40.00", value(_sheet, "Cash", 1));
-                Assert.Equal("300.00", value(_sheet, "Float Received", 8));
-                Assert.Equal("-40.00", value(_sheet, "Short/Over:", 8));
-            }
-            Assert.Equal(0, Run("report cashup 1 1 consolidated " + _path).Code);
-            using (XLWorkbook _book = new XLWorkbook(_path))
-            {
-                Assert.Equal("90", value(_book.Worksheets.First(), "Sales", 1));
-            }
+            IXLWorksheet _sheet = Report("cashup 1 1");
+            Assert.Equal("40", value(_sheet, "Sales", 1));
+            Assert.Equal("-40.00", value(_sheet, "Cash", 1));
+            Assert.Equal("300.00", value(_sheet, "Float Received", 8));
+            Assert.Equal("-40.00", value(_sheet, "Short/Over:", 8));
+            Assert.Equal("90", value(Report("cashup 1 1 consolidated"), "Sales", 1));
         }
     }
 }

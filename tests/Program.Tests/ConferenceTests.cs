@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using ClosedXML.Excel;
 using Xunit;
 
 namespace Program.Tests
@@ -16,14 +15,7 @@ namespace Program.Tests
         /// </summary>
         private string[][] report(string pArgs)
         {
-            string _path = Path.Combine(TempDir, "report.xlsx");
-            Assert.Equal(0, Run("report " + pArgs + " " + _path).Code);
-            using (XLWorkbook _book = new XLWorkbook(_path))
-            {
-                IXLWorksheet _sheet = _book.Worksheet(1);
-                return Enumerable.Range(6, Math.Max(0, _sheet.LastRowUsed().RowNumber() - 5))
-                       .Select(R => Enumerable.Range(1, 13).Select(C => _sheet.Cell(R, C).GetString()).ToArray()).ToArray();
-            }
+            return RowsBelow(Report(pArgs), 5, 13);
         }
 
         private static string at(int pDay, int pHour)

@@ -15,7 +15,7 @@ namespace Program.Tests
         [Fact]
         public void SummarisedTotalsEachSectionAndSplitsReceiptsFromSupplierPayouts()
         {
-            IXLWorksheet _sheet = dayEnd("5001 summarised");
+            IXLWorksheet _sheet = Report("day-end 5001 summarised");
             Assert.Equal(new object[] { 3.0, 39.13, 5.87, 45.0 }, cells(row(_sheet, 1, "Coffee Cappuccino"), 2, 5));
             Assert.Equal(new object[] { 6.0, 104.35, 15.65, 120.0 }, cells(row(_sheet, 1, "Total Sales (Charges)"), 2, 5));
             Assert.Equal(new object[] { 1.0, 20.0, 0.0, 20.0 }, cells(row(_sheet, 1, "Total Levies"), 2, 5));
@@ -38,7 +38,7 @@ namespace Program.Tests
         [Fact]
         public void DetailedListsTheLinesUnderTheirSectionsGroupedByUser()
         {
-            IXLWorksheet _sheet = dayEnd("5001 detailed");
+            IXLWorksheet _sheet = Report("day-end 5001 detailed");
             IXLRow _levy = row(_sheet, 1, "5004");
             Assert.Equal(new[] { "Tourism", "Tourism levy", "5001", "Brown Peter", "Harbour Group" }, Enumerable.Range(4, 5).Select(C => _levy.Cell(C).GetString()));
             Assert.Equal(new object[] { 104.35, 15.65, 120.0 }, cells(row(_sheet, 9, "Total Sales (Charges)"), 10, 12));
@@ -60,7 +60,7 @@ namespace Program.Tests
         [Fact]
         public void ReversalsOfThePreviousDayEndOffsetTheirOriginalsAndDuplicatedCancelsAreZeroed()
         {
-            IXLWorksheet _sheet = dayEnd("5002 summarised");
+            IXLWorksheet _sheet = Report("day-end 5002 summarised");
             // CheckReversals zeroed 5032, the second cancel of 5030; 5031, the one 5030 links back to, stays.
             Assert.Equal(0m, Convert.ToDecimal(Scalar("SELECT Amount FROM SdTransactions WHERE TransactionID=5032")));
             Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT ExcludeMonthEnds FROM SdTransactions WHERE TransactionID=5032")));
@@ -74,20 +74,13 @@ namespace Program.Tests
             Assert.Equal(15.0, row(_sheet, 10, "Cash Balance").Cell(12).GetDouble());
             Assert.Equal(new object[] { 23.7, 1.3, 25.0 }, cells(row(_sheet, 9, "Day End Total"), 10, 12));
 
-            _sheet = dayEnd("5002 detailed");
+            _sheet = Report("day-end 5002 detailed");
             Assert.Equal(0.0, row(_sheet, 1, "5032").Cell(12).GetDouble());
             Assert.Equal(new[] { "Cash", "Coffee Cappuccino" }, new[] { "5011", "5003" }.Select(T => row(_sheet, 1, T).Cell(4).GetString()));
             Assert.Equal(new object[] { 26.96, -1.96, 25.0 }, cells(row(_sheet, 9, "Total Corrections/Reversals"), 10, 12));
             // A day end without supplier payouts groups only that section's zero subtotal rows.
             Assert.Equal(0, row(_sheet, 1, "Sales (Charges)").OutlineLevel);
             Assert.Equal(new object[] { 23.7, 1.3, 25.0 }, cells(row(_sheet, 9, "Day End Total"), 10, 12));
-        }
-
-        private IXLWorksheet dayEnd(string pArgs)
-        {
-            string _path = Path.Combine(TempDir, "dayend.xlsx");
-            Assert.Equal(0, Run("report day-end " + pArgs + " " + _path).Code);
-            return new XLWorkbook(_path).Worksheet(1);
         }
 
         private static IXLRow[] rows(IXLWorksheet pSheet, int pCol, string pText)

@@ -16,15 +16,10 @@ namespace Program.Tests
         /// </summary>
         private string[] export(string pMonthEndID, out string pSheetName)
         {
-            string _path = Path.Combine(TempDir, "month-end.xlsx");
-            Assert.Equal(0, Run("report month-end " + pMonthEndID + " " + _path).Code);
-            using (XLWorkbook _book = new XLWorkbook(_path))
-            {
-                IXLWorksheet _sheet = _book.Worksheet(1);
-                pSheetName = _sheet.Name;
-                return Enumerable.Range(4, _sheet.LastRowUsed().RowNumber() - 3).Select(R => (_sheet.Row(R).OutlineLevel > 0 ? ">" : "") + (_sheet.Cell(R, 1).Style.Font.Bold ? "*" : "")
-                           + string.Join("|", new[] { 1, 2, 3, 4, 8, 9, 10, 11, 12 }.Select(C => _sheet.Cell(R, C).GetString()))).ToArray();
-            }
+            IXLWorksheet _sheet = Report("month-end " + pMonthEndID);
+            pSheetName = _sheet.Name;
+            return Enumerable.Range(4, _sheet.LastRowUsed().RowNumber() - 3).Select(R => (_sheet.Row(R).OutlineLevel > 0 ? ">" : "") + (_sheet.Cell(R, 1).Style.Font.Bold ? "*" : "")
+                       + string.Join("|", new[] { 1, 2, 3, 4, 8, 9, 10, 11, 12 }.Select(C => _sheet.Cell(R, C).GetString()))).ToArray();
         }
 
         [Fact]

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using ClosedXML.Excel;
 using Xunit;
 
 namespace Program.Tests
@@ -17,14 +16,7 @@ namespace Program.Tests
         /// </summary>
         private string[][] report(string pArgs)
         {
-            string _path = Path.Combine(TempDir, "report.xlsx");
-            Assert.Equal(0, Run("report " + pArgs + " " + _path).Code);
-            using (XLWorkbook _book = new XLWorkbook(_path))
-            {
-                IXLWorksheet _sheet = _book.Worksheet(1);
-                return Enumerable.Range(8, _sheet.LastRowUsed().RowNumber() - 7)
-                       .Select(R => Enumerable.Range(1, 12).Select(C => _sheet.Cell(R, C).GetString()).ToArray()).ToArray();
-            }
+            return RowsBelow(Report(pArgs), 7, 12);
         }
 
         private static string at(int pDay, int pHour)

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using ClosedXML.Excel;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -33,6 +34,32 @@ namespace Program.Tests
             StringWriter _out = new StringWriter();
             int _code = ProgramStart.Program.Run(pArgs.Split(' '), _out);
             return (_code, _out.ToString());
+        }
+
+        /// <summary>
+        /// Runs "report pArgs" into a new .xlsx in TempDir, asserts that it exits with 0 and opens the saved sheet.
+        /// </summary>
+        protected IXLWorksheet Report(string pArgs)
+        {
+            string _path = Path.Combine(TempDir, "report-" + Guid.NewGuid().ToString("N") + ".xlsx");
+            Assert.Equal(0, Run("report " + pArgs + " " + _path).Code);
+            return new XLWorkbook(_path).Worksheet(1);
+        }
+
+        /// <summary>
+        /// The cells pFrom to pTo of row pRow, as text.
+        /// </summary>
+        protected static string[] Cells(IXLWorksheet pSheet, int pRow, int pFrom, int pTo)
+        {
+            return Enumerable.Range(pFrom, pTo - pFrom + 1).Select(C => pSheet.Cell(pRow, C).GetString()).ToArray();
+        }
+
+        /// <summary>
+        /// The cells of columns 1 to pLastColumn of the used rows below the header row pHeaderRow, as text, one row an array.
+        /// </summary>
+        protected static string[][] RowsBelow(IXLWorksheet pSheet, int pHeaderRow, int pLastColumn)
+        {
+            return Enumerable.Range(pHeaderRow + 1, pSheet.LastRowUsed().RowNumber() - pHeaderRow).Select(R => Cells(pSheet, R, 1, pLastColumn)).ToArray();
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace Program.Tests
         [Fact]
         public void InHouseTransactionsUpToTheDateAreListedInFourSections()
         {
-            IXLWorksheet _sheet = report("in-house 2026-07-12");
+            IXLWorksheet _sheet = Report("in-house 2026-07-12");
             Assert.Equal("Period: 12/07/2026 - 12/07/2026", _sheet.Cell(4, 1).GetString());
             var _products = section(_sheet, "Products");
             var _ours = ours(_products).ToList();
@@ -43,11 +43,11 @@ namespace Program.Tests
         [Fact]
         public void SummaryByProductTypeTakesTheCategoryOnlyWhenNotByMainCategory()
         {
-            IXLWorksheet _main = report("by-product-type 2026-07-01 2026-07-31 true");
+            IXLWorksheet _main = Report("by-product-type 2026-07-01 2026-07-31 true");
             Assert.Equal(new object[] { 6, 6000m, 900m, 6900m }, values(_main, "Accommodation"));
             Assert.Equal(new object[] { 6, 139.13m, 20.87m, 160m }, values(_main, "Food and beverage"));
             Assert.Null(find(_main, "Conference"));
-            IXLWorksheet _category = report("by-product-type 2026-07-01 2026-07-31 false");
+            IXLWorksheet _category = Report("by-product-type 2026-07-01 2026-07-31 false");
             Assert.Equal(new object[] { 2, 52.17m, 7.83m, 60m }, values(_category, "Food and beverage"));
             Assert.Equal(new object[] { 4, 86.96m, 13.04m, 100m }, values(_category, "Conference"));
             foreach (IXLWorksheet _sheet in new[] { _main, _category })
@@ -67,14 +67,14 @@ namespace Program.Tests
         [Fact]
         public void SummaryByProductCountsDepositsAppliedByEffectiveAndReceivedByBankDate()
         {
-            IXLWorksheet _tenth = report("by-product 2026-07-01 2026-07-10");
+            IXLWorksheet _tenth = Report("by-product 2026-07-01 2026-07-10");
             Assert.Equal(new object[] { 2, 2000m, 300m, 2300m }, values(_tenth, "Room - Double room"));
             Assert.Equal(new object[] { 1, -1000m, 0m, -1000m }, values(_tenth, "Deposits Applied"));
             Assert.Equal(new object[] { 2, -2150m, 0m, -2150m }, values(_tenth, "Deposits Received"));
             Assert.Equal(new object[] { 0, 0m, 0m, 0m }, values(_tenth, "Total Expenses "));
             Assert.Equal("Inhouse Reservations up to and including 10/07/2026", find(_tenth, "Charges").RowAbove().Cell(1).GetString());
 
-            IXLWorksheet _twelfth = report("by-product 2026-07-01 2026-07-12");
+            IXLWorksheet _twelfth = Report("by-product 2026-07-01 2026-07-12");
             Assert.Equal(new object[] { 6, 6000m, 900m, 6900m }, values(_twelfth, "Room - Double room"));
             Assert.Equal(new object[] { 2, 52.17m, 7.83m, 60m }, values(_twelfth, "Coffee"));
             Assert.Equal(new object[] { 4, 86.96m, 13.04m, 100m }, values(_twelfth, "Beer"));
@@ -87,7 +87,7 @@ namespace Program.Tests
         [Fact]
         public void TransactionLogListsThePeriodOrOneAccountWithCancelledRowsInRed()
         {
-            IXLWorksheet _all = report("transactions-log 2026-07-01 2026-07-31 0");
+            IXLWorksheet _all = Report("transactions-log 2026-07-01 2026-07-31 0");
             List<IXLRow> _rows = ours(logRows(_all)).ToList();
             Assert.Equal(17, _rows.Count);
             Assert.Equal("11006", _rows[0].Cell(1).GetString());
@@ -102,7 +102,7 @@ namespace Program.Tests
             // The totals take the cancelled row too.
             Assert.Equal(new object[] { 927.39m, 940m, -30m }, totals(_all));
 
-            IXLWorksheet _account = report("transactions-log 2026-07-01 2026-07-31 11001");
+            IXLWorksheet _account = Report("transactions-log 2026-07-01 2026-07-31 11001");
             Assert.Equal(new[] { "11014", "11009", "11010", "11018" }, logRows(_account).Select(R => R.Cell(1).GetString()));
             Assert.All(logRows(_account), R => Assert.Equal("Coastal Tours", R.Cell(8).GetString()));
             Assert.Equal(new object[] { 300m, -1150m, 0m }, totals(_account));
@@ -119,14 +119,6 @@ namespace Program.Tests
                 Assert.StartsWith("usage: ", _run.Output);
                 Assert.False(File.Exists(_path));
             }
-        }
-
-        private IXLWorksheet report(string pArgs)
-        {
-            string _path = Path.Combine(TempDir, "report" + Directory.GetFiles(TempDir).Length + ".xlsx");
-            var _run = Run("report " + pArgs + " " + _path);
-            Assert.Equal(0, _run.Code);
-            return new XLWorkbook(_path).Worksheet(1);
         }
 
         private static IEnumerable<IXLRow> ours(IEnumerable<IXLRow> pRows)
