@@ -35,12 +35,7 @@ namespace BelraBex
         {
             get
             {
-                List<SdlUser> _users = new List<SdlUser>();
-                foreach (DataRow _row in HelperClass.GetDataSetTable(HelperClass.GetDataSet1("SELECT * FROM SdUsers ORDER BY UserID", "")).Rows)
-                {
-                    _users.Add(new SdlUser(_row));
-                }
-                return _users;
+                return rows("SELECT * FROM SdUsers ORDER BY UserID").Select(R => new SdlUser(R)).ToList();
             }
         }
 
@@ -51,7 +46,7 @@ namespace BelraBex
         {
             get
             {
-                return HelperClass.GetDataSetTable(HelperClass.GetDataSet1("SELECT CurrencyID, Symbol FROM SdlCurrencies", "")).Rows.Cast<DataRow>()
+                return rows("SELECT CurrencyID, Symbol FROM SdlCurrencies")
                        .Select(R => new SdhCurrency { CurrencyID = Utils.SQLObjectGetId(R[0]), Symbol = Utils.SQLObjectGetString(R[1]) }).ToList();
             }
         }
@@ -81,7 +76,7 @@ namespace BelraBex
         {
             get
             {
-                return HelperClass.GetDataSetTable(HelperClass.GetDataSet1("SELECT ProductID, ProductTypeID, Name, Description, IsActive, IsHidden FROM SdlProducts ORDER BY ProductID", "")).Rows.Cast<DataRow>()
+                return rows("SELECT ProductID, ProductTypeID, Name, Description, IsActive, IsHidden FROM SdlProducts ORDER BY ProductID")
                        .Select(R => new SdhProduct { ProductID = Utils.SQLObjectGetId(R[0]), ProductTypeID = Utils.SQLObjectGetId(R[1]), Name = Utils.SQLObjectGetString(R[2]),
                                                      Description = Utils.SQLObjectGetString(R[3]), IsActive = Utils.SQLObjectGetId(R[4]) == 1, IsHidden = Utils.SQLObjectGetId(R[5]) == 1 }).ToList();
             }
@@ -94,7 +89,7 @@ namespace BelraBex
         {
             get
             {
-                return HelperClass.GetDataSetTable(HelperClass.GetDataSet1("SELECT ProductTypeID, Name, ProductTypeType, IsActive, MaxPax FROM SdlProductTypes ORDER BY ProductTypeID", "")).Rows.Cast<DataRow>()
+                return rows("SELECT ProductTypeID, Name, ProductTypeType, IsActive, MaxPax FROM SdlProductTypes ORDER BY ProductTypeID")
                        .Select(R => new SdhProductType { ProductTypeID = Utils.SQLObjectGetId(R[0]), Name = Utils.SQLObjectGetString(R[1]), ProductTypeType = Utils.SQLObjectGetId(R[2]),
                                                          IsActive = Utils.SQLObjectGetId(R[3]) == 1, MaxPax = Utils.SQLObjectGetId(R[4]) }).ToList();
             }
@@ -107,7 +102,7 @@ namespace BelraBex
         {
             get
             {
-                return HelperClass.GetDataSetTable(HelperClass.GetDataSet1("SELECT LevyID, Name FROM SdlLevies ORDER BY LevyID", "")).Rows.Cast<DataRow>()
+                return rows("SELECT LevyID, Name FROM SdlLevies ORDER BY LevyID")
                        .Select(R => new LevyInfo { mLevyID = Utils.SQLObjectGetId(R[0]), mName = Utils.SQLObjectGetString(R[1]) }).ToList();
             }
         }
@@ -119,7 +114,7 @@ namespace BelraBex
         {
             get
             {
-                return HelperClass.GetDataSetTable(HelperClass.GetDataSet1("SELECT PaymentTypeID, Name FROM SdlPaymentTypes ORDER BY PaymentTypeID", "")).Rows.Cast<DataRow>()
+                return rows("SELECT PaymentTypeID, Name FROM SdlPaymentTypes ORDER BY PaymentTypeID")
                        .Select(R => new GarletorPaymentType { PaymentTypeID = Utils.SQLObjectGetId(R[0]), Name = Utils.SQLObjectGetString(R[1]) }).ToList();
             }
         }
@@ -131,7 +126,7 @@ namespace BelraBex
         {
             get
             {
-                return HelperClass.GetDataSetTable(HelperClass.GetDataSet1("SELECT ExpenseTypeID, Name FROM SdlExpenseTypes ORDER BY ExpenseTypeID", "")).Rows.Cast<DataRow>()
+                return rows("SELECT ExpenseTypeID, Name FROM SdlExpenseTypes ORDER BY ExpenseTypeID")
                        .Select(R => new GarletorExpenseType { ExpenseTypeID = Utils.SQLObjectGetId(R[0]), Name = Utils.SQLObjectGetString(R[1]) }).ToList();
             }
         }
@@ -219,8 +214,8 @@ namespace BelraBex
         /// </summary>
         public static string GetExpensePayments()
         {
-            List<string> _ids = HelperClass.GetDataSetTable(HelperClass.GetDataSet1("SELECT ExpenseTypeID FROM SdlExpenseTypes WHERE IsPayment=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(true), "")).Rows
-                                .Cast<DataRow>().Select(R => Utils.SQLObjectGetId(R[0]).ToString()).ToList();
+            List<string> _ids = rows("SELECT ExpenseTypeID FROM SdlExpenseTypes WHERE IsPayment=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(true))
+                                .Select(R => Utils.SQLObjectGetId(R[0]).ToString()).ToList();
             return "(" + (_ids.Count > 0 ? string.Join(",", _ids) : "-1") + ")";
         }
 
@@ -257,6 +252,14 @@ namespace BelraBex
         public static bool IsZero(decimal pAmount)
         {
             return pAmount == 0m;
+        }
+
+        /// <summary>
+        /// The rows of pSQL, a query without parameters on the default database.
+        /// </summary>
+        private static IEnumerable<DataRow> rows(string pSQL)
+        {
+            return HelperClass.GetDataSetTable(HelperClass.GetDataSet1(pSQL, "")).Rows.Cast<DataRow>();
         }
     }
 
