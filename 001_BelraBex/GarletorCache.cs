@@ -146,8 +146,7 @@ namespace BelraBex
         /// </summary>
         public static bool IsAccommodation(int pProductID)
         {
-            SdhProduct _product = Products.Find(P => P.ProductID == pProductID);
-            return _product != null && ProductTypes.Exists(T => T.ProductTypeID == _product.ProductTypeID && T.ProductTypeType == 0);
+            return isOfProductTypeType(pProductID, 0);
         }
 
         /// <summary>
@@ -156,8 +155,7 @@ namespace BelraBex
         /// </summary>
         public static bool IsGeneralExpense(int pProductID)
         {
-            SdhProduct _product = Products.Find(P => P.ProductID == pProductID);
-            return _product != null && ProductTypes.Exists(T => T.ProductTypeID == _product.ProductTypeID && T.ProductTypeType == 3);
+            return isOfProductTypeType(pProductID, 3);
         }
 
         /// <summary>
@@ -252,6 +250,15 @@ namespace BelraBex
         public static bool IsZero(decimal pAmount)
         {
             return pAmount == 0m;
+        }
+
+        /// <summary>
+        /// Whether the product's type is of the kind pProductTypeType (SdlProductTypes.ProductTypeType).
+        /// </summary>
+        private static bool isOfProductTypeType(int pProductID, int pProductTypeType)
+        {
+            SdhProduct _product = Products.Find(P => P.ProductID == pProductID);
+            return _product != null && ProductTypes.Exists(T => T.ProductTypeID == _product.ProductTypeID && T.ProductTypeType == pProductTypeType);
         }
 
         /// <summary>
