@@ -29,7 +29,7 @@ namespace BelraBex
             AccountingSummaryExportModel _model = new AccountingSummaryExportModel { Rows = new List<AccountingSummaryExportRow>() };
             string _depositCode = GarletorCache.ActiveVenue.PastelDepositCode;
 
-            var _groups = (pData.Transactions ?? new List<AccountingTransStruct>()).Where(T => T.ReconID == pMonthEndID || T.IsReversal)
+            var _groups = pData.Transactions.Where(T => T.ReconID == pMonthEndID || T.IsReversal)
                           .GroupBy(T => getTag(T, pData.Balances.CloseDate))
                           .OrderBy(G => G.Key.IsPayment ? (G.Key.IsPaymentMade ? 3 : G.Key.IsDeposit ? 4 : 2) : G.Key.IsExpense ? 1 : 0)
                           .ThenBy(G => G.Key.GLCode).ThenByDescending(G => G.Key.TaxPercentage);
@@ -64,7 +64,7 @@ namespace BelraBex
             {
                 decimal _balance = 0;
                 decimal _tax = 0;
-                foreach (AccountingGRVInvoiceStruct _invoice in pData.GRVInvoices ?? new List<AccountingGRVInvoiceStruct>())
+                foreach (AccountingGRVInvoiceStruct _invoice in pData.GRVInvoices)
                 {
                     if (_heading == "Delivery Fee")
                     {
