@@ -57,7 +57,8 @@ namespace Program.Tests
         [Fact]
         public void NoShowsArrivingInThePeriodAreListed()
         {
-            string[][] _rows = report("no-shows 2026-06-01 2026-06-20");
+            // 10008 arrives at 14:00 on the last day of the period.
+            string[][] _rows = report("no-shows 2026-06-01 2026-06-08");
             Assert.Equal(new[] { "10008", at(8, 14), at(9, 10), "Meyer", "2", "0", "Guest", "900", "0", "Porter Dan", "Website", at(2, 8) }, _rows[0]);
             Assert.Equal(new[] { "Totals:", "900", "0" }, _rows[2].Skip(6).Take(3));
             Assert.Equal(3, _rows.Length);

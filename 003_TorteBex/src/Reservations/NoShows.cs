@@ -125,9 +125,8 @@ namespace TorteBex.Reservations
 			param = new DBParam();
 			param.Name = "@DateArrival";
 			param.DBType = DbType.DateTime;
-			// The end date is used exactly as passed, with no extra day added. If it carries a
-			// midnight time, arrivals later on that last day are left out.
-			param.Value = pEndDate;
+			// The last second of the end day, so arrivals at any time on that last day are included.
+			param.Value = pEndDate.Date.AddDays(1).AddSeconds(-1);
 			parms.Add(param);
 
 			// A null table would throw at the foreach below, because the result is not checked
