@@ -77,6 +77,8 @@ namespace Program.Tests
             _sheet = Report("day-end 5002 detailed");
             Assert.Equal(0.0, row(_sheet, 1, "5032").Cell(12).GetDouble());
             Assert.Equal(new[] { "Cash", "Coffee Cappuccino" }, new[] { "5011", "5003" }.Select(T => row(_sheet, 1, T).Cell(4).GetString()));
+            // 5011 carries no change date: its Date Changed cell is blank.
+            Assert.Equal("", row(_sheet, 1, "5011").Cell(18).GetString());
             Assert.Equal(new object[] { 26.96, -1.96, 25.0 }, cells(row(_sheet, 9, "Total Corrections/Reversals"), 10, 12));
             // A day end without supplier payouts groups only that section's zero subtotal rows.
             Assert.Equal(0, row(_sheet, 1, "Sales (Charges)").OutlineLevel);

@@ -1309,9 +1309,9 @@ namespace TorteBex.Day_End
                         if (Utils.SQLObjectGetId(dr[17]) > 0) { mExcelView.setRowFontColor(mRow, System.Drawing.Color.Red); } //Cancel_TransactionID
 
                         mExcelView.setCellValue(mRow, mCol++, (Utils.SQLObjectGetId(dr[18]) != -1) ? Utils.SQLObjectGetId(dr[18]).ToString() : "");
-                        // DateTime.MinValue marks a missing change date, and the cell is left
+                        // SqlDateTime.MinValue marks a missing change date, and the cell is left
                         // blank for it.
-                        mExcelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetDateTime(dr[19]) != DateTime.MinValue ? Utils.SQLObjectGetDateTime(dr[19]).ToString() : "");
+                        mExcelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetDateTime(dr[19]) != System.Data.SqlTypes.SqlDateTime.MinValue ? Utils.SQLObjectGetDateTime(dr[19]).ToString() : "");
 
                         // dAmtIncl sums the negated excl value and dAmtExcl sums the negated
                         // Amount. They are written to columns 10 and 12 respectively.
