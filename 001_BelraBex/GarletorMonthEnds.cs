@@ -13,8 +13,8 @@ namespace BelraBex
     {
         /// <summary>
         /// The month end pMonthEndID for the accounting export: its close date and debtor, its
-        /// transactions (those of the month end and those of earlier month ends reversed in it) with
-        /// their GL codes and invoices, and its GRV invoices with their lines. An unknown month end
+        /// transactions (those of the month end and those of earlier month ends reversed in it, less those
+        /// the day end excluded from month ends) with their GL codes and invoices, and its GRV invoices with their lines. An unknown month end
         /// gives no rows. The rows are the same for both types; the export applies pType.
         /// </summary>
         public static AccountingExportStruct GetAcountingSummaryData(ReportAccountingType pType, int pMonthEndID)
@@ -32,7 +32,7 @@ namespace BelraBex
                           "(SELECT TOP 1 X.InvoiceID FROM SxInvoiceTransaction X WHERE X.TransactionID=T.TransactionID AND X.IsCancelled=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(false) + ") " +
                           "FROM SdTransactions T LEFT JOIN GarletorGLCodes G ON G.GLCodeID=(SELECT TOP 1 C.GLCodeID FROM GarletorGLCodes C WHERE C.ProductID=T.ProductID " +
                           "OR C.LevyID=T.LevyID OR C.ExpenseTypeID=T.ExpenseTypeID OR C.PaymentTypeID=T.PaymentTypeID ORDER BY C.GLCodeID) " +
-                          "WHERE T.MonthEndID=@MonthEndID OR T.Reversed_MonthEndID=@MonthEndID ORDER BY T.TransactionID";
+                          "WHERE (T.MonthEndID=@MonthEndID OR T.Reversed_MonthEndID=@MonthEndID) AND T.ExcludeMonthEnds=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(false) + " ORDER BY T.TransactionID";
             foreach (DataRow _row in HelperClass.GetDataSetTable(HelperClass.GetDataSet2(_sql, _params)).Rows)
             {
                 bool _reversal = _row[2].SQLObjectGetId() == pMonthEndID;

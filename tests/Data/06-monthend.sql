@@ -9,7 +9,7 @@ INSERT INTO GarletorGLCodes (GLCodeID, GLAccount, Description, ProductID, Expens
 INSERT INTO SdAccounts (AccountID, Name) VALUES (6000, 'Fresh Foods'), (6001, 'Clean Co');
 INSERT INTO SdReservations (ReservationID, ReservationStatusID, DateArrival, DateCreated) VALUES (6000, 1, '2026-02-28 14:00:00', '2026-02-09 10:00:00');
 
--- Sales at 15 % and 0 %, an expense, a card receipt, a payout, a deposit for 28 Feb; 6007 belongs to 6001, 6008 is reversed in 6000.
+-- Sales at 15 % and 0 %, an expense, card receipts (6009 on the close day after the close), a payout, a deposit for 28 Feb; 6007 belongs to 6001, 6008 is reversed in 6000.
 INSERT INTO SdTransactions (TransactionID, DateCreated, DateEffective, BankDate, ProductID, ExpenseTypeID, PaymentTypeID, Amount, Tax1, TaxPercentage, ReservationID, MonthEndID, Reversed_MonthEndID, Comments) VALUES
  (6000, '2026-02-10 12:00:00', '2026-02-10 12:00:00', NULL, 6000, NULL, NULL, 115, 15, 15, NULL, 6000, NULL, 'Pastries'),
  (6001, '2026-02-11 12:00:00', '2026-02-11 12:00:00', NULL, 6000, NULL, NULL, 230, 30, 15, NULL, 6000, NULL, 'Pastries'),
@@ -19,7 +19,11 @@ INSERT INTO SdTransactions (TransactionID, DateCreated, DateEffective, BankDate,
  (6005, '2026-02-18 10:00:00', '2026-02-18 10:00:00', '2026-02-18 10:00:00', NULL, NULL, 20, 100, 0, 0, NULL, 6000, NULL, 'Supplier payout'),
  (6006, '2026-02-20 11:00:00', '2026-02-28 14:00:00', '2026-02-20 11:00:00', NULL, NULL, 6000, -300, 0, 0, 6000, 6000, NULL, 'Deposit'),
  (6007, '2026-02-05 12:00:00', '2026-02-05 12:00:00', NULL, 6000, NULL, NULL, 115, 15, 15, NULL, 6001, NULL, 'Pastries'),
- (6008, '2026-02-06 12:00:00', '2026-02-06 12:00:00', NULL, 6000, NULL, NULL, 57.5, 7.5, 15, NULL, 6001, 6000, 'Pastries');
+ (6008, '2026-02-06 12:00:00', '2026-02-06 12:00:00', NULL, 6000, NULL, NULL, 57.5, 7.5, 15, NULL, 6001, 6000, 'Pastries'),
+ (6009, '2026-02-27 21:00:00', '2026-02-27 21:00:00', '2026-02-28 09:00:00', NULL, NULL, 6000, -80, 0, 0, NULL, 6000, NULL, 'Card');
+-- 6010: a duplicated cancel the day end zeroed and excluded from month ends.
+INSERT INTO SdTransactions (TransactionID, DateCreated, DateEffective, ProductID, Amount, Tax1, TaxPercentage, MonthEndID, ExcludeMonthEnds, Comments) VALUES
+ (6010, '2026-02-12 13:00:00', '2026-02-12 13:00:00', 6001, 0, 0, 0, 6000, 1, 'Bread');
 
 -- GRV invoices of 6000: Fresh Foods (taxed and zero-rated stock, delivery fee, discount) and Clean Co (a general expense); 6002 is of 6001.
 INSERT INTO SdGRVInvoices (GRVInvoiceID, SupplierID, MonthEndID, Amount, DeliveryFee, Discount) VALUES (6000, 6000, 6000, 136, 25, -10), (6001, 6001, 6000, 115, 0, 0), (6002, 6000, 6001, 30, 30, 0);

@@ -35,13 +35,15 @@ namespace Program.Tests
                 ">  CASH01|1000|Food sales||100.00|15.00|115.00|15.00|",
                 ">  CASH01|1000|Food sales||200.00|30.00|230.00|15.00|",
                 ">  CASH01|1000|Food sales||-50.00|-7.50|-57.50|15.00|",
+                // The zeroed duplicate cancel 6010 is not listed.
                 "*CASH01|1000|Food sales||50.00|0.00|50.00|0.00|",
                 ">  CASH01|1000|Food sales||50.00|0.00|50.00|0.00|",
                 "*CASH01|5000|Staff meals||||-40.00||",
                 ">  CASH01|5000|Staff meals||||-40.00||",
-                // Payments received, payments made (payout without invoice) and the deposit for 28 Feb, all on GL 8400.
-                "*CASH01|8400|Bank||||||-345.00",
+                // Payments received (6009 on the close day after the close as well), payments made (payout without invoice) and the deposit for 28 Feb, all on GL 8400.
+                "*CASH01|8400|Bank||||||-425.00",
                 ">  CASH01|8400|Bank||||||-345.00",
+                ">  CASH01|8400|Bank||||||-80.00",
                 "*CASH01|8400|Bank||||||100.00",
                 ">  CASH01|8400|Bank||||||100.00",
                 "*DEP001|8400|Bank||||||-300.00",

@@ -392,11 +392,9 @@ excelview, ExportArea, new List<string>(), outErrs, DateTime.Now, DateTime.Now, 
                                                         lTag.ReservationID = mReportData.Transactions[t].ReservationID;
                                                         lTag.AccountID = mReportData.Transactions[t].AccountID;
                                                         lTag.IsPayment = true;
-                                                        // The deposit flag is worked out again from the full
-                                                        // date and time, so a line dated on the close day
-                                                        // after midnight can be flagged differently from the
-                                                        // filter above.
-                                                        lTag.IsDeposit = mReportData.Balances.CloseDate < mReportData.Transactions[t].EffectiveDate;
+                                                        // The deposit flag is worked out again from the date
+                                                        // part, as the filter above does.
+                                                        lTag.IsDeposit = mReportData.Balances.CloseDate < mReportData.Transactions[t].EffectiveDate.Date;
                                                         lTag.IsPaymentMade = tag.IsPaymentMade;
                                                         lTag.IsInvoiced = tag.IsInvoiced;
 
