@@ -75,8 +75,8 @@ namespace TorteBex.Cashup
         /// Builds the report for one cash-up. The sheet gets a header row, then one block per entry
         /// in pData.HeaderRows, then float received and short/over read from SXCashUps, then a
         /// summary of every non-zero total, and is converted to a Report at the end.
-        /// pIsConsolidated changes only the subtitle wording, its date source and the form of the
-        /// user's name. The section and detail rows come from pData in both cases. Each
+        /// pIsConsolidated changes the subtitle wording, the date source, the form of the user's name
+        /// and the cash-ups whose float is read. The section and detail rows come from pData in both cases. Each
         /// getCashUpDate call runs its own query, so building the title and subtitle reads the date
         /// more than once. Any exception is passed on to the caller.
         /// </summary>
@@ -88,11 +88,11 @@ namespace TorteBex.Cashup
         {
             try
             {
-                // The workbook title uses the non-consolidated date lookup and the display name in
-                // both modes. Only the subtitle below switches for a consolidated cash-up.
+                // The workbook title uses the display name in both modes; its date is looked up as
+                // the subtitle's is.
                 this.mExcel =
                     new ClosedXML("Cash Up " + pCashUpID.ToString() + " - " +
-                                  getCashUpDate(pCashUpID, false).ToShortDateString() + " - " +
+                                  getCashUpDate(pCashUpID, pIsConsolidated).ToShortDateString() + " - " +
                                   GarletorCache.UserDisplayName(pUserID));
 
                 List<string> lSubTitle;
@@ -1174,11 +1174,12 @@ namespace TorteBex.Cashup
                 // last row's figures. Columns are read by position: index 2 is the summed
                 // FloatReceived and index 3 the summed Total, so changing the order of the SELECT
                 // list changes which figure lands in which field. NOLOCK lets the sums include
-                // rows that other transactions have not yet committed. The filter is on
-                // SdTransactions.CashUpNumber in both the consolidated and the non-consolidated
-                // case. When no rows come back, FloatReceived and ShortOver keep whatever pData
-                // already held.
-                foreach (DataRow dr in HelperClass.GetDataSetTable(HelperClass.GetDataSet1("SELECT UserID,CashUpNumber,(SELECT SUM(CAST(FloatReceived AS DECIMAL(19,4))) FROM SXCashUps (NOLOCK) WHERE CashUpNumber=T.CashUpNumber),(SELECT SUM(CAST(Total AS DECIMAL(19,4))) FROM SXCashUps (NOLOCK) WHERE CashUpNumber=T.CashUpNumber) FROM SdTransactions T WHERE " + lSql + " GROUP BY CashUpNumber, UserID ORDER BY CashUpNumber", "")).Rows)
+                // rows that other transactions have not yet committed. A consolidated cash-up
+                // takes instead the float and total of its member cash-ups in SxConsCashup, added
+                // together, in the same columns. When no rows come back, FloatReceived and
+                // ShortOver keep whatever pData already held.
+                foreach (DataRow dr in HelperClass.GetDataSetTable(pIsConsolidated ? HelperClass.GetDataSet2("SELECT NULL,NULL,SUM(CAST(FloatReceived AS DECIMAL(19,4))),SUM(CAST(Total AS DECIMAL(19,4))) FROM SXCashUps WHERE CashUpNumber IN (SELECT CashUpNumber FROM SxConsCashup WHERE ConsCashUpNumber=@CashUpNumber)",
+                    new List<BelraBex.Structs.DBParam> { new BelraBex.Structs.DBParam { Name = "@CashUpNumber", DBType = DbType.Int32, Value = pCashUpID } }) : HelperClass.GetDataSet1("SELECT UserID,CashUpNumber,(SELECT SUM(CAST(FloatReceived AS DECIMAL(19,4))) FROM SXCashUps (NOLOCK) WHERE CashUpNumber=T.CashUpNumber),(SELECT SUM(CAST(Total AS DECIMAL(19,4))) FROM SXCashUps (NOLOCK) WHERE CashUpNumber=T.CashUpNumber) FROM SdTransactions T WHERE " + lSql + " GROUP BY CashUpNumber, UserID ORDER BY CashUpNumber", "")).Rows)
                 {
                     // In SQL, SUM over no matching SXCashUps rows yields NULL rather than zero.
                     // How that becomes a decimal is left to SQLObjectGetDecimal.
