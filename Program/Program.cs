@@ -235,7 +235,7 @@ namespace ProgramStart
                 : Cashup.CashupButtonMessage(pUserIDs.Select(U => new Cashup.UsersModel { UserID = U, UserSelected = true }).ToList(), false, pActiveUserID, -1);
             if (string.IsNullOrEmpty(_confirm.MessageText))
             {
-                pOut.WriteLine("Nothing to cash up for this user.");
+                pOut.WriteLine(_confirm.UserIDs.Count == 0 ? "Nothing to cash up." : "The active user may not cash up other users.");
                 return 1;
             }
             pOut.WriteLine(_confirm.MessageText);
@@ -244,7 +244,7 @@ namespace ProgramStart
             foreach (int _userID in _confirm.UserIDs)
             {
                 BelraBex.Structs.ResponseStruct _response = Cashup.CashupButton(_confirm.UserIDs, pActiveUserID, _userID, pCashOnHand);
-                pOut.WriteLine(SdlCache.UserDisplayName(_userID) + ": " + (_response.Result ? _response.MessageText + ", cash-up " + _response.ID : "not cashed up: " + _response.MessageText));
+                pOut.WriteLine(SdlCache.UserDisplayName(_userID) + ": " + (_response.Result ? _response.MessageText + ", cash-up " + _response.ID : "not cashed up: " + (_response.MessageText == "" ? "nothing to cash up" : _response.MessageText)));
                 if (_response.Result) _cashUpIDs.Add(_response.ID);
             }
             if (_cashUpIDs.Count > 1)

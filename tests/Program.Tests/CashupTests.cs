@@ -39,15 +39,17 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void CashUpIsRefusedForOpenTablesAndWithoutTheRight()
+        public void CashUpIsRefusedForOpenTablesWithoutTheRightAndWithNothingOpen()
         {
             var _tables = Run("cashup 1 0 3");
             Assert.Equal(1, _tables.Code);
             Assert.Contains("Cara Barkeeper: not cashed up: Please Close Open tables in pos", _tables.Output);
             var _noRight = Run("cashup 2 0 1");
             Assert.Equal(1, _noRight.Code);
-            Assert.Equal("Nothing to cash up for this user.", Lines(_noRight.Output)[0]);
+            Assert.Equal("The active user may not cash up other users.", Lines(_noRight.Output)[0]);
             Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM SdTransactions WHERE CashUpNumber > 2")));
+            Run("cashup 4 0 4");
+            Assert.Contains("Dan Porter: not cashed up: nothing to cash up", Run("cashup 4 0 4").Output);
         }
 
         [Fact]
