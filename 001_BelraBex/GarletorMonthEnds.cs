@@ -13,9 +13,10 @@ namespace BelraBex
     {
         /// <summary>
         /// The month end pMonthEndID for the accounting export: its close date and debtor, its
-        /// transactions (those of the month end and those of earlier month ends reversed in it, less those
-        /// the day end excluded from month ends) with their GL codes and invoices, and its GRV invoices with their lines. An unknown month end
-        /// gives no rows. The rows are the same for both types; the export applies pType.
+        /// transactions (those of the month end and those of earlier month ends reversed in it, less
+        /// those the day end excluded from month ends) with their GL codes and invoices, and its GRV
+        /// invoices with their lines. An unknown month end gives no rows. The rows are the same for
+        /// both types; the export applies pType.
         /// </summary>
         public static AccountingExportStruct GetAcountingSummaryData(ReportAccountingType pType, int pMonthEndID)
         {

@@ -244,7 +244,7 @@ namespace ProgramStart
             foreach (int _userID in _confirm.UserIDs)
             {
                 BelraBex.Structs.ResponseStruct _response = Cashup.CashupButton(_confirm.UserIDs, pActiveUserID, _userID, pCashOnHand);
-                pOut.WriteLine(SdlCache.UserDisplayName(_userID) + ": " + (_response.Result ? _response.MessageText + ", cash-up " + _response.ID : "not cashed up: " + (_response.MessageText == "" ? "nothing to cash up" : _response.MessageText)));
+                pOut.WriteLine(SdlCache.UserDisplayName(_userID) + ": " + (_response.Result ? _response.MessageText + ", cash-up " + _response.ID : "not cashed up: " + (string.IsNullOrEmpty(_response.MessageText) ? "nothing to cash up" : _response.MessageText)));
                 if (_response.Result) _cashUpIDs.Add(_response.ID);
             }
             if (_cashUpIDs.Count > 1)

@@ -76,9 +76,9 @@ namespace TorteBex.Cashup
         /// in pData.HeaderRows, then float received and short/over read from SXCashUps, then a
         /// summary of every non-zero total, and is converted to a Report at the end.
         /// pIsConsolidated changes the subtitle wording, the date source, the form of the user's name
-        /// and the cash-ups whose float is read. The section and detail rows come from pData in both cases. Each
-        /// getCashUpDate call runs its own query, so building the title and subtitle reads the date
-        /// more than once. Any exception is passed on to the caller.
+        /// and the cash-ups whose float is read. The section and detail rows come from pData in both
+        /// cases. Each getCashUpDate call runs its own query, so building the title and subtitle reads
+        /// the date more than once. Any exception is passed on to the caller.
         /// </summary>
         public Report CashupReportNewView(
             int pUserID,
