@@ -1146,9 +1146,8 @@ namespace BelraBex
 
                 // The new cash-up number is the highest CashUpNumber on any transaction plus one,
                 // worked out inside the same batch as the updates that use it. If the table holds
-                // no cash-up numbers yet, MAX returns NULL, so the variable is NULL and the
-                // UPDATEs write NULL.
-                string _sql = " Declare @LatestCashupID int = (SELECT MAX(T.CashUpNumber + 1) FROM SdTransactions T)";
+                // no cash-up numbers yet, MAX returns NULL and the first number is 1.
+                string _sql = " Declare @LatestCashupID int = (SELECT ISNULL(MAX(T.CashUpNumber), 0) + 1 FROM SdTransactions T)";
                 // This stamps every open transaction for the user with the new number and date.
                 // The WHERE comes from getNewCashupString with TranType.Active, so these are the
                 // user's rows with no CashUpNumber, no Reversed_CashUpNumber and no
@@ -1202,7 +1201,7 @@ namespace BelraBex
 
                 // After a float-controlled cash-up the user's float is set to -1, so the next
                 // cash-up records zero float received unless a new float is set.
-                if (_user.FloatControl)
+                if (_return && _user.FloatControl)
                 {
                     _user.FloatAmount = -1;
                     _user.Save();

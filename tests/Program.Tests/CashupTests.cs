@@ -36,6 +36,9 @@ namespace Program.Tests
             // 10% of the POS sales on tabs 2 and 3 (60 + 40).
             Assert.Equal(10m, Convert.ToDecimal(Scalar("SELECT Amount FROM SdTransactions WHERE ExpenseTypeID=21 AND UserID=1")));
             Assert.Equal("User cashed up: Anna Manager", Scalar("SELECT Description FROM SdActivityLog"));
+            // With no cash-up number on any row yet, the first cash-up is number 1.
+            Scalar("UPDATE SdTransactions SET CashUpNumber=NULL");
+            Assert.Contains("Ben Waiter: User Successfully Cashed Up, cash-up 1", Run("cashup 2 0 2").Output);
         }
 
         [Fact]
