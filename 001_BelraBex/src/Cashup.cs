@@ -2657,7 +2657,7 @@ namespace BelraBex
                 // Balance = revenue + payments + payouts + gratuities - all posted amounts. Posted
                 // sales, expenses and gratuities are part of the revenue and gratuity totals
                 // (merged in above), so subtracting them leaves only the amounts settled on the
-                // spot. Posted payments were never added to the payments total.
+                // spot. Posted payments are in the payments total too: its queries take posted rows.
                 _tmpTotal = _reportTotals.TotalRevenue + _reportTotals.totalPayment
                                        + mDisplayItems.Payout.TotalAmount
                                        + mDisplayItems.Gratuities.TotalAmount

@@ -536,8 +536,8 @@ namespace SharedUtils
             vListItem.ForeColor = Color.White;
             vListItem.BackColor = Color.Blue;
 
-            // All payment types are fetched together, posted only. These amounts are not part of
-            // vTotalPayment.
+            // All payment types are fetched together, posted only. These amounts are part of
+            // vTotalPayment too, whose payment queries take posted rows as well.
             DataModel vPostPayment = getPaymentDataForCashUpView(pUserID, pCashUpID, true, paymentTranType.AllPayments, pIsConsolidated);
             mDisplayItems.PostedPayments = vPostPayment;
             vActuals.TotalPostedPayments = vPostPayment.TotalAmount;

@@ -567,14 +567,13 @@ namespace SharedUtils
                         {
                             ////get main item
                             cashupItem = lvi;
-                            // An empty first column is left as is. An empty header therefore stays
-                            // unmarked and is collapsed on every selection.
-                            if (!String.IsNullOrEmpty(cashupItem.SubItems[0].Text))
+                            // Only a leading "-" is turned back into "+". A detail row (two
+                            // leading spaces) or an empty header is left as is.
+                            if (cashupItem.SubItems[0].Text.StartsWith("-"))
                             {
                                 // The "-" to "+" change is made on the shared ListViewItem, so the
                                 // header shows as collapsed and expands on its next selection.
-                                // Every "-" in the text is replaced, not only the leading one.
-                                cashupItem.SubItems[0].Text = cashupItem.SubItems[0].Text.Replace("-", "+");
+                                cashupItem.SubItems[0].Text = "+" + cashupItem.SubItems[0].Text.Substring(1);
                             }
 
                             // Only the header is added on collapse. Its detail rows are removed by
