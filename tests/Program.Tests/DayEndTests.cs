@@ -26,6 +26,8 @@ namespace Program.Tests
             Assert.Equal(new object[] { 1.0, -60.0, 0.0, -60.0 }, cells(_payout[0], 2, 5));
             Assert.Equal(new object[] { 1.0, 80.0, 0.0, 80.0 }, cells(_payout[1], 2, 5));
             Assert.Equal(-250.0, rows(_sheet, 1, "Total Receipts")[0].Cell(5).GetDouble());
+            // The cash and transfer receipts' balance, before the first other receipt.
+            Assert.Equal(new object[] { -200.0, "Credit Card" }, new object[] { row(_sheet, 3, "Cash Balance").Cell(5).GetDouble(), row(_sheet, 3, "Cash Balance").RowBelow().Cell(1).GetString() });
             Assert.Equal(-140.0, rows(_sheet, 10, "Cash Total").Last().Cell(12).GetDouble());
             Assert.Equal(-60.0, row(_sheet, 10, "Cash Balance").Cell(12).GetDouble());
             Assert.Equal(new object[] { -75.65, 15.65, -60.0 }, cells(row(_sheet, 9, "Day End Total"), 10, 12));

@@ -675,12 +675,13 @@ namespace TorteBex.Day_End
                         // of 500 with reversals summing 50 gives 500 + (-50) = 450.
                         dAmount = Utils.SQLObjectGetDecimal(dr[2]) + Utils.SQLObjectGetDecimal(dr[3]);
 
-                        //Cash Total
+                        //Cash Total: cash rows, as in the detailed pass. Receipts are negative, so
+                        // any cash taken shows the balance.
                         if (Utils.SQLObjectGetId(dr[4]) == (int)BelraBex.Enums.PaymentTypes.AccountsTransfer)
-                            dCashTotal += dAmount;
-                        else if (Utils.SQLObjectGetId(dr[4]) == (int)BelraBex.Enums.PaymentTypes.Cash)
                             dPayoutTotal += dAmount;
-                        else if (cashTotalWritten == false && dCashTotal > 0)
+                        else if (Utils.SQLObjectGetId(dr[4]) == (int)BelraBex.Enums.PaymentTypes.Cash)
+                            dCashTotal += dAmount;
+                        else if (cashTotalWritten == false && dCashTotal != 0)
                         {
                             cashTotalWritten = true;
 
