@@ -28,6 +28,12 @@ namespace Program.Tests
             Assert.Equal(new[] { "8002", text(4, 10, 0), text(4, 8, 16), "Cara", "", "", "", "", "POS", "Bluebird Tours", "45", "0", "-45", "0" }, Cells(_sheet, 10, 1, 14));
             Assert.Equal(new[] { "Total", "3105", "-100", "-2045", "960" }, Cells(_sheet, 11, 1, 1).Concat(Cells(_sheet, 11, 11, 14)));
             Assert.Equal("", _sheet.Cell(12, 1).GetString());
+            // Asked again of the same instance, the report starts at the top of its new sheet.
+            var _details = new TorteBex.Invoices.InvoiceDetails();
+            _details.GetInvoiceDetailsReport(new DateTime(2026, 4, 1), new DateTime(2026, 4, 9), 1);
+            string _again = Path.Combine(TempDir, "again.xlsx");
+            _details.GetInvoiceDetailsReport(new DateTime(2026, 4, 1), new DateTime(2026, 4, 9), 1).SaveAs(_again);
+            Assert.Equal("Inv. No.", new ClosedXML.Excel.XLWorkbook(_again).Worksheet(1).Cell(8, 1).GetString());
         }
 
         [Fact]

@@ -14,8 +14,8 @@ namespace TorteBex.Cashup
 
     /// <summary>
     /// Lays a cash-up out on a ClosedXML sheet one row at a time and then turns the sheet into a
-    /// printable Report. mRow and mCol are the write position. mRow only moves down and keeps its
-    /// value between calls on the same instance. mCol is set back to 1 at the start of each row and
+    /// printable Report. mRow and mCol are the write position. mRow only moves down, from row 1 of
+    /// each call's new sheet. mCol is set back to 1 at the start of each row and
     /// advanced by post-increment as each cell is written.
     /// </summary>
     public class CashUpNewReport
@@ -94,6 +94,7 @@ namespace TorteBex.Cashup
                     new ClosedXML("Cash Up " + pCashUpID.ToString() + " - " +
                                   getCashUpDate(pCashUpID, pIsConsolidated).ToShortDateString() + " - " +
                                   GarletorCache.UserDisplayName(pUserID));
+                this.mRow = 1;
 
                 List<string> lSubTitle;
                 if (!pIsConsolidated)
@@ -124,8 +125,7 @@ namespace TorteBex.Cashup
                 // thirteen, padding with empty strings. Total and summary rows put their label in
                 // column 8 and their value in column 9. The colour calls use 8 and 9 as literal
                 // numbers, so inserting or moving a column means changing those literals as well
-                // as the header, alignment and width lists. The header goes on whatever row mRow
-                // holds, which is 1 on a new instance.
+                // as the header, alignment and width lists. The header goes on row 1.
                 this.mCol = 1;
                 // Column formats are set before any values are written, so cells filled later in
                 // those columns take them up. Capture date gets date and time, effective and bank
@@ -1684,7 +1684,7 @@ namespace TorteBex.Cashup
         #region Fields
 
         /// <summary>
-        /// mRow starts at 1, so on a new instance the header fills row 1 and the first section
+        /// mRow starts at 1 on each new sheet, so the header fills row 1 and the first section
         /// begins on row 2.
         /// </summary>
         private int mRow = 1;

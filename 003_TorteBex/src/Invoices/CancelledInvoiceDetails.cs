@@ -12,8 +12,8 @@ using DatabaseHandlers;
 namespace TorteBex.Invoices
 {
     /// <summary>
-    /// Builds the cancelled-invoice spreadsheet. mRow and mCol live on the instance and are never
-    /// reset to 1 between calls, so each report should use a new instance.
+    /// Builds the cancelled-invoice spreadsheet. mRow and mCol live on the instance; each report
+    /// starts them again at 1.
     /// </summary>
     public class CancelledInvoiceDetails
     {
@@ -27,6 +27,7 @@ namespace TorteBex.Invoices
         public Report GetCancelledInvoiceDetailsReport(DateTime pStartDate, DateTime pEndDate, int pByDate)
         {
             this.mExcelView = new ClosedXML("Cancelled Invoice Details");
+            this.mRow = 1;
 
             List<string> hInfoList = new List<string>
                                          {

@@ -12,8 +12,8 @@ using DatabaseHandlers;
 namespace TorteBex.Invoices
 {
     /// <summary>
-    /// Builds the credit-note spreadsheet. Its row and column counters are instance state, so each
-    /// report needs a new instance.
+    /// Builds the credit-note spreadsheet. Its row and column counters are instance state, started
+    /// again at 1 by each report.
     /// </summary>
     public class CreditNoteDetails
     {
@@ -26,6 +26,7 @@ namespace TorteBex.Invoices
         public Report GetCreditNotesDetailsReport(DateTime pStartDate, DateTime pEndDate)
         {
             mExcelView = new ClosedXML("Credit Notes");
+            this.mCol = this.mRow = 1;
 
             // The dates are stored for getCreditNotes, which uses them as given, with no widening
             // to whole days. An end date at midnight leaves out the rest of that day.

@@ -41,6 +41,7 @@ namespace TorteBex.Invoices
         {
             // A new sheet is made on every call, so earlier reports are not added to.
             mExcelView = new ClosedXML("Invoice Details");
+            mRow = 1;
 
             var information = new System.Collections.Generic.List<string>()
             {

@@ -11,8 +11,7 @@ namespace TorteBex.Transactions
 {
     /// <summary>
     /// Builds the report by writing rows into one worksheet. mRow and mCol are shared cursors
-    /// advanced by each section. A new instance is needed per report because mRow is never reset to
-    /// 1.
+    /// advanced by each section. Each report starts them again on a new sheet.
     /// </summary>
     public class SummarisedByProdType
     {
@@ -28,6 +27,7 @@ namespace TorteBex.Transactions
         public Report GetSummarisedByProdTypeReport(DateTime pStartDate, DateTime pEndDate, bool pMainCategory)
         {
             mExcelView = new ClosedXML("Departmental Summarised by Product Type");
+            mRow = 1;
             mStartDate = pStartDate;
             mEndDate = pEndDate;
 

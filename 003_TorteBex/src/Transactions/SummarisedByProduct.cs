@@ -29,8 +29,8 @@ namespace TorteBex.Transactions
         private bool mIsByBankDate = false;
         /// <summary>
         /// Sheet cursor, 1-based. Every print method leaves mCol at 1 or resets it before writing.
-        /// mRow only grows, and nothing here resets it, so each call of
-        /// GetSummarisedByProductReport continues below any rows already written.
+        /// mRow only grows within a report; each call of GetSummarisedByProductReport starts it
+        /// again at 1 on its new sheet.
         /// </summary>
         private int mCol = 1;
         private int mRow = 1;
@@ -47,6 +47,7 @@ namespace TorteBex.Transactions
         public Report GetSummarisedByProductReport(DateTime pStartDate, DateTime pEndDate)
         {
             mExcelView = new ClosedXML("Income per Product Type");
+            mRow = 1;
             mStartDate = pStartDate;
             mEndDate = pEndDate;
 
