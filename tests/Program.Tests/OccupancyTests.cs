@@ -71,6 +71,11 @@ namespace Program.Tests
             // The closed room is not counted; 5 March has no counted stay, so its capacity stays whole.
             Assert.Equal((3, 6, 7, 14, 2500m), (_doubles.TotalRooms, _doubles.TotalBeds, _doubles.RoomNights, _doubles.BedNights, _doubles.AccValue));
             Assert.Equal((35m, 35m), (_doubles.RoomOcc, _doubles.BedOcc));
+            // With product selection on and no single room, the types limit the capacity as well.
+            _filters = none();
+            _filters.ProductTypes.Add(new TypeStruct { TypeID = 1 });
+            OccupancyGraph.OccGraphStruct _chosen = occupancy(_filters);
+            Assert.Equal((3, 6, 7, 35m), (_chosen.TotalRooms, _chosen.TotalBeds, _chosen.RoomNights, _chosen.RoomOcc));
         }
 
         [Fact]

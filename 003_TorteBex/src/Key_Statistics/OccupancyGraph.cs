@@ -503,6 +503,12 @@ namespace TorteBex.Key_Statistics
 										continue;
 									}
 								}
+								// Without a single room, the product types limit the rooms as they
+								// limit the queries; an empty list sets no limit.
+								else if (pProductTypes.Count > 0 && pProductTypes.Find(PT => PT.TypeID == P.ProductTypeID).TypeID <= 0)
+								{
+									continue;
+								}
 							}
 							else
 							{
@@ -750,8 +756,8 @@ namespace TorteBex.Key_Statistics
 			mExcelView.setCellValue(mRow, mCol++, mChild1);
 			mExcelView.setCellValue(mRow, mCol++, mChild2);
 			mExcelView.setCellValue(mRow, mCol++, mChild3);
-			mExcelView.setCellValue(mRow, mCol++, (mRooms / mMaxRooms1 * 100).ToString("0.00"));
-			mExcelView.setCellValue(mRow, mCol++, (mFree / mMaxPax1 * 100).ToString("0.00"));
+			mExcelView.setCellValue(mRow, mCol++, (mRooms / (mMaxRooms1 == 0 ? 1 : mMaxRooms1) * 100).ToString("0.00"));
+			mExcelView.setCellValue(mRow, mCol++, (mFree / (mMaxPax1 == 0 ? 1 : mMaxPax1) * 100).ToString("0.00"));
 			mExcelView.setCellValue(mRow++, mCol, mAccVal.ToString("0.00"));
 		}
 
