@@ -106,6 +106,11 @@ namespace Program.Tests
             Assert.Equal(new[] { "11014", "11009", "11010", "11018" }, logRows(_account).Select(R => R.Cell(1).GetString()));
             Assert.All(logRows(_account), R => Assert.Equal("Coastal Tours", R.Cell(8).GetString()));
             Assert.Equal(new object[] { 300m, -1150m, 0m }, totals(_account));
+
+            // A row with no code keeps its comment and account under their headers.
+            Scalar("INSERT INTO SdTransactions (TransactionID, DateCreated, DateEffective, Quantity, Amount, Tax1, AccountID, Comments) VALUES (11019, '2026-07-20 10:00:00', '2026-07-20 10:00:00', 1, 0, 0, 11001, 'Rate note')");
+            IXLRow _note = logRows(Report("transactions-log 2026-07-20 2026-07-21 11001")).Single();
+            Assert.Equal(new[] { "", "Rate note", "", "Coastal Tours" }, new[] { 5, 6, 7, 8 }.Select(C => _note.Cell(C).GetString()));
         }
 
         [Fact]

@@ -139,25 +139,26 @@ namespace TorteBex.Transactions
                     mExcelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetDateTime(vRow[2]).ToString("dd/MM/yyyy")); // Effective
                     mExcelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetDateTime(vRow[3]).ToString("dd/MM/yyyy")); // Bank Date
 
-                    // Product, levy, payment type and expense type all share the Code column; each
-                    // non-empty name advances the column, so a row carrying more than one name
-                    // shifts every later cell of that row to the right.
+                    // Product, levy, payment type and expense type all share the Code column: each
+                    // non-empty name is written there, and the column advances once, so the later
+                    // cells stay under their headers.
                     if (Utils.SQLObjectGetString(vRow[4]) != "")
                     {
-                        mExcelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetString(vRow[4]));
+                        mExcelView.setCellValue(mRow, mCol, Utils.SQLObjectGetString(vRow[4]));
                     }
                     if (Utils.SQLObjectGetString(vRow[5]) != "")
                     {
-                        mExcelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetString(vRow[5]));
+                        mExcelView.setCellValue(mRow, mCol, Utils.SQLObjectGetString(vRow[5]));
                     }
                     if (Utils.SQLObjectGetString(vRow[6]) != "")
                     {
-                        mExcelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetString(vRow[6]));
+                        mExcelView.setCellValue(mRow, mCol, Utils.SQLObjectGetString(vRow[6]));
                     }
                     if (Utils.SQLObjectGetString(vRow[7]) != "")
                     {
-                        mExcelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetString(vRow[7]));
+                        mExcelView.setCellValue(mRow, mCol, Utils.SQLObjectGetString(vRow[7]));
                     }
+                    mCol++;
 
                     mExcelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetString(vRow[8])); // Comment
                     // An id of -1 stands for no folio, shown as an empty cell instead of the
