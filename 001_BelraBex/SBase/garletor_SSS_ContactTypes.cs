@@ -12,6 +12,9 @@ namespace SBase
         Ti_TourOperator = 5,
         Company = 6,
         Other = 7,
-        PCO = 8
+        PCO = 8,
+        Supplier = 9,
+        InternetChannel = 10,
+        Reservation = 11
     }
 }

@@ -1,6 +1,6 @@
 -- Made-up seed data of the contacts report and the deposits close report (issue 12): August 2026, ids 12000-12999.
 INSERT INTO GarletorContactTypes (ContactTypeID, Name) VALUES (1, 'Customer'), (2, 'Employee'), (3, 'Travel agent'), (4, 'Tour operator'),
- (5, 'Int. tour operator'), (6, 'Company'), (7, 'Other'), (8, 'PCO');
+ (5, 'Int. tour operator'), (6, 'Company'), (7, 'Other'), (8, 'PCO'), (9, 'Supplier'), (10, 'Internet channel'), (11, 'Reservation');
 INSERT INTO SlCountries (CountryID, Name) VALUES (12001, 'South Africa'), (12002, 'Germany'), (12003, 'United Kingdom');
 INSERT INTO SdAccounts (AccountID, Name) VALUES (12001, 'Sunset Travel'), (12002, 'Fox Consulting');
 

@@ -34,6 +34,9 @@ namespace Program.Tests
                                  "Customer", "South Africa", "", "Cape Town", "", "1", "01/08/2026", "", "" }, Cells(_sheet, 10, 1, 22));
             // Anna's no-show is not a visit.
             Assert.Equal("1", _sheet.Cell(9, 19).GetString());
+            // The supplier box alone lists the suppliers alone.
+            Scalar("INSERT INTO SdContacts (ContactID, TitleID, Firstname, Lastname, ContactTypeID, IsActive) VALUES (12007, 1, 'Olaf', 'Stone', 9, 1)");
+            Assert.Equal(new[] { "Olaf" }, contacts(Report("contacts 2026-08-01 2026-08-31 1 SupplierCheckBox=true")));
         }
 
         [Fact]

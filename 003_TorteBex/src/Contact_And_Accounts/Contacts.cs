@@ -50,10 +50,11 @@ namespace TorteBex.Contact_And_Accounts
         /// </summary>
         public Report GetContactsReport(DateTime pStartDate, DateTime pEndDate, int pActiveVenueID, ContactReportModel pParams)
         {
-            // Each call starts a new workbook at row 1, column 1. Formatting is set up before any
-            // rows are written.
+            // Each call starts a new workbook at row 1, column 1, with its own description lines.
+            // Formatting is set up before any rows are written.
             mExcelView = new ClosedXML("Contacts");
             mCol = mRow = 1;
+            description = new List<String>();
             if (pParams.ArrivalRadioButton || pParams.DepartureRadioButton)
             {
                 mStartDate = pStartDate.Date;
@@ -74,9 +75,9 @@ namespace TorteBex.Contact_And_Accounts
             string joinStr = "";
 
             // Always leaves out ContactID 1 and any contact whose last name is 'Out of Service',
-            // whatever the other filters are.
+            // whatever the other filters are. A contact without a last name stays.
             whereStr = " AND " + BelraBex.GarletorCache.GetSharedTableName("SdContacts") + ".ContactID != " + 1.ToString() +
-                    " AND " + BelraBex.GarletorCache.GetSharedTableName("SdContacts") + ".Lastname != 'Out of Service'";
+                    " AND ISNULL(" + BelraBex.GarletorCache.GetSharedTableName("SdContacts") + ".Lastname, '') != 'Out of Service'";
             
             if (pParams.ArrivalRadioButton || pParams.DepartureRadioButton)
             {
@@ -131,7 +132,8 @@ namespace TorteBex.Contact_And_Accounts
             // Type exclusions apply only when at least one type box is ticked. With none ticked,
             // every contact type is listed. When some are ticked, each unticked type is removed
             // with a separate <> test.
-            if (pParams.CustomerCheckBox || pParams.EmployeeCheckBox || pParams.TravelAgentCheckBox || pParams.TourOperatorCheckBox || pParams.IntTourOperatorCheckBox || pParams.CompanyCheckBox || pParams.OtherCheckBox || pParams.PCOCheckBox)
+            if (pParams.CustomerCheckBox || pParams.EmployeeCheckBox || pParams.TravelAgentCheckBox || pParams.TourOperatorCheckBox || pParams.IntTourOperatorCheckBox || pParams.CompanyCheckBox || pParams.OtherCheckBox || pParams.PCOCheckBox
+                || pParams.SupplierCheckBox || pParams.InternetChannelCheckBox || pParams.ReservationCheckBox)
             {
                 if (!pParams.CustomerCheckBox)
                 {
@@ -164,6 +166,18 @@ namespace TorteBex.Contact_And_Accounts
                 if (!pParams.PCOCheckBox)
                 {
                     whereStr += " AND " + BelraBex.GarletorCache.GetSharedTableName("SdContacts") + ".ContactTypeID <> " + Convert.ToInt32(SBase.garletor_SSS_ContactTypes.PCO).ToString();
+                }
+                if (!pParams.SupplierCheckBox)
+                {
+                    whereStr += " AND " + BelraBex.GarletorCache.GetSharedTableName("SdContacts") + ".ContactTypeID <> " + Convert.ToInt32(SBase.garletor_SSS_ContactTypes.Supplier).ToString();
+                }
+                if (!pParams.InternetChannelCheckBox)
+                {
+                    whereStr += " AND " + BelraBex.GarletorCache.GetSharedTableName("SdContacts") + ".ContactTypeID <> " + Convert.ToInt32(SBase.garletor_SSS_ContactTypes.InternetChannel).ToString();
+                }
+                if (!pParams.ReservationCheckBox)
+                {
+                    whereStr += " AND " + BelraBex.GarletorCache.GetSharedTableName("SdContacts") + ".ContactTypeID <> " + Convert.ToInt32(SBase.garletor_SSS_ContactTypes.Reservation).ToString();
                 }
             }
             // The date overload must be used whenever the WHERE holds @StartDate or @EndDate.
