@@ -20,9 +20,9 @@ INSERT INTO SdReservations (ReservationID, Conf_ReservationID, IsConference, IsC
  (9041, 9004, 0, 1, 1, 3, 9003, NULL, NULL, 0, 9001, 9001, 1, '2026-05-05 10:00:00', '2026-05-05 12:00:00', NULL, NULL, NULL),
  (9005, 9005, 1, 0, 0, 5, NULL, 'Gala Dinner', 9001, 200, 9002, NULL, 3, '2026-05-12 19:00:00', '2026-05-12 23:00:00', '2026-05-01 09:00:00', 'Client withdrew', NULL),
  (9007, 9007, 1, 0, 0, 4, NULL, 'Product Launch', 9001, 40, NULL, NULL, NULL, '2026-05-28 11:00:00', '2026-05-28 14:00:00', '2026-05-20 16:00:00', 'Budget cut', NULL),
--- The hall out of service (a cancelled room booking); its line names the room.
- (9006, 9006, 0, 1, 1, 5, NULL, 'Out of service', NULL, 0, NULL, NULL, 4, '2026-05-12 07:00:00', '2026-05-13 18:00:00', NULL, NULL, 'Floor sanding'),
- (9061, 9006, 0, 1, 1, 5, 9001, 'Out of service', NULL, 0, NULL, NULL, 4, NULL, NULL, NULL, NULL, NULL);
+-- The hall out of service: the cancelled booking 9061 of the room, a line of the cancelled entry 9006 (April).
+ (9006, 9006, 1, 0, 0, 5, NULL, 'Out of service', NULL, 0, NULL, NULL, 4, '2026-04-30 07:00:00', '2026-04-30 18:00:00', NULL, NULL, NULL),
+ (9061, 9006, 0, 1, 1, 5, 9001, 'Out of service', NULL, 0, NULL, NULL, 4, '2026-05-12 07:00:00', '2026-05-13 18:00:00', NULL, NULL, 'Floor sanding');
 -- Charges on the functions: 9001 1000 + 200 (a projector charge and its reversal cancel out, a payment is no charge), 9002 850.50, 9004 400.
 INSERT INTO SdTransactions (TransactionID, Conf_ReservationID, ProductID, PaymentTypeID, Quantity, Amount, Cancel_TransactionID, DateCreated, DateEffective, Comments) VALUES
  (9001, 9001, 9001, NULL, 1, 1000, NULL, '2026-05-10 09:00:00', '2026-05-10 09:00:00', 'Hall'),

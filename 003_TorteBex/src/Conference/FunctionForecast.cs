@@ -187,11 +187,11 @@ namespace TorteBex.Conference
                     // Reuses the whereStr variable to hold a full query that finds cancelled
                     // conference-room bookings in the range, listed as out-of-service rooms.
                     // Columns are ordered to line up with the same indexes as the procedure
-                    // output.
+                    // output. The venue is the room booked on the row itself.
                     whereStr = "SELECT R.DateArrival,R.Conf_ReservationID,R.Adults,R.ContactID,R.Other_AccountID,R.Responsible_UserID,R.ReservationStatusID,R.CancelReason,R.GroupName,"
                         + "(SELECT Name FROM GarletorConferenceTypes WHERE GarletorConferenceTypes.ConferenceTypeID = R.ConferenceTypeID),"
                         + "R.Remarks,"
-                        + "(SELECT prod.Name FROM GarletorProducts AS prod WHERE prod.ProductID IN (SELECT p.ProductID FROM SdReservations AS p WHERE p.IsConference =  " + DatabaseHandler.SQLBoolean(false) + " AND p.IsConfRoom =  " + DatabaseHandler.SQLBoolean(true) + " AND p.Conf_ReservationID = R.ReservationID)),"
+                        + "(SELECT prod.Name FROM GarletorProducts AS prod WHERE prod.ProductID = R.ProductID),"
                         + "R.CancelDate "
                         + "FROM SdReservations R WHERE R.ReservationStatusID =" + ((int)ReservationStatuss.CANCELLED).ToString() + " AND R.IsConfRoom = " + DatabaseHandler.SQLBoolean(true)
                         + " AND R.DateArrival >= @DateArrivalStart AND R.DateArrival <= @DateArrivalEnd";
@@ -217,7 +217,7 @@ namespace TorteBex.Conference
                         company = BelraBex.GarletorAccount.GetName(Utils.SQLObjectGetId(r[4]));
                         if (mSelectedStatus == 1)
                         {
-                            mExcelView.setCellValue(mRow, 1, Utils.SQLObjectGetDateTime(r[0]).ToString()); // DateArrival
+                            mExcelView.setCellValue(mRow, 1, Utils.SQLObjectGetDateTime(r[0])); // DateArrival
                             mExcelView.setCellValue(mRow, 3, reservationid); // RefNo.
                             mExcelView.setCellValue(mRow, 4, Utils.SQLObjectGetString(r[8]) == "" ? "Unknown" : Utils.SQLObjectGetString(r[8])); // Function Name
                             mExcelView.setCellValue(mRow, 5, Utils.SQLObjectGetString(r[11])); // Venue
@@ -236,11 +236,11 @@ namespace TorteBex.Conference
 
                             // Column 12 holds DateDepart in the status 1 query and is written as
                             // the end date.
-                            mExcelView.setCellValue(mRow, 2, Utils.SQLObjectGetDateTime(r[12]).ToString());//DateExit
+                            mExcelView.setCellValue(mRow, 2, Utils.SQLObjectGetDateTime(r[12]));//DateExit
                         }
                         else
                         {
-                            mExcelView.setCellValue(mRow, 1, Utils.SQLObjectGetDateTime(r[0]).ToString()); // DateArrival
+                            mExcelView.setCellValue(mRow, 1, Utils.SQLObjectGetDateTime(r[0])); // DateArrival
                             mExcelView.setCellValue(mRow, 2, reservationid); // RefNo.
                             mExcelView.setCellValue(mRow, 3, Utils.SQLObjectGetString(r[8]) == "" ? "Unknown" : Utils.SQLObjectGetString(r[8])); // Function Name
                             mExcelView.setCellValue(mRow, 4, Utils.SQLObjectGetString(r[9]) == "" ? "Unspecified" : Utils.SQLObjectGetString(r[9])); // Function Type;
