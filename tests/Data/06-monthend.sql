@@ -6,6 +6,9 @@ INSERT INTO SdlExpenseTypes (ExpenseTypeID, Name, Description) VALUES (6000, 'St
 INSERT INTO SdlPaymentTypes (PaymentTypeID, Name, Description) VALUES (6000, 'Card', 'Card machine');
 INSERT INTO GarletorGLCodes (GLCodeID, GLAccount, Description, ProductID, ExpenseTypeID, PaymentTypeID) VALUES (6000, '1000', 'Food sales', 6000, NULL, NULL),
  (6001, '1000', 'Food sales', 6001, NULL, NULL), (6002, '5000', 'Staff meals', NULL, 6000, NULL), (6003, '8400', 'Bank', NULL, NULL, 6000), (6004, '8400', 'Bank', NULL, NULL, 20);
+-- A bed levy at 15 % and a credit note (expense type 24) giving it back, both on GL 2200.
+INSERT INTO SdlLevies (LevyID, Name, Description) VALUES (6000, 'Bed levy', 'Bed levy');
+INSERT INTO GarletorGLCodes (GLCodeID, GLAccount, Description, LevyID, ExpenseTypeID) VALUES (6005, '2200', 'Levies', 6000, NULL), (6006, '2200', 'Levies', NULL, 24);
 INSERT INTO SdAccounts (AccountID, Name) VALUES (6000, 'Fresh Foods'), (6001, 'Clean Co');
 INSERT INTO SdReservations (ReservationID, ReservationStatusID, DateArrival, DateCreated) VALUES (6000, 1, '2026-02-28 14:00:00', '2026-02-09 10:00:00');
 
@@ -24,6 +27,8 @@ INSERT INTO SdTransactions (TransactionID, DateCreated, DateEffective, BankDate,
 -- 6010: a duplicated cancel the day end zeroed and excluded from month ends.
 INSERT INTO SdTransactions (TransactionID, DateCreated, DateEffective, ProductID, Amount, Tax1, TaxPercentage, MonthEndID, ExcludeMonthEnds, Comments) VALUES
  (6010, '2026-02-12 13:00:00', '2026-02-12 13:00:00', 6001, 0, 0, 0, 6000, 1, 'Bread');
+INSERT INTO SdTransactions (TransactionID, DateCreated, DateEffective, LevyID, ExpenseTypeID, Amount, Tax1, TaxPercentage, MonthEndID, Comments) VALUES
+ (6011, '2026-02-14 10:00:00', '2026-02-14 10:00:00', 6000, NULL, 23, 3, 15, 6000, 'Bed levy'), (6012, '2026-02-14 11:00:00', '2026-02-14 11:00:00', NULL, 24, -23, 0, 0, 6000, 'Levy credited');
 
 -- GRV invoices of 6000: Fresh Foods (taxed and zero-rated stock, delivery fee, discount) and Clean Co (a general expense); 6002 is of 6001.
 INSERT INTO SdGRVInvoices (GRVInvoiceID, SupplierID, MonthEndID, Amount, DeliveryFee, Discount) VALUES (6000, 6000, 6000, 136, 25, -10), (6001, 6001, 6000, 115, 0, 0), (6002, 6000, 6001, 30, 30, 0);

@@ -38,6 +38,11 @@ namespace Program.Tests
                 // The zeroed duplicate cancel 6010 is not listed.
                 "*CASH01|1000|Food sales||50.00|0.00|50.00|0.00|",
                 ">  CASH01|1000|Food sales||50.00|0.00|50.00|0.00|",
+                // A levy at 15 % and the credit note giving it back share GL 2200: each keeps its heading and line.
+                "*CASH01|2200|Levies||20.00|3.00|23.00|15.00|",
+                ">  CASH01|2200|Levies||20.00|3.00|23.00|15.00|",
+                "*CASH01|2200|Levies||||-23.00||",
+                ">  CASH01|2200|Levies||||-23.00||",
                 "*CASH01|5000|Staff meals||||-40.00||",
                 ">  CASH01|5000|Staff meals||||-40.00||",
                 // Payments received (6009 on the close day after the close as well), payments made (payout without invoice) and the deposit for 28 Feb, all on GL 8400.

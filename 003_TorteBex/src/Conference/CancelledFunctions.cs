@@ -125,7 +125,7 @@ namespace TorteBex.Conference
                         booker = BelraBex.GarletorContact.GetNameSurname(Utils.SQLObjectGetId(r[3]));
                         company = BelraBex.GarletorAccount.GetName(Utils.SQLObjectGetId(r[4]));
 
-                        mExcelView.setCellValue(mRow, 1, Utils.SQLObjectGetDateTime(r[0])); // DateArrival, shown in the column's date format
+                        mExcelView.setCellValue(mRow, 1, Utils.SQLObjectGetDateTime(r[0])); // DateArrival
                         mExcelView.setCellValue(mRow, 2, reservationid); // RefNo.
                         // An empty name or type shows the fallback text.
                         mExcelView.setCellValue(mRow, 3, Utils.SQLObjectGetString(r[8]) == "" ? "Unknown" : Utils.SQLObjectGetString(r[8])); // Function Name

@@ -326,14 +326,15 @@ excelview, ExportArea, new List<string>(), outErrs, DateTime.Now, DateTime.Now, 
                                             {
                                                 // In Management mode an invoiced transaction is
                                                 // skipped when its sales flag matches the section
-                                                // but its expense flag does not. Such a transaction
-                                                // is never turned into a detail line in this branch.
+                                                // but its expense flag does not. Otherwise it goes
+                                                // on to the branches below like any other.
                                                 if (mReportData.Transactions[t].InvoiceID > 0 && mAccountingType == ReportAccountingType.Management)
                                                 {
                                                     if (!tag.IsPaymentMade && tag.IsSalesSection == isSales(mReportData.Transactions[t], pMonthEndID) && tag.IsExpenseSection != isExpense(mReportData.Transactions[t], pMonthEndID))
                                                         continue;
                                                 }
-                                                else if (mReportData.Transactions[t].PaymentTypeID > 0)
+
+                                                if (mReportData.Transactions[t].PaymentTypeID > 0)
                                                 {
                                                     if (tag.IsPayment)
                                                     {
@@ -518,7 +519,7 @@ excelview, ExportArea, new List<string>(), outErrs, DateTime.Now, DateTime.Now, 
                                                         }
                                                     }
                                                 }
-                                                else if (mReportData.Transactions[t].TaxPercentage == tag.TaxPercentage)
+                                                else if (!tag.IsPayment && !tag.IsExpense && mReportData.Transactions[t].TaxPercentage == tag.TaxPercentage)
                                                 {
                                                     folio = string.Empty;
 
@@ -640,13 +641,19 @@ excelview, ExportArea, new List<string>(), outErrs, DateTime.Now, DateTime.Now, 
                     }
                     else
                     {
-                        // A detail row with pItem's GL code is kept only if its deposit,
-                        // ExcludeOthers or payment-made flags show it belongs to a different
-                        // heading. Otherwise it is dropped here, because its heading is producing
-                        // fresh detail lines.
+                        // A detail row with pItem's GL code is kept only if its kind (payment or
+                        // expense), deposit, ExcludeOthers or payment-made flags show it belongs to
+                        // a different heading. Otherwise it is dropped here, because its heading is
+                        // producing fresh detail lines.
                         if (lLineItem.GLCode != null && pItem.GLCode != null && lLineItem.GLCode == pItem.GLCode &&
                             (LItemTag.IsDeposit || LItemTag.isPayment || LItemTag.IsPayment || LItemTag.IsExpense))
                         {
+                            if (tag.IsPayment != LItemTag.IsPayment || tag.IsExpense != LItemTag.IsExpense)
+                            {
+                                pItems.Add(lLineItem);
+                                continue;
+                            }
+
                             if (tag.IsPayment && LItemTag.IsPayment && LItemTag.IsDeposit != tag.IsDeposit)
                             {
                                 pItems.Add(lLineItem);
@@ -689,7 +696,7 @@ excelview, ExportArea, new List<string>(), outErrs, DateTime.Now, DateTime.Now, 
             if (itemTag.GLCode != tag.GLCode)
                 return false;
 
-            if (pItem.TaxPercentage != null && !string.IsNullOrEmpty(pItem.TaxPercentage) || pRowItem.TaxPercentage != null && !string.IsNullOrEmpty(pItem.TaxPercentage))
+            if (pItem.TaxPercentage != null && !string.IsNullOrEmpty(pItem.TaxPercentage) || pRowItem.TaxPercentage != null && !string.IsNullOrEmpty(pRowItem.TaxPercentage))
             {
                 if ((pItem.TaxPercentage != null && !string.IsNullOrEmpty(pItem.TaxPercentage) || pRowItem.TaxPercentage == null && string.IsNullOrEmpty(pItem.TaxPercentage) ||
                     pRowItem.TaxPercentage != "0.00") &&
