@@ -133,10 +133,9 @@ namespace TorteBex.Reservations
 			param = new DBParam();
 			param.Name = "@DateCreated";
 			param.DBType = DbType.DateTime;
-			// The end bound is midnight after the chosen end day, so that whole day is included.
-			// For example, an end date of 10/05 14:30 gives 11/05 00:00. Because the comparison is
-			// <=, a reservation created at exactly that midnight is also included.
-			param.Value = pEndDate.Date.AddDays(1).Date;
+			// The end bound is the last second of the chosen end day, so that whole day is included.
+			// For example, an end date of 10/05 14:30 gives 10/05 23:59:59.
+			param.Value = pEndDate.Date.AddDays(1).AddSeconds(-1);
 			parms.Add(param);
 
 			DataTable table = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(sql, parms));

@@ -114,7 +114,8 @@ namespace TorteBex.Reservations
 				" WHERE SdReservations.DateArrival>=@DateDepart AND SdReservations.DateArrival<=@DateArrival" +
 				" AND SdReservations.NoShow=" + DatabaseHandler.SQLBoolean(true) +
 				" AND SdReservations.IsActive=" + DatabaseHandler.SQLBoolean(true) +
-				" AND SdReservations.ReservationStatusID <> " + Convert.ToInt32(ReservationStatus.Unknown);
+				" AND SdReservations.ReservationStatusID <> " + Convert.ToInt32(ReservationStatus.Unknown) +
+				" ORDER BY SdReservations.ReservationID";
 			// @DateDepart holds the start of the arrival window and @DateArrival holds the end.
 			List<DBParam> parms = new List<DBParam>();
 			DBParam param = new DBParam();
