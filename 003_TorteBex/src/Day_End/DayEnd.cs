@@ -675,8 +675,9 @@ namespace TorteBex.Day_End
                         // of 500 with reversals summing 50 gives 500 + (-50) = 450.
                         dAmount = Utils.SQLObjectGetDecimal(dr[2]) + Utils.SQLObjectGetDecimal(dr[3]);
 
-                        //Cash Total: cash rows, as in the detailed pass. Receipts are negative, so
-                        // any cash taken shows the balance.
+                        //Cash Total
+                        // Cash rows go to the cash total and transfers to the payout total, as in the
+                        // detailed pass. Receipts are negative, so any cash taken shows the balance.
                         if (Utils.SQLObjectGetId(dr[4]) == (int)BelraBex.Enums.PaymentTypes.AccountsTransfer)
                             dPayoutTotal += dAmount;
                         else if (Utils.SQLObjectGetId(dr[4]) == (int)BelraBex.Enums.PaymentTypes.Cash)
