@@ -74,10 +74,10 @@ namespace SharedUtils
             // The tag carries the description and the transaction type, which later code reads
             // from the row to decide what the row stands for. Heading rows for totals such as
             // Revenue leave pType unset.
-            TagStruct vTemp = new TagStruct();
-            vTemp.Description = "Sales";
-            vTemp.pType = CashupTranType.Charge;
-            vListItem.Tag = vTemp;
+            TagStruct vSalesTag = new TagStruct();
+            vSalesTag.Description = "Sales";
+            vSalesTag.pType = CashupTranType.Charge;
+            vListItem.Tag = vSalesTag;
             vListItem.Font = mFontBold;
 
             // The colours follow the same scheme on every row: green for charges, orange for
@@ -133,10 +133,10 @@ namespace SharedUtils
 
             //Expenses
             vListItem = new ListViewItem("+ Expenses");
-            TagStruct vTemp3 = new TagStruct();
-            vTemp3.Description = "Expenses";
-            vTemp3.pType = CashupTranType.Expense;
-            vListItem.Tag = vTemp3;
+            TagStruct vExpensesTag = new TagStruct();
+            vExpensesTag.Description = "Expenses";
+            vExpensesTag.pType = CashupTranType.Expense;
+            vListItem.Tag = vExpensesTag;
             vListItem.Font = mFontBold;
             vListItem.ForeColor = Color.White;
             vListItem.BackColor = Color.Orange;
@@ -187,11 +187,11 @@ namespace SharedUtils
             // For Headings of Revenue
             vListItem = new ListViewItem("Revenue");
             // Added for grand total in print Method
-            TagStruct vTemp2 = new TagStruct();
+            TagStruct vRevenueTag = new TagStruct();
             // Total rows such as Revenue get a description but no pType, which marks them as plain
             // totals rather than expandable groups.
-            vTemp2.Description = "Revenue";
-            vListItem.Tag = vTemp2;
+            vRevenueTag.Description = "Revenue";
+            vListItem.Tag = vRevenueTag;
             vListItem.Font = mFontBold;
 
             // adding the subitem string data for empty data in the list
@@ -218,10 +218,10 @@ namespace SharedUtils
             vListItem = new ListViewItem("+ Posted Sales");
             // The posted sales row repeats the posted part already contained in the Sales heading
             // total, so it can be shown on its own.
-            TagStruct vTemp9 = new TagStruct();
-            vTemp9.pType = CashupTranType.Charge;
-            vTemp9.Description = "Posted Sales";
-            vListItem.Tag = vTemp9;
+            TagStruct vPostedSalesTag = new TagStruct();
+            vPostedSalesTag.pType = CashupTranType.Charge;
+            vPostedSalesTag.Description = "Posted Sales";
+            vListItem.Tag = vPostedSalesTag;
             vListItem.Font = mFontBold;
 
             vListItem.ForeColor = Color.White;
@@ -247,10 +247,10 @@ namespace SharedUtils
             vListItem = new ListViewItem("+ Posted Expenses");
             // Like posted sales, this row shows a part that is already inside the Expenses heading
             // total.
-            TagStruct vTemp5 = new TagStruct();
-            vTemp5.Description = "Posted Expenses";
-            vTemp5.pType = CashupTranType.Expense;
-            vListItem.Tag = vTemp5;
+            TagStruct vPostedExpensesTag = new TagStruct();
+            vPostedExpensesTag.Description = "Posted Expenses";
+            vPostedExpensesTag.pType = CashupTranType.Expense;
+            vListItem.Tag = vPostedExpensesTag;
             vListItem.Font = mFontBold;
 
             vListItem.ForeColor = Color.White;
@@ -278,10 +278,10 @@ namespace SharedUtils
             //Heading Cash
             vListItem = new ListViewItem("+ Cash");
             // Added for grand total in the print method
-            TagStruct vTemp4 = new TagStruct();
-            vTemp4.Description = "Cash";
-            vTemp4.pType = CashupTranType.Payment;
-            vListItem.Tag = vTemp4;
+            TagStruct vCashTag = new TagStruct();
+            vCashTag.Description = "Cash";
+            vCashTag.pType = CashupTranType.Payment;
+            vListItem.Tag = vCashTag;
             vListItem.Font = mFontBold;
             vListItem.ForeColor = Color.White;
             vListItem.BackColor = Color.Blue;
@@ -316,10 +316,10 @@ namespace SharedUtils
             //Heading Payout
             vListItem = new ListViewItem("+ Payout");
             // Added for grand total in print method
-            TagStruct vTemp6 = new TagStruct();
-            vTemp6.Description = "Payout";
-            vTemp6.pType = CashupTranType.Payment;
-            vListItem.Tag = vTemp6;
+            TagStruct vPayoutTag = new TagStruct();
+            vPayoutTag.Description = "Payout";
+            vPayoutTag.pType = CashupTranType.Payment;
+            vListItem.Tag = vPayoutTag;
             vListItem.Font = mFontBold;
 
             vListItem.ForeColor = Color.White;
@@ -356,9 +356,9 @@ namespace SharedUtils
             // This row has no pType, so it is a computed figure and not an expandable group.
             vListItem = new ListViewItem("Cash On Hand");
             // Added for grand total in the print method
-            TagStruct vTemp15 = new TagStruct();
-            vTemp15.Description = "Cash On Hand";
-            vListItem.Tag = vTemp15;
+            TagStruct vCashOnHandTag = new TagStruct();
+            vCashOnHandTag.Description = "Cash On Hand";
+            vListItem.Tag = vCashOnHandTag;
             vListItem.Font = mFontBold;
             // adding the subitem string data for empty data in the list
             vListItem.SubItems.Add(string.Empty);
@@ -387,10 +387,10 @@ namespace SharedUtils
             //Heading CreditCard
             vListItem = new ListViewItem("+ Credit Card");
             // Added for grand total in print method
-            TagStruct vTemp7 = new TagStruct();
-            vTemp7.Description = "Credit Card";
-            vTemp7.pType = CashupTranType.Payment;
-            vListItem.Tag = vTemp7;
+            TagStruct vCreditCardTag = new TagStruct();
+            vCreditCardTag.Description = "Credit Card";
+            vCreditCardTag.pType = CashupTranType.Payment;
+            vListItem.Tag = vCreditCardTag;
             vListItem.Font = mFontBold;
             vListItem.ForeColor = Color.White;
             vListItem.BackColor = Color.Blue;
@@ -423,10 +423,10 @@ namespace SharedUtils
             //Heading Tansferr
             vListItem = new ListViewItem("+ Transfer");
             //Added for grand total in print method
-            TagStruct vTemp18 = new TagStruct();
-            vTemp18.Description = "Transfer";
-            vTemp18.pType = CashupTranType.Payment;
-            vListItem.Tag = vTemp18;
+            TagStruct vTransferTag = new TagStruct();
+            vTransferTag.Description = "Transfer";
+            vTransferTag.pType = CashupTranType.Payment;
+            vListItem.Tag = vTransferTag;
             vListItem.Font = mFontBold;
             vListItem.ForeColor = Color.White;
             vListItem.BackColor = Color.Blue;
@@ -457,10 +457,10 @@ namespace SharedUtils
             //Heading OtherTotalPayment
             vListItem = new ListViewItem("+ Other Total Payment");
             //Added for grand total in print method
-            TagStruct vTemp19 = new TagStruct();
-            vTemp19.Description = "Other Total Payment";
-            vTemp19.pType = CashupTranType.Payment;
-            vListItem.Tag = vTemp19;
+            TagStruct vOtherTotalPaymentTag = new TagStruct();
+            vOtherTotalPaymentTag.Description = "Other Total Payment";
+            vOtherTotalPaymentTag.pType = CashupTranType.Payment;
+            vListItem.Tag = vOtherTotalPaymentTag;
             vListItem.Font = mFontBold;
             vListItem.ForeColor = Color.White;
             vListItem.BackColor = Color.Blue;
@@ -501,9 +501,9 @@ namespace SharedUtils
             //Heading TotalPayment
             vListItem = new ListViewItem("Total");
             // Added for grand total in print method
-            TagStruct vTemp25 = new TagStruct();
-            vTemp25.Description = "Total Payments";
-            vListItem.Tag = vTemp25;
+            TagStruct vTotalPaymentsTag = new TagStruct();
+            vTotalPaymentsTag.Description = "Total Payments";
+            vListItem.Tag = vTotalPaymentsTag;
             vListItem.Font = mFontBold;
 
             // adding the subitem string data for empty data in the list
@@ -527,10 +527,10 @@ namespace SharedUtils
             #region Heading Posted Payment
             //Heading PaymentPosted
             vListItem = new ListViewItem("+ Posted Payments");
-            TagStruct vTemp26 = new TagStruct();
-            vTemp26.Description = "Posted Payments";
-            vTemp26.pType = CashupTranType.Payment;
-            vListItem.Tag = vTemp26;
+            TagStruct vPostedPaymentsTag = new TagStruct();
+            vPostedPaymentsTag.Description = "Posted Payments";
+            vPostedPaymentsTag.pType = CashupTranType.Payment;
+            vListItem.Tag = vPostedPaymentsTag;
             vListItem.Font = mFontBold;
 
             vListItem.ForeColor = Color.White;
@@ -567,11 +567,11 @@ namespace SharedUtils
             //Heading Gratuties
             vListItem = new ListViewItem("+ Gratuities");
             // Added for grand total in the print method
-            TagStruct vTemp52 = new TagStruct();
+            TagStruct vGratuitiesTag = new TagStruct();
             // Gratuities are tagged as an expense type even though they come from their own query.
-            vTemp52.pType = CashupTranType.Expense;
-            vTemp52.Description = "Gratuities";
-            vListItem.Tag = vTemp52;
+            vGratuitiesTag.pType = CashupTranType.Expense;
+            vGratuitiesTag.Description = "Gratuities";
+            vListItem.Tag = vGratuitiesTag;
             vListItem.Font = mFontBold;
 
             vListItem.ForeColor = Color.White;
@@ -614,10 +614,10 @@ namespace SharedUtils
             vListItem = new ListViewItem("+ Posted Gratuities");
             // This row shows the posted part of gratuities, which is already included in the
             // Gratuities heading.
-            TagStruct vTemp6Post = new TagStruct();
-            vTemp6Post.Description = "Posted Gratuities";
-            vTemp6Post.pType = CashupTranType.Expense;
-            vListItem.Tag = vTemp6Post;
+            TagStruct vPostedGratuitiesTag = new TagStruct();
+            vPostedGratuitiesTag.Description = "Posted Gratuities";
+            vPostedGratuitiesTag.pType = CashupTranType.Expense;
+            vListItem.Tag = vPostedGratuitiesTag;
             vListItem.Font = mFontBold;
 
             vListItem.ForeColor = Color.White;
@@ -648,9 +648,9 @@ namespace SharedUtils
             #region Balance Heading
             //Heading Balance
             vListItem = new ListViewItem("Balance");
-            TagStruct vTemp13 = new TagStruct();
-            vTemp13.Description = "Balance";
-            vListItem.Tag = vTemp13;
+            TagStruct vBalanceTag = new TagStruct();
+            vBalanceTag.Description = "Balance";
+            vListItem.Tag = vBalanceTag;
             vListItem.Font = mFontBold;
             // adding the subitem string data for empty data in the list
             vListItem.SubItems.Add(string.Empty);
@@ -674,10 +674,10 @@ namespace SharedUtils
             //Heading Employee Comissions
             vListItem = new ListViewItem("+ Employee Comissions");
             // Added for grand total in print method
-            TagStruct vTemp1 = new TagStruct();
-            vTemp1.Description = "Employee Comissions";
-            vTemp1.pType = CashupTranType.Expense;
-            vListItem.Tag = vTemp1;
+            TagStruct vEmployeeCommissionsTag = new TagStruct();
+            vEmployeeCommissionsTag.Description = "Employee Comissions";
+            vEmployeeCommissionsTag.pType = CashupTranType.Expense;
+            vListItem.Tag = vEmployeeCommissionsTag;
             vListItem.Font = mFontBold;
 
             vListItem.ForeColor = Color.White;
