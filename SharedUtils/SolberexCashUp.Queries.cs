@@ -46,10 +46,10 @@ namespace SharedUtils
             switch (pPaymentType)
             {
                 case paymentTranType.Cash:
-                    whereStr += "AND ((SdTransactions.PaymentTypeID=" + 1.ToString() + "))";
+                    whereStr += "AND ((SdTransactions.PaymentTypeID=" + ((int)BelraBex.Enums.PaymentTypes.Cash) + "))";
                     break;
                 case paymentTranType.PayoutPayments:
-                    whereStr += "AND ((SdTransactions.PaymentTypeID IN (" + 20.ToString() + ")))";
+                    whereStr += "AND ((SdTransactions.PaymentTypeID IN (" + ((int)BelraBex.Enums.PaymentTypes.AccountsTransfer) + ")))";
                     break;
                 case paymentTranType.CreditCard:
                     whereStr += "AND ((SdTransactions.PaymentTypeID IN (" + 2.ToString() + "," + 17.ToString() + ")))";
@@ -61,8 +61,8 @@ namespace SharedUtils
                 // SQL NOT IN is never true for a NULL PaymentTypeID, so expense-only rows drop out
                 // of this total.
                 case paymentTranType.OtherTotalPayments:
-                    whereStr += "AND (SdTransactions.PaymentTypeID NOT IN (" + 1.ToString() + "," + 2.ToString() + "," + 17.ToString() + "," +
-                                4.ToString() + "," + 8.ToString() + "," + 9.ToString() + "," + 20.ToString() + "))";
+                    whereStr += "AND (SdTransactions.PaymentTypeID NOT IN (" + ((int)BelraBex.Enums.PaymentTypes.Cash) + "," + 2.ToString() + "," + 17.ToString() + "," +
+                                4.ToString() + "," + 8.ToString() + "," + 9.ToString() + "," + ((int)BelraBex.Enums.PaymentTypes.AccountsTransfer) + "))";
                     break;
             }
 
