@@ -52,17 +52,17 @@ namespace SharedUtils
                     whereStr += "AND ((SdTransactions.PaymentTypeID IN (" + ((int)BelraBex.Enums.PaymentTypes.AccountsTransfer) + ")))";
                     break;
                 case paymentTranType.CreditCard:
-                    whereStr += "AND ((SdTransactions.PaymentTypeID IN (" + 2.ToString() + "," + 17.ToString() + ")))";
+                    whereStr += "AND ((SdTransactions.PaymentTypeID IN (" + 2 + "," + 17 + ")))";
                     break;
                 case paymentTranType.Transfer:
-                    whereStr += "AND ((SdTransactions.PaymentTypeID IN (" + 4.ToString() + "," + 8.ToString() + "," + 9.ToString() +
-                                ")) OR (SdTransactions.ExpenseTypeID IN (" + 6.ToString() + ")))";
+                    whereStr += "AND ((SdTransactions.PaymentTypeID IN (" + 4 + "," + 8 + "," + 9 +
+                                ")) OR (SdTransactions.ExpenseTypeID IN (" + 6 + ")))";
                     break;
                 // SQL NOT IN is never true for a NULL PaymentTypeID, so expense-only rows drop out
                 // of this total.
                 case paymentTranType.OtherTotalPayments:
-                    whereStr += "AND (SdTransactions.PaymentTypeID NOT IN (" + ((int)BelraBex.Enums.PaymentTypes.Cash) + "," + 2.ToString() + "," + 17.ToString() + "," +
-                                4.ToString() + "," + 8.ToString() + "," + 9.ToString() + "," + ((int)BelraBex.Enums.PaymentTypes.AccountsTransfer) + "))";
+                    whereStr += "AND (SdTransactions.PaymentTypeID NOT IN (" + ((int)BelraBex.Enums.PaymentTypes.Cash) + "," + 2 + "," + 17 + "," +
+                                4 + "," + 8 + "," + 9 + "," + ((int)BelraBex.Enums.PaymentTypes.AccountsTransfer) + "))";
                     break;
             }
 
