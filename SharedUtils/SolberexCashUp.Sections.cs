@@ -39,11 +39,11 @@ namespace SharedUtils
                 {
                     // Every tagged row in mItems is assumed to hold a TagStruct. Any other Tag
                     // type throws an InvalidCastException and aborts the rebuild.
-                    TagStruct table = (TagStruct)lvi.Tag;
+                    TagStruct lviTag = (TagStruct)lvi.Tag;
                     // Only the header whose Description equals the selected one is toggled. Detail
                     // rows never match here, because their Description has " - " and a transaction
                     // ID appended.
-                    if (table.Description == item.Description)
+                    if (lviTag.Description == item.Description)
                     {
                         // A leading "+" marks a collapsed header. Any other first-column text,
                         // including "-", sends the header down the collapse branch.
@@ -581,7 +581,7 @@ namespace SharedUtils
                             pItems.Add(cashupItem);
                         }
                     }
-                    else if (!table.Description.StartsWith(item.Description + " - "))
+                    else if (!lviTag.Description.StartsWith(item.Description + " - "))
                     {
                         // Other headers, and the detail rows under them, pass through unchanged,
                         // so their expanded or collapsed state is kept.
