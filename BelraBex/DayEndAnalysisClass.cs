@@ -119,7 +119,7 @@ namespace BelraBex
             {
                 _tag.IsPayment = true;
                 _tag.IsDeposit = pCloseDate < pTran.EffectiveDate.Date;
-                _tag.IsPaymentMade = pTran.PaymentTypeID == 20 && pTran.InvoiceID <= 0;
+                _tag.IsPaymentMade = pTran.PaymentTypeID == (int)PaymentTypes.AccountsTransfer && pTran.InvoiceID <= 0;
             }
             else if (pTran.ExpenseTypeID > 0)
             {
