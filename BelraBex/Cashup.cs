@@ -1650,7 +1650,7 @@ namespace BelraBex
                     {
                         while (_dr.Read())
                         {
-                            _IDs.Add(System.Convert.ToInt32( _db.SQLGetId(_dr, 0)) );
+                            _IDs.Add(_db.SQLGetId(_dr, 0));
                         }
                     }
                 }
