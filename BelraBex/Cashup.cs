@@ -1065,7 +1065,7 @@ namespace BelraBex
         public static Structs.ResponseStruct CashupButton(List<int> pUserIDs, Int32 pActiveUserID, Int32 pUserID, decimal ptotalCashOnHand)
         {
             Structs.ResponseStruct _result = new Structs.ResponseStruct();
-            Int32 _pCashUpID = -1;
+            Int32 _cashUpID = -1;
             _result.ID = -1;
             _result.Result = false;
             _result.MessageText = string.Empty;
@@ -1097,11 +1097,11 @@ namespace BelraBex
                     return _result;
                 }
 
-                if (DoCashUp(pUserID, ptotalCashOnHand, out _pCashUpID))
+                if (DoCashUp(pUserID, ptotalCashOnHand, out _cashUpID))
                 {
                     SdlActivityLog.AddActivity("User cashed up: " + SdlCache.UserDisplayName(pUserID), Enums.ActivityCategory.System, -1, pActiveUserID);
                     _result.Result = true;
-                    _result.ID = _pCashUpID;
+                    _result.ID = _cashUpID;
                     _result.MessageText = "User Successfully Cashed Up";
                 }
                 // The log gets the success text or, when DoCashUp returned false, an empty
@@ -1318,13 +1318,13 @@ namespace BelraBex
                     // exceed sales, nothing is posted.
                     if (_empStruct.CommissionDue > 0)
                     {
-                        SdhTransaction _commTran2 = new SdhTransaction(Enums.TransactionTypes.Expense);
-                        _commTran2.Amount = _empStruct.CommissionDue;
-                        _commTran2.ExpenseTypeID = (int)Enums.ExpenseTypeConsts.EmployeeCommissionPos;
-                        _commTran2.Comments = "Employee Commission - POS - " + _userText;
-                        _commTran2.UserID = pUser.UserID;
+                        SdhTransaction _commTran = new SdhTransaction(Enums.TransactionTypes.Expense);
+                        _commTran.Amount = _empStruct.CommissionDue;
+                        _commTran.ExpenseTypeID = (int)Enums.ExpenseTypeConsts.EmployeeCommissionPos;
+                        _commTran.Comments = "Employee Commission - POS - " + _userText;
+                        _commTran.UserID = pUser.UserID;
 
-                        SdhTransaction.SaveNewTransaction(_commTran2, -1, -1, -1, -1, true, pUser.UserID);
+                        SdhTransaction.SaveNewTransaction(_commTran, -1, -1, -1, -1, true, pUser.UserID);
                     }
                 }
 
@@ -1333,13 +1333,13 @@ namespace BelraBex
                 {
                     if (_empStruct.CommissionDue > 0)
                     {
-                        SdhTransaction _commTran2 = new SdhTransaction(Enums.TransactionTypes.Expense);
-                        _commTran2.Amount = _empStruct.CommissionDue;
-                        _commTran2.ExpenseTypeID = (int)Enums.ExpenseTypeConsts.EmployeeCommissionRes;
-                        _commTran2.Comments = "Employee Commission - Reservations - " + _userText;
-                        _commTran2.UserID = pUser.UserID;
+                        SdhTransaction _commTran = new SdhTransaction(Enums.TransactionTypes.Expense);
+                        _commTran.Amount = _empStruct.CommissionDue;
+                        _commTran.ExpenseTypeID = (int)Enums.ExpenseTypeConsts.EmployeeCommissionRes;
+                        _commTran.Comments = "Employee Commission - Reservations - " + _userText;
+                        _commTran.UserID = pUser.UserID;
 
-                        SdhTransaction.SaveNewTransaction(_commTran2, -1, -1, -1, -1, true, pUser.UserID);
+                        SdhTransaction.SaveNewTransaction(_commTran, -1, -1, -1, -1, true, pUser.UserID);
                     }
                 }
 
@@ -1348,13 +1348,13 @@ namespace BelraBex
                 {
                     if (_empStruct.CommissionDue > 0)
                     {
-                        SdhTransaction _commTran2 = new SdhTransaction(Enums.TransactionTypes.Expense);
-                        _commTran2.Amount = _empStruct.CommissionDue;
-                        _commTran2.ExpenseTypeID = (int)Enums.ExpenseTypeConsts.EmployeeCommissionConf;
-                        _commTran2.Comments = "Employee Commission - Conference - " + _userText;
-                        _commTran2.UserID = pUser.UserID;
+                        SdhTransaction _commTran = new SdhTransaction(Enums.TransactionTypes.Expense);
+                        _commTran.Amount = _empStruct.CommissionDue;
+                        _commTran.ExpenseTypeID = (int)Enums.ExpenseTypeConsts.EmployeeCommissionConf;
+                        _commTran.Comments = "Employee Commission - Conference - " + _userText;
+                        _commTran.UserID = pUser.UserID;
 
-                        SdhTransaction.SaveNewTransaction(_commTran2, -1, -1, -1, -1, true, pUser.UserID);
+                        SdhTransaction.SaveNewTransaction(_commTran, -1, -1, -1, -1, true, pUser.UserID);
                     }
                 }
                 return true;
@@ -1370,14 +1370,14 @@ namespace BelraBex
                 // the user's altered rows again, this time with the given cash-up number.
                 string _sql = "UPDATE SdTransactions SET Reversed_CashUpNumber=@CashUpNumber" +
                                 getNewCashupString("WHERE", "", pUser.UserID, TranType.Reversals);
-                using (IDatabase _db2 = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler(""))
+                using (IDatabase _db = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler(""))
                 {
-                    _db2.CreateCommand(_sql, null);
-                    _db2.AddParameter("@CashUpNumber", DbType.Int32, pCashUpID, ParameterDirection.Input);
+                    _db.CreateCommand(_sql, null);
+                    _db.AddParameter("@CashUpNumber", DbType.Int32, pCashUpID, ParameterDirection.Input);
                     // @DateCashedUp is added as a parameter, but this statement does not refer to
                     // it.
-                    _db2.AddParameter("@DateCashedUp", DbType.DateTime, DateTime.Now, ParameterDirection.Input);
-                    _db2.ExecuteNonQuery();
+                    _db.AddParameter("@DateCashedUp", DbType.DateTime, DateTime.Now, ParameterDirection.Input);
+                    _db.ExecuteNonQuery();
                 }
             }
         }
@@ -2751,24 +2751,24 @@ namespace BelraBex
             
             List<BelraBex.Cashup.TransCashupItem> _Item = new List<BelraBex.Cashup.TransCashupItem>();
             BelraBex.Cashup.TransCashupItem _Row = new BelraBex.Cashup.TransCashupItem();
-            TransTagStruct dev = pTag;
+            TransTagStruct _tag = pTag;
 
-                if (pTag.Description == dev.Description)
+                if (pTag.Description == _tag.Description)
                 {                    
                     int i;
 
-                    if (mDisplayItems.Sales.Item != null && mDisplayItems.Sales.Item.Count > 0 && dev.Description == "Sales")
+                    if (mDisplayItems.Sales.Item != null && mDisplayItems.Sales.Item.Count > 0 && _tag.Description == "Sales")
                     {
                         for (i = 0; i < mDisplayItems.Sales.Item.Count; i++)
                         {
                             // Only Sales rows are checked for the tag type. A Sales tag of another
                             // type returns no rows.
-                            if (dev.pType == CashupTranType.Charge)
+                            if (_tag.pType == CashupTranType.Charge)
                             {
                                 _Row = new BelraBex.Cashup.TransCashupItem();
                                 // The two leading spaces indent detail rows under their heading.
                                 _Row.CaptDate = "  " + (mDisplayItems.Sales.Item[i].CaptDate == "" ? string.Empty : mDisplayItems.Sales.Item[i].CaptDate);
-                                _Row.Tag = new TransTagStruct() { Description = dev.Description + " - " + mDisplayItems.Sales.Item[i].TransactionID, pType = CashupTranType.Charge, AccountID = mDisplayItems.Sales.Item[i].AccountID };
+                                _Row.Tag = new TransTagStruct() { Description = _tag.Description + " - " + mDisplayItems.Sales.Item[i].TransactionID, pType = CashupTranType.Charge, AccountID = mDisplayItems.Sales.Item[i].AccountID };
                                 _Row.EffDate = mDisplayItems.Sales.Item[i].EffDate == "" ? string.Empty : mDisplayItems.Sales.Item[i].EffDate;
                                 _Row.BankDate = mDisplayItems.Sales.Item[i].BankDate == "" ? string.Empty : mDisplayItems.Sales.Item[i].BankDate;
                                 _Row.ReservationID = mDisplayItems.Sales.Item[i].ReservationID == "" ? string.Empty : mDisplayItems.Sales.Item[i].ReservationID;
@@ -2788,13 +2788,13 @@ namespace BelraBex
                         }
                     }
 
-                    if (mDisplayItems.Expenses.Item != null && mDisplayItems.Expenses.Item.Count > 0 && dev.Description == "Expenses")
+                    if (mDisplayItems.Expenses.Item != null && mDisplayItems.Expenses.Item.Count > 0 && _tag.Description == "Expenses")
                     {
                         for (i = 0; i < mDisplayItems.Expenses.Item.Count; i++)
                         {
                             _Row = new BelraBex.Cashup.TransCashupItem();
                             _Row.CaptDate = "  " + (mDisplayItems.Expenses.Item[i].CaptDate == "" ? string.Empty : mDisplayItems.Expenses.Item[i].CaptDate);
-                            _Row.Tag = new TransTagStruct() { Description = dev.Description + " - " + mDisplayItems.Expenses.Item[i].TransactionID, pType = CashupTranType.Expense, AccountID = mDisplayItems.Expenses.Item[i].AccountID };
+                            _Row.Tag = new TransTagStruct() { Description = _tag.Description + " - " + mDisplayItems.Expenses.Item[i].TransactionID, pType = CashupTranType.Expense, AccountID = mDisplayItems.Expenses.Item[i].AccountID };
                             _Row.EffDate = mDisplayItems.Expenses.Item[i].EffDate == "" ? string.Empty : mDisplayItems.Expenses.Item[i].EffDate;
                             _Row.BankDate = mDisplayItems.Expenses.Item[i].BankDate == "" ? string.Empty : mDisplayItems.Expenses.Item[i].BankDate;
                             _Row.ReservationID = mDisplayItems.Expenses.Item[i].ReservationID == "" ? string.Empty : mDisplayItems.Expenses.Item[i].ReservationID;
@@ -2813,13 +2813,13 @@ namespace BelraBex
                         }
                     }
 
-                    if (mDisplayItems.Gratuities.Item != null && mDisplayItems.Gratuities.Item.Count > 0 && dev.Description == "Gratuities")
+                    if (mDisplayItems.Gratuities.Item != null && mDisplayItems.Gratuities.Item.Count > 0 && _tag.Description == "Gratuities")
                     {
                         for (i = 0; i < mDisplayItems.Gratuities.Item.Count; i++)
                         {
                             _Row = new BelraBex.Cashup.TransCashupItem();
                             _Row.CaptDate = "  " + (mDisplayItems.Gratuities.Item[i].CaptDate == "" ? string.Empty : mDisplayItems.Gratuities.Item[i].CaptDate);
-                            _Row.Tag = new TransTagStruct() { Description = dev.Description + " - " + mDisplayItems.Gratuities.Item[i].TransactionID, pType = CashupTranType.Expense, AccountID = mDisplayItems.Gratuities.Item[i].AccountID };
+                            _Row.Tag = new TransTagStruct() { Description = _tag.Description + " - " + mDisplayItems.Gratuities.Item[i].TransactionID, pType = CashupTranType.Expense, AccountID = mDisplayItems.Gratuities.Item[i].AccountID };
                             _Row.EffDate = mDisplayItems.Gratuities.Item[i].EffDate == "" ? string.Empty : mDisplayItems.Gratuities.Item[i].EffDate;
                             _Row.BankDate = mDisplayItems.Gratuities.Item[i].BankDate == "" ? string.Empty : mDisplayItems.Gratuities.Item[i].BankDate;
                             _Row.ReservationID = mDisplayItems.Gratuities.Item[i].ReservationID == "" ? string.Empty : mDisplayItems.Gratuities.Item[i].ReservationID;
@@ -2838,13 +2838,13 @@ namespace BelraBex
                         }
                     }
 
-                    if (mDisplayItems.EmployeeCommissions.Item != null && mDisplayItems.EmployeeCommissions.Item.Count > 0 && dev.Description == "Employee Comissions")
+                    if (mDisplayItems.EmployeeCommissions.Item != null && mDisplayItems.EmployeeCommissions.Item.Count > 0 && _tag.Description == "Employee Comissions")
                     {
                         for (i = 0; i < mDisplayItems.EmployeeCommissions.Item.Count; i++)
                         {
                             _Row = new BelraBex.Cashup.TransCashupItem();
                             _Row.CaptDate = "  " + (mDisplayItems.EmployeeCommissions.Item[i].CaptDate == "" ? string.Empty : mDisplayItems.EmployeeCommissions.Item[i].CaptDate);
-                            _Row.Tag = new TransTagStruct() { Description = dev.Description + " - " + mDisplayItems.EmployeeCommissions.Item[i].TransactionID, pType = CashupTranType.Expense, AccountID = mDisplayItems.EmployeeCommissions.Item[i].AccountID };
+                            _Row.Tag = new TransTagStruct() { Description = _tag.Description + " - " + mDisplayItems.EmployeeCommissions.Item[i].TransactionID, pType = CashupTranType.Expense, AccountID = mDisplayItems.EmployeeCommissions.Item[i].AccountID };
                             _Row.EffDate = mDisplayItems.EmployeeCommissions.Item[i].EffDate == "" ? string.Empty : mDisplayItems.EmployeeCommissions.Item[i].EffDate;
                             _Row.BankDate = mDisplayItems.EmployeeCommissions.Item[i].BankDate == "" ? string.Empty : mDisplayItems.EmployeeCommissions.Item[i].BankDate;
                             _Row.ReservationID = mDisplayItems.EmployeeCommissions.Item[i].ReservationID == "" ? string.Empty : mDisplayItems.EmployeeCommissions.Item[i].ReservationID;
@@ -2863,13 +2863,13 @@ namespace BelraBex
                         }
                     }
 
-                    if (mDisplayItems.PostedSales.Item != null && mDisplayItems.PostedSales.Item.Count > 0  && dev.Description == "Posted Sales")
+                    if (mDisplayItems.PostedSales.Item != null && mDisplayItems.PostedSales.Item.Count > 0  && _tag.Description == "Posted Sales")
                     {
                         for (i = 0; i < mDisplayItems.PostedSales.Item.Count; i++)
                         {
                             _Row = new BelraBex.Cashup.TransCashupItem();
                             _Row.CaptDate = "  " + (mDisplayItems.PostedSales.Item[i].CaptDate == "" ? string.Empty : mDisplayItems.PostedSales.Item[i].CaptDate);
-                            _Row.Tag = new TransTagStruct() { Description = dev.Description + " - " + mDisplayItems.PostedSales.Item[i].TransactionID, pType = CashupTranType.Charge, AccountID = mDisplayItems.PostedSales.Item[i].AccountID };
+                            _Row.Tag = new TransTagStruct() { Description = _tag.Description + " - " + mDisplayItems.PostedSales.Item[i].TransactionID, pType = CashupTranType.Charge, AccountID = mDisplayItems.PostedSales.Item[i].AccountID };
                             _Row.EffDate = mDisplayItems.PostedSales.Item[i].EffDate == "" ? string.Empty : mDisplayItems.PostedSales.Item[i].EffDate;
                             _Row.BankDate = mDisplayItems.PostedSales.Item[i].BankDate == "" ? string.Empty : mDisplayItems.PostedSales.Item[i].BankDate;
                             _Row.ReservationID = mDisplayItems.PostedSales.Item[i].ReservationID == "" ? string.Empty : mDisplayItems.PostedSales.Item[i].ReservationID;
@@ -2888,13 +2888,13 @@ namespace BelraBex
                         }
                     }
 
-                    if (mDisplayItems.PostedExpenses.Item != null && mDisplayItems.PostedExpenses.Item.Count > 0 && dev.Description == "Posted Expenses")
+                    if (mDisplayItems.PostedExpenses.Item != null && mDisplayItems.PostedExpenses.Item.Count > 0 && _tag.Description == "Posted Expenses")
                     {
                         for (i = 0; i < mDisplayItems.PostedExpenses.Item.Count; i++)
                         {
                             _Row = new BelraBex.Cashup.TransCashupItem();
                             _Row.CaptDate = "  " + (mDisplayItems.PostedExpenses.Item[i].CaptDate == "" ? string.Empty : mDisplayItems.PostedExpenses.Item[i].CaptDate);
-                            _Row.Tag = new TransTagStruct() { Description = dev.Description + " - " + mDisplayItems.PostedExpenses.Item[i].TransactionID, AccountID = mDisplayItems.PostedExpenses.Item[i].AccountID, pType = CashupTranType.Expense };
+                            _Row.Tag = new TransTagStruct() { Description = _tag.Description + " - " + mDisplayItems.PostedExpenses.Item[i].TransactionID, AccountID = mDisplayItems.PostedExpenses.Item[i].AccountID, pType = CashupTranType.Expense };
                             _Row.EffDate = mDisplayItems.PostedExpenses.Item[i].EffDate == "" ? string.Empty : mDisplayItems.PostedExpenses.Item[i].EffDate;
                             _Row.BankDate = mDisplayItems.PostedExpenses.Item[i].BankDate == "" ? string.Empty : mDisplayItems.PostedExpenses.Item[i].BankDate;
                             _Row.ReservationID = mDisplayItems.PostedExpenses.Item[i].ReservationID == "" ? string.Empty : mDisplayItems.PostedExpenses.Item[i].ReservationID;
@@ -2913,13 +2913,13 @@ namespace BelraBex
                         }
                     }
 
-                    if (mDisplayItems.PostedPayments.Item != null && mDisplayItems.PostedPayments.Item.Count > 0 && dev.Description == "Posted Payments")
+                    if (mDisplayItems.PostedPayments.Item != null && mDisplayItems.PostedPayments.Item.Count > 0 && _tag.Description == "Posted Payments")
                     {
                         for (i = 0; i < mDisplayItems.PostedPayments.Item.Count; i++)
                         {
                             _Row = new BelraBex.Cashup.TransCashupItem();
                             _Row.CaptDate = "  " + (mDisplayItems.PostedPayments.Item[i].CaptDate == "" ? string.Empty : mDisplayItems.PostedPayments.Item[i].CaptDate);
-                            _Row.Tag = new TransTagStruct() { Description = dev.Description + " - " + mDisplayItems.PostedPayments.Item[i].TransactionID, pType = CashupTranType.Payment, AccountID = mDisplayItems.PostedPayments.Item[i].AccountID };
+                            _Row.Tag = new TransTagStruct() { Description = _tag.Description + " - " + mDisplayItems.PostedPayments.Item[i].TransactionID, pType = CashupTranType.Payment, AccountID = mDisplayItems.PostedPayments.Item[i].AccountID };
                             _Row.EffDate = mDisplayItems.PostedPayments.Item[i].EffDate == "" ? string.Empty : mDisplayItems.PostedPayments.Item[i].EffDate;
                             _Row.BankDate = mDisplayItems.PostedPayments.Item[i].BankDate == "" ? string.Empty : mDisplayItems.PostedPayments.Item[i].BankDate;
                             _Row.ReservationID = mDisplayItems.PostedPayments.Item[i].ReservationID == "" ? string.Empty : mDisplayItems.PostedPayments.Item[i].ReservationID;
@@ -2938,13 +2938,13 @@ namespace BelraBex
                         }
                     }
 
-                    if (mDisplayItems.PostedGratuities.Item != null && mDisplayItems.PostedGratuities.Item.Count > 0 && dev.Description == "Posted Gratuities")
+                    if (mDisplayItems.PostedGratuities.Item != null && mDisplayItems.PostedGratuities.Item.Count > 0 && _tag.Description == "Posted Gratuities")
                     {
                         for (i = 0; i < mDisplayItems.PostedGratuities.Item.Count; i++)
                         {
                             _Row = new BelraBex.Cashup.TransCashupItem();
                             _Row.CaptDate = "  " + (mDisplayItems.PostedGratuities.Item[i].CaptDate == "" ? string.Empty : mDisplayItems.PostedGratuities.Item[i].CaptDate);
-                            _Row.Tag = new TransTagStruct() { Description = dev.Description + " - " + mDisplayItems.PostedGratuities.Item[i].TransactionID, pType = CashupTranType.Expense, AccountID = mDisplayItems.PostedGratuities.Item[i].AccountID };
+                            _Row.Tag = new TransTagStruct() { Description = _tag.Description + " - " + mDisplayItems.PostedGratuities.Item[i].TransactionID, pType = CashupTranType.Expense, AccountID = mDisplayItems.PostedGratuities.Item[i].AccountID };
                             _Row.EffDate = mDisplayItems.PostedGratuities.Item[i].EffDate == "" ? string.Empty : mDisplayItems.PostedGratuities.Item[i].EffDate;
                             _Row.BankDate = mDisplayItems.PostedGratuities.Item[i].BankDate == "" ? string.Empty : mDisplayItems.PostedGratuities.Item[i].BankDate;
                             _Row.ReservationID = mDisplayItems.PostedGratuities.Item[i].ReservationID == "" ? string.Empty : mDisplayItems.PostedGratuities.Item[i].ReservationID;
@@ -2963,13 +2963,13 @@ namespace BelraBex
                         }
                     }
 
-                    if (mDisplayItems.Cash.Item != null && mDisplayItems.Cash.Item.Count > 0 && dev.Description == "Cash")
+                    if (mDisplayItems.Cash.Item != null && mDisplayItems.Cash.Item.Count > 0 && _tag.Description == "Cash")
                     {
                         for (i = 0; i < mDisplayItems.Cash.Item.Count; i++)
                         {
                             _Row = new BelraBex.Cashup.TransCashupItem();
                             _Row.CaptDate = "  " + (mDisplayItems.Cash.Item[i].CaptDate == "" ? string.Empty : mDisplayItems.Cash.Item[i].CaptDate);
-                            _Row.Tag = new TransTagStruct() { Description = dev.Description + " - " + mDisplayItems.Cash.Item[i].TransactionID, pType = CashupTranType.Payment, AccountID = mDisplayItems.Cash.Item[i].AccountID };
+                            _Row.Tag = new TransTagStruct() { Description = _tag.Description + " - " + mDisplayItems.Cash.Item[i].TransactionID, pType = CashupTranType.Payment, AccountID = mDisplayItems.Cash.Item[i].AccountID };
                             _Row.EffDate = mDisplayItems.Cash.Item[i].EffDate == "" ? string.Empty : mDisplayItems.Cash.Item[i].EffDate;
                             _Row.BankDate = mDisplayItems.Cash.Item[i].BankDate == "" ? string.Empty : mDisplayItems.Cash.Item[i].BankDate;
                             _Row.ReservationID = mDisplayItems.Cash.Item[i].ReservationID == "" ? string.Empty : mDisplayItems.Cash.Item[i].ReservationID;
@@ -2988,13 +2988,13 @@ namespace BelraBex
                         }
                     }
 
-                    if (mDisplayItems.Payout.Item != null && mDisplayItems.Payout.Item.Count > 0 && dev.Description == "Payout")
+                    if (mDisplayItems.Payout.Item != null && mDisplayItems.Payout.Item.Count > 0 && _tag.Description == "Payout")
                     {
                         for (i = 0; i < mDisplayItems.Payout.Item.Count; i++)
                         {
                             _Row = new BelraBex.Cashup.TransCashupItem();
                             _Row.CaptDate = "  " + (mDisplayItems.Payout.Item[i].CaptDate == "" ? string.Empty : mDisplayItems.Payout.Item[i].CaptDate);
-                            _Row.Tag = new TransTagStruct() { Description = dev.Description + " - " + mDisplayItems.Payout.Item[i].TransactionID, pType = CashupTranType.Payment, AccountID = mDisplayItems.Payout.Item[i].AccountID };
+                            _Row.Tag = new TransTagStruct() { Description = _tag.Description + " - " + mDisplayItems.Payout.Item[i].TransactionID, pType = CashupTranType.Payment, AccountID = mDisplayItems.Payout.Item[i].AccountID };
                             _Row.EffDate = mDisplayItems.Payout.Item[i].EffDate == "" ? string.Empty : mDisplayItems.Payout.Item[i].EffDate;
                             _Row.BankDate = mDisplayItems.Payout.Item[i].BankDate == "" ? string.Empty : mDisplayItems.Payout.Item[i].BankDate;
                             _Row.ReservationID = mDisplayItems.Payout.Item[i].ReservationID == "" ? string.Empty : mDisplayItems.Payout.Item[i].ReservationID;
@@ -3013,13 +3013,13 @@ namespace BelraBex
                         }
                     }
 
-                    if (mDisplayItems.CreditCard.Item != null && mDisplayItems.CreditCard.Item.Count > 0 && dev.Description == "Credit Card")
+                    if (mDisplayItems.CreditCard.Item != null && mDisplayItems.CreditCard.Item.Count > 0 && _tag.Description == "Credit Card")
                     {
                         for (i = 0; i < mDisplayItems.CreditCard.Item.Count; i++)
                         {
                             _Row = new BelraBex.Cashup.TransCashupItem();
                             _Row.CaptDate = "  " + (mDisplayItems.CreditCard.Item[i].CaptDate == "" ? string.Empty : mDisplayItems.CreditCard.Item[i].CaptDate);
-                            _Row.Tag = new TransTagStruct() { Description = dev.Description + " - " + mDisplayItems.CreditCard.Item[i].TransactionID, AccountID = mDisplayItems.CreditCard.Item[i].AccountID, pType = CashupTranType.Payment };
+                            _Row.Tag = new TransTagStruct() { Description = _tag.Description + " - " + mDisplayItems.CreditCard.Item[i].TransactionID, AccountID = mDisplayItems.CreditCard.Item[i].AccountID, pType = CashupTranType.Payment };
                             _Row.EffDate = mDisplayItems.CreditCard.Item[i].EffDate == "" ? string.Empty : mDisplayItems.CreditCard.Item[i].EffDate;
                             _Row.BankDate = mDisplayItems.CreditCard.Item[i].BankDate == "" ? string.Empty : mDisplayItems.CreditCard.Item[i].BankDate;
                             _Row.ReservationID = mDisplayItems.CreditCard.Item[i].ReservationID == "" ? string.Empty : mDisplayItems.CreditCard.Item[i].ReservationID;
@@ -3038,13 +3038,13 @@ namespace BelraBex
                         }
                     }
 
-                    if (mDisplayItems.Transfer.Item != null && mDisplayItems.Transfer.Item.Count > 0 && dev.Description == "Transfer")
+                    if (mDisplayItems.Transfer.Item != null && mDisplayItems.Transfer.Item.Count > 0 && _tag.Description == "Transfer")
                     {
                         for (i = 0; i < mDisplayItems.Transfer.Item.Count; i++)
                         {
                             _Row = new BelraBex.Cashup.TransCashupItem();
                             _Row.CaptDate = "  " + (mDisplayItems.Transfer.Item[i].CaptDate == "" ? string.Empty : mDisplayItems.Transfer.Item[i].CaptDate);
-                            _Row.Tag = new TransTagStruct() { Description = dev.Description + " - " + mDisplayItems.Transfer.Item[i].TransactionID, AccountID = mDisplayItems.Transfer.Item[i].AccountID, pType = CashupTranType.Payment };
+                            _Row.Tag = new TransTagStruct() { Description = _tag.Description + " - " + mDisplayItems.Transfer.Item[i].TransactionID, AccountID = mDisplayItems.Transfer.Item[i].AccountID, pType = CashupTranType.Payment };
                             _Row.EffDate = mDisplayItems.Transfer.Item[i].EffDate == "" ? string.Empty : mDisplayItems.Transfer.Item[i].EffDate;
                             _Row.BankDate = mDisplayItems.Transfer.Item[i].BankDate == "" ? string.Empty : mDisplayItems.Transfer.Item[i].BankDate;
                             _Row.ReservationID = mDisplayItems.Transfer.Item[i].ReservationID == "" ? string.Empty : mDisplayItems.Transfer.Item[i].ReservationID;
@@ -3063,13 +3063,13 @@ namespace BelraBex
                         }
                     }
 
-                    if (mDisplayItems.OtherTotalPayment.Item != null && mDisplayItems.OtherTotalPayment.Item.Count > 0 && dev.Description == "Other Total Payment")
+                    if (mDisplayItems.OtherTotalPayment.Item != null && mDisplayItems.OtherTotalPayment.Item.Count > 0 && _tag.Description == "Other Total Payment")
                     {
                         for (i = 0; i < mDisplayItems.OtherTotalPayment.Item.Count; i++)
                         {
                             _Row = new BelraBex.Cashup.TransCashupItem();
                             _Row.CaptDate = "  " + (mDisplayItems.OtherTotalPayment.Item[i].CaptDate == "" ? string.Empty : mDisplayItems.OtherTotalPayment.Item[i].CaptDate);
-                            _Row.Tag = new TransTagStruct() { Description = dev.Description + " - " + mDisplayItems.OtherTotalPayment.Item[i].TransactionID, AccountID = mDisplayItems.OtherTotalPayment.Item[i].AccountID, pType = CashupTranType.Payment };
+                            _Row.Tag = new TransTagStruct() { Description = _tag.Description + " - " + mDisplayItems.OtherTotalPayment.Item[i].TransactionID, AccountID = mDisplayItems.OtherTotalPayment.Item[i].AccountID, pType = CashupTranType.Payment };
                             _Row.EffDate = mDisplayItems.OtherTotalPayment.Item[i].EffDate == "" ? string.Empty : mDisplayItems.OtherTotalPayment.Item[i].EffDate;
                             _Row.BankDate = mDisplayItems.OtherTotalPayment.Item[i].BankDate == "" ? string.Empty : mDisplayItems.OtherTotalPayment.Item[i].BankDate;
                             _Row.ReservationID = mDisplayItems.OtherTotalPayment.Item[i].ReservationID == "" ? string.Empty : mDisplayItems.OtherTotalPayment.Item[i].ReservationID;
