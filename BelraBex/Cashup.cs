@@ -1740,18 +1740,18 @@ namespace BelraBex
         }
         private static DataModel cashupCharges(string pCashupWhereStr, bool pPosted)
         {
-            string _sql = "";
-            string _sql2 = "";
+            string _selectStr = "";
+            string _whereStr = "";
 
-            _sql = " (SELECT (SdlProducts.Name + ' - ' + SdlProducts.Description) FROM SdlProducts WHERE SdlProducts.ProductID = SdTransactions.ProductID) AS AccProduct , ";
+            _selectStr = " (SELECT (SdlProducts.Name + ' - ' + SdlProducts.Description) FROM SdlProducts WHERE SdlProducts.ProductID = SdTransactions.ProductID) AS AccProduct , ";
 
-            _sql2 = pCashupWhereStr;
+            _whereStr = pCashupWhereStr;
             // Grouping by TransactionID leaves one row per transaction. The SUMs in cashupDetails
             // add up only that transaction's own amounts.
-            _sql2 = _sql2 + " GROUP BY SdTransactions.DateCreated, SdTransactions.ReservationID, SdTransactions.DateEffective, SdTransactions.AccountID, SdTransactions.Comments, SdTransactions.UserID, SdTransactions.ProductID, SdTransactions.Cancel_TransactionID, SdTransactions.ForexCurrencyID,SdTransactions.PosTabID,SdTransactions.TransactionID,SdTransactions.ChargedByUserID";
-            _sql2 = _sql2 + " ORDER BY SdTransactions.UserID,SdTransactions.ProductID";
+            _whereStr = _whereStr + " GROUP BY SdTransactions.DateCreated, SdTransactions.ReservationID, SdTransactions.DateEffective, SdTransactions.AccountID, SdTransactions.Comments, SdTransactions.UserID, SdTransactions.ProductID, SdTransactions.Cancel_TransactionID, SdTransactions.ForexCurrencyID,SdTransactions.PosTabID,SdTransactions.TransactionID,SdTransactions.ChargedByUserID";
+            _whereStr = _whereStr + " ORDER BY SdTransactions.UserID,SdTransactions.ProductID";
 
-            return cashupDetails(_sql, _sql2);
+            return cashupDetails(_selectStr, _whereStr);
         }
 
 
@@ -1802,33 +1802,33 @@ namespace BelraBex
         }
         private static DataModel cashupExpenses(string pCashupWhereStr, bool pPosted)
         {
-            string _sql = "";
-            string _sql2 = "";
+            string _selectStr = "";
+            string _whereStr = "";
 
-            _sql = "(SELECT SdlExpenseTypes.Name FROM SdlExpenseTypes WHERE SdlExpenseTypes.ExpenseTypeID = SdTransactions.ExpenseTypeID) As Expense, ";
+            _selectStr = "(SELECT SdlExpenseTypes.Name FROM SdlExpenseTypes WHERE SdlExpenseTypes.ExpenseTypeID = SdTransactions.ExpenseTypeID) As Expense, ";
 
             if (!pPosted)
             {
                 // The display's expense list leaves out type 6 (shown under Transfer), the
                 // commission types (shown under Employee Commissions) and 19, 17, 18, 26 (shown
                 // under Gratuities), so no row is counted twice.
-                _sql2 = " SdTransactions.ExpenseTypeID IS NOT NULL " +
+                _whereStr = " SdTransactions.ExpenseTypeID IS NOT NULL " +
                         "AND SdTransactions.ExpenseTypeID NOT IN (6," + ((int)Enums.ExpenseTypeConsts.EmployeeCommissionPos) + "," + ((int)Enums.ExpenseTypeConsts.EmployeeCommissionRes) + "," + ((int)Enums.ExpenseTypeConsts.EmployeeCommissionConf) + ",19,17,18,26)" +
                         pCashupWhereStr;
             }
             else
             {
-                _sql2 = "SdTransactions.ExpenseTypeID IS NOT NULL " +
+                _whereStr = "SdTransactions.ExpenseTypeID IS NOT NULL " +
                         "AND SdTransactions.ExpenseTypeID NOT IN (6," + ((int)Enums.ExpenseTypeConsts.EmployeeCommissionPos) + "," + ((int)Enums.ExpenseTypeConsts.EmployeeCommissionRes) + "," + ((int)Enums.ExpenseTypeConsts.EmployeeCommissionConf) + ",19,17,18,26) " +
                         "AND SdTransactions.PosTabID IS NOT NULL " +
                         "AND (((SELECT SdPosTabs.ExternalReservationID FROM SdPosTabs WHERE SdPosTabs.PosTabID = SdTransactions.PosTabID) IS NOT NULL) OR " +
                            "(((SELECT SdPosTabs.ExternalAccountID FROM SdPosTabs WHERE SdPosTabs.PosTabID = SdTransactions.PosTabID) IS NOT NULL) OR (SdTransactions.ReservationID IS NOT NULL OR SdTransactions.AccountID IS NOT NULL)))" +
                         pCashupWhereStr;
             }
-            _sql2 = _sql2 + " GROUP BY SdTransactions.DateCreated, SdTransactions.ReservationID, SdTransactions.DateEffective, SdTransactions.AccountID, SdTransactions.Comments, SdTransactions.UserID, SdTransactions.ExpenseTypeID, SdTransactions.Cancel_TransactionID, SdTransactions.ForexCurrencyID,SdTransactions.PosTabID,SdTransactions.TransactionID,SdTransactions.ChargedByUserID";
-            _sql2 = _sql2 + " ORDER BY SdTransactions.UserID,SdTransactions.ExpenseTypeID";
+            _whereStr = _whereStr + " GROUP BY SdTransactions.DateCreated, SdTransactions.ReservationID, SdTransactions.DateEffective, SdTransactions.AccountID, SdTransactions.Comments, SdTransactions.UserID, SdTransactions.ExpenseTypeID, SdTransactions.Cancel_TransactionID, SdTransactions.ForexCurrencyID,SdTransactions.PosTabID,SdTransactions.TransactionID,SdTransactions.ChargedByUserID";
+            _whereStr = _whereStr + " ORDER BY SdTransactions.UserID,SdTransactions.ExpenseTypeID";
 
-            return cashupDetails(_sql, _sql2);
+            return cashupDetails(_selectStr, _whereStr);
         }
 
 
@@ -1879,21 +1879,21 @@ namespace BelraBex
         private static DataModel getGratuitiesDataForCashUpView(string pCashupWhereStr)
         {
 
-            string _sql = "";
-            string _sql2 = "";
+            string _selectStr = "";
+            string _whereStr = "";
 
-            _sql = "(SELECT SdlExpenseTypes.Name FROM SdlExpenseTypes WHERE SdlExpenseTypes.ExpenseTypeID = SdTransactions.ExpenseTypeID) As Expense, ";
+            _selectStr = "(SELECT SdlExpenseTypes.Name FROM SdlExpenseTypes WHERE SdlExpenseTypes.ExpenseTypeID = SdTransactions.ExpenseTypeID) As Expense, ";
 
             // Gratuities are expense types 19, 17, 18 and 26. The expense list excludes the same
             // set.
-            _sql2 = " SdTransactions.ExpenseTypeID IS NOT NULL " +
+            _whereStr = " SdTransactions.ExpenseTypeID IS NOT NULL " +
                     "AND ((SdTransactions.ExpenseTypeID IN (19,17,18,26)))" +
                     pCashupWhereStr;
 
-            _sql2 = _sql2 + " GROUP BY SdTransactions.DateCreated, SdTransactions.ReservationID, SdTransactions.DateEffective, SdTransactions.AccountID, SdTransactions.Comments, SdTransactions.UserID, SdTransactions.ExpenseTypeID, SdTransactions.Cancel_TransactionID, SdTransactions.ForexCurrencyID,SdTransactions.PosTabID,SdTransactions.TransactionID,SdTransactions.ChargedByUserID";
-            _sql2 = _sql2 + " ORDER BY SdTransactions.UserID,SdTransactions.ExpenseTypeID";
+            _whereStr = _whereStr + " GROUP BY SdTransactions.DateCreated, SdTransactions.ReservationID, SdTransactions.DateEffective, SdTransactions.AccountID, SdTransactions.Comments, SdTransactions.UserID, SdTransactions.ExpenseTypeID, SdTransactions.Cancel_TransactionID, SdTransactions.ForexCurrencyID,SdTransactions.PosTabID,SdTransactions.TransactionID,SdTransactions.ChargedByUserID";
+            _whereStr = _whereStr + " ORDER BY SdTransactions.UserID,SdTransactions.ExpenseTypeID";
 
-            return cashupDetails(_sql, _sql2);
+            return cashupDetails(_selectStr, _whereStr);
         }
 
 
@@ -1934,19 +1934,19 @@ namespace BelraBex
         }
         private static DataModel getEmployeeCommissionsDataForCashUpView(string pCashupWhereStr)
         {
-            string _sql = "";
-            string _sql2 = "";
+            string _selectStr = "";
+            string _whereStr = "";
 
-            _sql = "(SELECT SdlExpenseTypes.Name FROM SdlExpenseTypes WHERE SdlExpenseTypes.ExpenseTypeID = SdTransactions.ExpenseTypeID) As Expense, ";
+            _selectStr = "(SELECT SdlExpenseTypes.Name FROM SdlExpenseTypes WHERE SdlExpenseTypes.ExpenseTypeID = SdTransactions.ExpenseTypeID) As Expense, ";
 
-            _sql2 = " SdTransactions.ExpenseTypeID IS NOT NULL " +
+            _whereStr = " SdTransactions.ExpenseTypeID IS NOT NULL " +
                     "AND ((SdTransactions.ExpenseTypeID  IN (" + ((int)Enums.ExpenseTypeConsts.EmployeeCommissionPos) + "," + ((int)Enums.ExpenseTypeConsts.EmployeeCommissionConf) + "," + ((int)Enums.ExpenseTypeConsts.EmployeeCommissionRes) + ")))" +
                     pCashupWhereStr;
 
-            _sql2 = _sql2 + " GROUP BY SdTransactions.DateCreated, SdTransactions.ReservationID, SdTransactions.DateEffective, SdTransactions.AccountID, SdTransactions.Comments, SdTransactions.UserID, SdTransactions.ExpenseTypeID, SdTransactions.Cancel_TransactionID, SdTransactions.ForexCurrencyID,SdTransactions.PosTabID,SdTransactions.TransactionID,SdTransactions.ChargedByUserID";
-            _sql2 = _sql2 + " ORDER BY SdTransactions.UserID,SdTransactions.ExpenseTypeID";
+            _whereStr = _whereStr + " GROUP BY SdTransactions.DateCreated, SdTransactions.ReservationID, SdTransactions.DateEffective, SdTransactions.AccountID, SdTransactions.Comments, SdTransactions.UserID, SdTransactions.ExpenseTypeID, SdTransactions.Cancel_TransactionID, SdTransactions.ForexCurrencyID,SdTransactions.PosTabID,SdTransactions.TransactionID,SdTransactions.ChargedByUserID";
+            _whereStr = _whereStr + " ORDER BY SdTransactions.UserID,SdTransactions.ExpenseTypeID";
 
-            return cashupDetails(_sql, _sql2);
+            return cashupDetails(_selectStr, _whereStr);
         }
 
 
@@ -1987,23 +1987,23 @@ namespace BelraBex
         }
         private static DataModel cashupPayments(string pCashupWhereStr, bool pPosted, paymentTranType pPaymentType)
         {
-            string _sql = "";
-            string _sql2 = "";
+            string _selectStr = "";
+            string _whereStr = "";
 
             string _bankDate = ",SdTransactions.BankDate";
 
-            _sql = "isnull((SELECT SdlPaymentTypes.Name FROM SdlPaymentTypes WHERE SdlPaymentTypes.PaymentTypeID = SdTransactions.PaymentTypeID), (SELECT SdlExpenseTypes.Name FROM SdlExpenseTypes WHERE SdlExpenseTypes.ExpenseTypeID = SdTransactions.ExpenseTypeID)) AS Payment, ";
+            _selectStr = "isnull((SELECT SdlPaymentTypes.Name FROM SdlPaymentTypes WHERE SdlPaymentTypes.PaymentTypeID = SdTransactions.PaymentTypeID), (SELECT SdlExpenseTypes.Name FROM SdlExpenseTypes WHERE SdlExpenseTypes.ExpenseTypeID = SdTransactions.ExpenseTypeID)) AS Payment, ";
             if (!pPosted)
             {
                 // Unposted payments include expense types returned by
                 // SdlCache.GetExpensePayments(), so expense-based payments appear alongside
                 // payment types.
-                _sql2 = " (SdTransactions.PaymentTypeID IS NOT NULL OR (SdTransactions.ExpenseTypeID IS NOT NULL AND SdTransactions.ExpenseTypeID IN " + SdlCache.GetExpensePayments() + "))" +
+                _whereStr = " (SdTransactions.PaymentTypeID IS NOT NULL OR (SdTransactions.ExpenseTypeID IS NOT NULL AND SdTransactions.ExpenseTypeID IN " + SdlCache.GetExpensePayments() + "))" +
                         pCashupWhereStr;
             }
             else
             {
-                _sql2 = "(SdTransactions.PaymentTypeID IS NOT NULL AND SdTransactions.PosTabID IS NOT NULL AND (((SELECT SdPosTabs.ExternalReservationID FROM SdPosTabs WHERE SdPosTabs.PosTabID = SdTransactions.PosTabID) IS NOT NULL) OR " +
+                _whereStr = "(SdTransactions.PaymentTypeID IS NOT NULL AND SdTransactions.PosTabID IS NOT NULL AND (((SELECT SdPosTabs.ExternalReservationID FROM SdPosTabs WHERE SdPosTabs.PosTabID = SdTransactions.PosTabID) IS NOT NULL) OR " +
                     "(((SELECT SdPosTabs.ExternalAccountID FROM SdPosTabs WHERE SdPosTabs.PosTabID = SdTransactions.PosTabID) IS NOT NULL) OR " +
                         "(SdTransactions.ReservationID IS NOT NULL OR SdTransactions.AccountID IS NOT NULL))))" +
                     pCashupWhereStr;
@@ -2014,29 +2014,29 @@ namespace BelraBex
             // into Other.
             if (pPaymentType == paymentTranType.Cash)
             {
-                _sql2 = _sql2 + "AND ((SdTransactions.PaymentTypeID=1))";
+                _whereStr = _whereStr + "AND ((SdTransactions.PaymentTypeID=1))";
             }
             else if (pPaymentType == paymentTranType.PayoutPayments)
             {
-                _sql2 = _sql2 + "AND ((SdTransactions.PaymentTypeID IN (20)))";
+                _whereStr = _whereStr + "AND ((SdTransactions.PaymentTypeID IN (20)))";
             }
             else if (pPaymentType == paymentTranType.CreditCard)
             {
-                _sql2 = _sql2 + "AND ((SdTransactions.PaymentTypeID IN (2,17)))";
+                _whereStr = _whereStr + "AND ((SdTransactions.PaymentTypeID IN (2,17)))";
             }
             else if (pPaymentType == paymentTranType.Transfer)
             {
                 // Transfer also takes expense type 6, which the expense lists exclude.
-                _sql2 = _sql2 + "AND ((SdTransactions.PaymentTypeID IN (4,8,9)) OR (SdTransactions.ExpenseTypeID IN (6)))";
+                _whereStr = _whereStr + "AND ((SdTransactions.PaymentTypeID IN (4,8,9)) OR (SdTransactions.ExpenseTypeID IN (6)))";
             }
             else if (pPaymentType == paymentTranType.OtherTotalPayments)
             {
-                _sql2 = _sql2 + "AND (SdTransactions.PaymentTypeID NOT IN (1,2,17,4,8,9,20))";
+                _whereStr = _whereStr + "AND (SdTransactions.PaymentTypeID NOT IN (1,2,17,4,8,9,20))";
             }
-            _sql2 = _sql2 + " GROUP BY SdTransactions.DateCreated, SdTransactions.ReservationID, SdTransactions.DateEffective, SdTransactions.AccountID, SdTransactions.Comments, SdTransactions.UserID, SdTransactions.PaymentTypeID, SdTransactions.ExpenseTypeID, SdTransactions.Cancel_TransactionID, SdTransactions.ForexCurrencyID,SdTransactions.PosTabID,SdTransactions.TransactionID,SdTransactions.BankDate,SdTransactions.ChargedByUserID";
-            _sql2 = _sql2 + " ORDER BY SdTransactions.UserID,SdTransactions.PaymentTypeID,SdTransactions.ExpenseTypeID";
+            _whereStr = _whereStr + " GROUP BY SdTransactions.DateCreated, SdTransactions.ReservationID, SdTransactions.DateEffective, SdTransactions.AccountID, SdTransactions.Comments, SdTransactions.UserID, SdTransactions.PaymentTypeID, SdTransactions.ExpenseTypeID, SdTransactions.Cancel_TransactionID, SdTransactions.ForexCurrencyID,SdTransactions.PosTabID,SdTransactions.TransactionID,SdTransactions.BankDate,SdTransactions.ChargedByUserID";
+            _whereStr = _whereStr + " ORDER BY SdTransactions.UserID,SdTransactions.PaymentTypeID,SdTransactions.ExpenseTypeID";
 
-            return cashupDetails(_sql, _sql2, true, _bankDate);
+            return cashupDetails(_selectStr, _whereStr, true, _bankDate);
         }
 
 
