@@ -290,7 +290,7 @@ excelview, ExportArea, new List<string>(), outErrs, DateTime.Now, DateTime.Now, 
                 catch { }
 
                 int cnt = 0;
-                BelraBex.DayEndAnalysisClass.AccountingSummaryExportRow li = null;
+                BelraBex.DayEndAnalysisClass.AccountingSummaryExportRow lHeadingItem = null;
 
                 foreach (BelraBex.DayEndAnalysisClass.AccountingSummaryExportRow lLineItem in mItems)
                 {
@@ -305,9 +305,9 @@ excelview, ExportArea, new List<string>(), outErrs, DateTime.Now, DateTime.Now, 
                         // The "-" prefix is what later marks it bold and starts a group.
                         if (lLineItem.Debtor != null && lLineItem.Debtor.StartsWith("+") && lLineItem.GLCode == pItem.GLCode)
                         {
-                            li = GarletorCache.DeepCopy(lLineItem);
-                            li.Debtor = li.Debtor.Replace("+", "-");
-                            pItems.Add(li);
+                            lHeadingItem = GarletorCache.DeepCopy(lLineItem);
+                            lHeadingItem.Debtor = lHeadingItem.Debtor.Replace("+", "-");
+                            pItems.Add(lHeadingItem);
 
                             // The detail lines for this heading are inserted right after it, so
                             // the order in pItems is the order written to the sheet.
@@ -379,12 +379,12 @@ excelview, ExportArea, new List<string>(), outErrs, DateTime.Now, DateTime.Now, 
                                                         // Payment lines show the balance's debtor, or the
                                                         // venue's Pastel deposit code when the heading is a
                                                         // deposit and that code is set.
-                                                        string debt_or = mReportData.Balances.Debtor;
+                                                        string debtor = mReportData.Balances.Debtor;
 
                                                         if (tag.IsDeposit && !string.IsNullOrEmpty(GarletorCache.ActiveVenue.PastelDepositCode))
-                                                            debt_or = GarletorCache.ActiveVenue.PastelDepositCode;
+                                                            debtor = GarletorCache.ActiveVenue.PastelDepositCode;
 
-                                                        BelraBex.DayEndAnalysisClass.AccountingSummaryExportRow lLineItem2 =
+                                                        BelraBex.DayEndAnalysisClass.AccountingSummaryExportRow lDetailItem =
                                                             new BelraBex.DayEndAnalysisClass.AccountingSummaryExportRow();
 
                                                         lTag = new BelraBex.DayEndAnalysisClass.TagStruct();
@@ -399,27 +399,27 @@ excelview, ExportArea, new List<string>(), outErrs, DateTime.Now, DateTime.Now, 
                                                         lTag.IsPaymentMade = tag.IsPaymentMade;
                                                         lTag.IsInvoiced = tag.IsInvoiced;
 
-                                                        lLineItem2.Tag = lTag;
+                                                        lDetailItem.Tag = lTag;
                                                         // The two leading spaces keep detail lines from
                                                         // starting with "+" or "-", so they are never
                                                         // treated as headings or expanded again.
-                                                        lLineItem2.Debtor = "  " + debt_or;
-                                                        lLineItem2.GLCode = mReportData.Transactions[t].GLCode.ToString();
-                                                        lLineItem2.GLDescription = mReportData.Transactions[t].Description.ToString();
-                                                        lLineItem2.Folio = folio;
-                                                        lLineItem2.EffectiveDate = mReportData.Transactions[t].EffectiveDate.ToShortDateString();
-                                                        lLineItem2.BankDate = mReportData.Transactions[t].BankDate.ToShortDateString();                                                        
-                                                        lLineItem2.CaptureDate = mReportData.Transactions[t].CreatedDate.ToShortDateString();                                                        
+                                                        lDetailItem.Debtor = "  " + debtor;
+                                                        lDetailItem.GLCode = mReportData.Transactions[t].GLCode.ToString();
+                                                        lDetailItem.GLDescription = mReportData.Transactions[t].Description.ToString();
+                                                        lDetailItem.Folio = folio;
+                                                        lDetailItem.EffectiveDate = mReportData.Transactions[t].EffectiveDate.ToShortDateString();
+                                                        lDetailItem.BankDate = mReportData.Transactions[t].BankDate.ToShortDateString();                                                        
+                                                        lDetailItem.CaptureDate = mReportData.Transactions[t].CreatedDate.ToShortDateString();                                                        
 
-                                                        lLineItem2.ExclTax = string.Empty;
-                                                        lLineItem2.Tax = string.Empty;
-                                                        lLineItem2.InclTax = string.Empty;
-                                                        lLineItem2.TaxPercentage = string.Empty;
+                                                        lDetailItem.ExclTax = string.Empty;
+                                                        lDetailItem.Tax = string.Empty;
+                                                        lDetailItem.InclTax = string.Empty;
+                                                        lDetailItem.TaxPercentage = string.Empty;
                                                         // Payments show only the total credit; the tax
                                                         // columns are left empty rather than zero.
-                                                        lLineItem2.TotalCredit = amount.ToString("0.00");
+                                                        lDetailItem.TotalCredit = amount.ToString("0.00");
 
-                                                        pItems.Add(lLineItem2);
+                                                        pItems.Add(lDetailItem);
                                                     }
                                                 }
                                                 else if (mReportData.Transactions[t].ExpenseTypeID > 0)
@@ -452,7 +452,7 @@ excelview, ExportArea, new List<string>(), outErrs, DateTime.Now, DateTime.Now, 
                                                             if (mAccountingType == ReportAccountingType.Management && mReportData.Transactions[t].AdjustNegativeAmount)
                                                                 amount *= -1;
 
-                                                            BelraBex.DayEndAnalysisClass.AccountingSummaryExportRow lLineItem2 =
+                                                            BelraBex.DayEndAnalysisClass.AccountingSummaryExportRow lDetailItem =
                                                                 new BelraBex.DayEndAnalysisClass.AccountingSummaryExportRow();
 
                                                             lTag = new BelraBex.DayEndAnalysisClass.TagStruct();
@@ -464,19 +464,19 @@ excelview, ExportArea, new List<string>(), outErrs, DateTime.Now, DateTime.Now, 
                                                             lTag.IsExpense = tag.IsExpense;
                                                             lTag.TaxPercentage = mReportData.Transactions[t].TaxPercentage;
 
-                                                            lLineItem2.Tag = lTag;
-                                                            lLineItem2.Debtor = "  " + mReportData.Balances.Debtor;
-                                                            lLineItem2.GLCode = mReportData.Transactions[t].GLCode.ToString();
-                                                            lLineItem2.GLDescription = mReportData.Transactions[t].Description.ToString();
-                                                            lLineItem2.Folio = folio;
-                                                            lLineItem2.EffectiveDate = mReportData.Transactions[t].EffectiveDate.ToShortDateString();
-                                                            lLineItem2.BankDate = string.Empty;
-                                                            lLineItem2.CaptureDate = mReportData.Transactions[t].CreatedDate.ToShortDateString();
-                                                            lLineItem2.ExclTax = string.Empty;
-                                                            lLineItem2.Tax = string.Empty;
-                                                            lLineItem2.InclTax = amount.ToString("0.00");
+                                                            lDetailItem.Tag = lTag;
+                                                            lDetailItem.Debtor = "  " + mReportData.Balances.Debtor;
+                                                            lDetailItem.GLCode = mReportData.Transactions[t].GLCode.ToString();
+                                                            lDetailItem.GLDescription = mReportData.Transactions[t].Description.ToString();
+                                                            lDetailItem.Folio = folio;
+                                                            lDetailItem.EffectiveDate = mReportData.Transactions[t].EffectiveDate.ToShortDateString();
+                                                            lDetailItem.BankDate = string.Empty;
+                                                            lDetailItem.CaptureDate = mReportData.Transactions[t].CreatedDate.ToShortDateString();
+                                                            lDetailItem.ExclTax = string.Empty;
+                                                            lDetailItem.Tax = string.Empty;
+                                                            lDetailItem.InclTax = amount.ToString("0.00");
 
-                                                            pItems.Add(lLineItem2);
+                                                            pItems.Add(lDetailItem);
                                                         }
                                                         else if (mReportData.Transactions[t].TaxPercentage == tag.TaxPercentage)
                                                         {
@@ -489,7 +489,7 @@ excelview, ExportArea, new List<string>(), outErrs, DateTime.Now, DateTime.Now, 
                                                                 taxAmount *= -1;
                                                             }
 
-                                                            BelraBex.DayEndAnalysisClass.AccountingSummaryExportRow lLineItem2 =
+                                                            BelraBex.DayEndAnalysisClass.AccountingSummaryExportRow lDetailItem =
                                                                 new BelraBex.DayEndAnalysisClass.AccountingSummaryExportRow();
 
                                                             lTag = new BelraBex.DayEndAnalysisClass.TagStruct();
@@ -499,23 +499,23 @@ excelview, ExportArea, new List<string>(), outErrs, DateTime.Now, DateTime.Now, 
                                                             lTag.AccountID = mReportData.Transactions[t].AccountID;
                                                             lTag.TaxPercentage = mReportData.Transactions[t].TaxPercentage;
 
-                                                            lLineItem2.Tag = lTag;
-                                                            lLineItem2.Debtor = "  " + mReportData.Balances.Debtor;
-                                                            lLineItem2.GLCode = mReportData.Transactions[t].GLCode.ToString();
-                                                            lLineItem2.GLDescription = mReportData.Transactions[t].Description.ToString();
-                                                            lLineItem2.Folio = folio;
-                                                            lLineItem2.EffectiveDate = mReportData.Transactions[t].EffectiveDate.ToShortDateString();
-                                                            lLineItem2.BankDate = string.Empty;
-                                                            lLineItem2.CaptureDate = mReportData.Transactions[t].CreatedDate.ToShortDateString();
+                                                            lDetailItem.Tag = lTag;
+                                                            lDetailItem.Debtor = "  " + mReportData.Balances.Debtor;
+                                                            lDetailItem.GLCode = mReportData.Transactions[t].GLCode.ToString();
+                                                            lDetailItem.GLDescription = mReportData.Transactions[t].Description.ToString();
+                                                            lDetailItem.Folio = folio;
+                                                            lDetailItem.EffectiveDate = mReportData.Transactions[t].EffectiveDate.ToShortDateString();
+                                                            lDetailItem.BankDate = string.Empty;
+                                                            lDetailItem.CaptureDate = mReportData.Transactions[t].CreatedDate.ToShortDateString();
                                                             // The exclusive amount is worked out from inclusive
                                                             // minus tax, e.g. an amount of 115.00 with tax of
                                                             // 15.00 gives 100.00.
-                                                            lLineItem2.ExclTax = (amount - taxAmount).ToString("0.00");
-                                                            lLineItem2.Tax = taxAmount.ToString("0.00");
-                                                            lLineItem2.InclTax = amount.ToString("0.00");
-                                                            lLineItem2.TaxPercentage = mReportData.Transactions[t].TaxPercentage.ToString("0.00");
+                                                            lDetailItem.ExclTax = (amount - taxAmount).ToString("0.00");
+                                                            lDetailItem.Tax = taxAmount.ToString("0.00");
+                                                            lDetailItem.InclTax = amount.ToString("0.00");
+                                                            lDetailItem.TaxPercentage = mReportData.Transactions[t].TaxPercentage.ToString("0.00");
 
-                                                            pItems.Add(lLineItem2);
+                                                            pItems.Add(lDetailItem);
                                                         }
                                                     }
                                                 }
@@ -529,7 +529,7 @@ excelview, ExportArea, new List<string>(), outErrs, DateTime.Now, DateTime.Now, 
                                                         folio = tran.ReservationID.ToString();
                                                     }
 
-                                                    BelraBex.DayEndAnalysisClass.AccountingSummaryExportRow lLineItem2 =
+                                                    BelraBex.DayEndAnalysisClass.AccountingSummaryExportRow lDetailItem =
                                                         new BelraBex.DayEndAnalysisClass.AccountingSummaryExportRow();
 
                                                     lTag = new BelraBex.DayEndAnalysisClass.TagStruct();
@@ -539,20 +539,20 @@ excelview, ExportArea, new List<string>(), outErrs, DateTime.Now, DateTime.Now, 
                                                     lTag.AccountID = mReportData.Transactions[t].AccountID;
                                                     lTag.TaxPercentage = mReportData.Transactions[t].TaxPercentage;
 
-                                                    lLineItem2.Tag = lTag;
-                                                    lLineItem2.Debtor = "  " + mReportData.Balances.Debtor;
-                                                    lLineItem2.GLCode = mReportData.Transactions[t].GLCode.ToString();
-                                                    lLineItem2.GLDescription = mReportData.Transactions[t].Description.ToString();
-                                                    lLineItem2.Folio = folio;
-                                                    lLineItem2.EffectiveDate = mReportData.Transactions[t].EffectiveDate.ToShortDateString();
-                                                    lLineItem2.BankDate = string.Empty;
-                                                    lLineItem2.CaptureDate = mReportData.Transactions[t].CreatedDate.ToShortDateString();
-                                                    lLineItem2.ExclTax = (mReportData.Transactions[t].Amount - mReportData.Transactions[t].TaxAmount).ToString("0.00");
-                                                    lLineItem2.Tax = mReportData.Transactions[t].TaxAmount.ToString("0.00");
-                                                    lLineItem2.InclTax = mReportData.Transactions[t].Amount.ToString("0.00");
-                                                    lLineItem2.TaxPercentage = mReportData.Transactions[t].TaxPercentage.ToString("0.00");
+                                                    lDetailItem.Tag = lTag;
+                                                    lDetailItem.Debtor = "  " + mReportData.Balances.Debtor;
+                                                    lDetailItem.GLCode = mReportData.Transactions[t].GLCode.ToString();
+                                                    lDetailItem.GLDescription = mReportData.Transactions[t].Description.ToString();
+                                                    lDetailItem.Folio = folio;
+                                                    lDetailItem.EffectiveDate = mReportData.Transactions[t].EffectiveDate.ToShortDateString();
+                                                    lDetailItem.BankDate = string.Empty;
+                                                    lDetailItem.CaptureDate = mReportData.Transactions[t].CreatedDate.ToShortDateString();
+                                                    lDetailItem.ExclTax = (mReportData.Transactions[t].Amount - mReportData.Transactions[t].TaxAmount).ToString("0.00");
+                                                    lDetailItem.Tax = mReportData.Transactions[t].TaxAmount.ToString("0.00");
+                                                    lDetailItem.InclTax = mReportData.Transactions[t].Amount.ToString("0.00");
+                                                    lDetailItem.TaxPercentage = mReportData.Transactions[t].TaxPercentage.ToString("0.00");
 
-                                                    pItems.Add(lLineItem2);
+                                                    pItems.Add(lDetailItem);
                                                 }
                                             }
                                         }
@@ -592,7 +592,7 @@ excelview, ExportArea, new List<string>(), outErrs, DateTime.Now, DateTime.Now, 
                                             // Suppliers with a zero total are left out.
                                             if (balance != 0)
                                             {
-                                                BelraBex.DayEndAnalysisClass.AccountingSummaryExportRow lLineItem2 =
+                                                BelraBex.DayEndAnalysisClass.AccountingSummaryExportRow lDetailItem =
                                                     new BelraBex.DayEndAnalysisClass.AccountingSummaryExportRow();
 
                                                 tag = new BelraBex.DayEndAnalysisClass.TagStruct();
@@ -600,24 +600,24 @@ excelview, ExportArea, new List<string>(), outErrs, DateTime.Now, DateTime.Now, 
                                                 tag.SupplierName = mReportData.GRVInvoices[g].SupplierName;
                                                 tag.Parent = pItem.Debtor;
 
-                                                lLineItem2.Tag = tag;
-                                                lLineItem2.Debtor = "";
-                                                lLineItem2.GLCode = string.Empty;
-                                                lLineItem2.GLDescription = mReportData.GRVInvoices[g].SupplierName;
-                                                lLineItem2.Folio = string.Empty;
-                                                lLineItem2.EffectiveDate = string.Empty;
-                                                lLineItem2.BankDate = string.Empty;
-                                                lLineItem2.CaptureDate = string.Empty;
-                                                lLineItem2.ExclTax = string.Empty;
+                                                lDetailItem.Tag = tag;
+                                                lDetailItem.Debtor = "";
+                                                lDetailItem.GLCode = string.Empty;
+                                                lDetailItem.GLDescription = mReportData.GRVInvoices[g].SupplierName;
+                                                lDetailItem.Folio = string.Empty;
+                                                lDetailItem.EffectiveDate = string.Empty;
+                                                lDetailItem.BankDate = string.Empty;
+                                                lDetailItem.CaptureDate = string.Empty;
+                                                lDetailItem.ExclTax = string.Empty;
                                                 // On supplier lines, the tax total goes in the Tax
                                                 // column and the supplier total goes in the Tax %
                                                 // column.
-                                                lLineItem2.Tax = taxBalance.ToString("0.00");
-                                                lLineItem2.InclTax = string.Empty;
-                                                lLineItem2.InclTax = string.Empty;
-                                                lLineItem2.TaxPercentage = balance.ToString("0.00");
+                                                lDetailItem.Tax = taxBalance.ToString("0.00");
+                                                lDetailItem.InclTax = string.Empty;
+                                                lDetailItem.InclTax = string.Empty;
+                                                lDetailItem.TaxPercentage = balance.ToString("0.00");
 
-                                                pItems.Add(lLineItem2);
+                                                pItems.Add(lDetailItem);
                                             }
                                         }
                                     }
