@@ -264,7 +264,6 @@ excelview, ExportArea, new List<string>(), outErrs, DateTime.Now, DateTime.Now, 
             
             BelraBex.DayEndAnalysisClass.AccountingSummaryExportRow lRowItem;
             pItems = new List<BelraBex.DayEndAnalysisClass.AccountingSummaryExportRow>();
-            AccountingTransStruct tran;
 
             try
             {
@@ -372,8 +371,7 @@ excelview, ExportArea, new List<string>(), outErrs, DateTime.Now, DateTime.Now, 
 
                                                         if (mReportData.Transactions[t].ReservationID > 0)
                                                         {
-                                                            tran = mReportData.Transactions[t];
-                                                            folio = tran.ReservationID.ToString();
+                                                            folio = mReportData.Transactions[t].ReservationID.ToString();
                                                         }
 
                                                         // Payment lines show the balance's debtor, or the
@@ -437,8 +435,7 @@ excelview, ExportArea, new List<string>(), outErrs, DateTime.Now, DateTime.Now, 
 
                                                         if (mReportData.Transactions[t].ReservationID > 0)
                                                         {
-                                                            tran = mReportData.Transactions[t];
-                                                            folio = tran.ReservationID.ToString();
+                                                            folio = mReportData.Transactions[t].ReservationID.ToString();
                                                         }
 
                                                         // A heading without a tax rate lists every matching
@@ -525,8 +522,7 @@ excelview, ExportArea, new List<string>(), outErrs, DateTime.Now, DateTime.Now, 
 
                                                     if (mReportData.Transactions[t].ReservationID > 0)
                                                     {
-                                                        tran = mReportData.Transactions[t];
-                                                        folio = tran.ReservationID.ToString();
+                                                        folio = mReportData.Transactions[t].ReservationID.ToString();
                                                     }
 
                                                     BelraBex.DayEndAnalysisClass.AccountingSummaryExportRow lDetailItem =
