@@ -349,12 +349,12 @@ excelview, ExportArea, new List<string>(), outErrs, DateTime.Now, DateTime.Now, 
                                                             // Under a payment-made heading, only payment type 20
                                                             // with no invoice is kept. Every other heading drops
                                                             // exactly those rows.
-                                                            if (mReportData.Transactions[t].InvoiceID > 0 || (mReportData.Transactions[t].PaymentTypeID != 20))
+                                                            if (mReportData.Transactions[t].InvoiceID > 0 || (mReportData.Transactions[t].PaymentTypeID != (int)PaymentTypes.AccountsTransfer))
                                                                 continue;
                                                         }
                                                         else
                                                         {
-                                                            if (mReportData.Transactions[t].PaymentTypeID == 20 && mReportData.Transactions[t].InvoiceID <= 0)
+                                                            if (mReportData.Transactions[t].PaymentTypeID == (int)PaymentTypes.AccountsTransfer && mReportData.Transactions[t].InvoiceID <= 0)
                                                                 continue;
                                                         }
                                                         
@@ -811,12 +811,12 @@ excelview, ExportArea, new List<string>(), outErrs, DateTime.Now, DateTime.Now, 
                                     {
                                         if (pTag.IsPaymentMade)
                                         {
-                                            if (mReportData.Transactions[i].PaymentTypeID == 20 && mReportData.Transactions[i].InvoiceID > 0)
+                                            if (mReportData.Transactions[i].PaymentTypeID == (int)PaymentTypes.AccountsTransfer && mReportData.Transactions[i].InvoiceID > 0)
                                                 continue;
                                         }
                                         else
                                         {
-                                            if (mReportData.Transactions[i].PaymentTypeID == 20 && mReportData.Transactions[i].InvoiceID <= 0)
+                                            if (mReportData.Transactions[i].PaymentTypeID == (int)PaymentTypes.AccountsTransfer && mReportData.Transactions[i].InvoiceID <= 0)
                                                 continue;
                                         }
                                     }
