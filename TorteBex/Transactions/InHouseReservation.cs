@@ -233,8 +233,8 @@ namespace TorteBex.Transactions
                 {
                     // Index 10 is Tax1 and index 11 is Amount, so the first running sum holds tax
                     // and the second holds amount.
-                    _TotAmount += dr[10].SQLObjectGetDecimal();
-                    _TotTax += dr[11].SQLObjectGetDecimal();
+                    _TotTax += dr[10].SQLObjectGetDecimal();
+                    _TotAmount += dr[11].SQLObjectGetDecimal();
 
                     // A reservation id the helper reports as -1 is shown as 0.
                     mExcelView.setCellValue(mRow, mCol++, dr[0].SQLObjectGetId() == -1 ? 0 : Convert.ToInt32(dr[0]));
@@ -275,10 +275,10 @@ namespace TorteBex.Transactions
                 mExcelView.setRowFontBold(mRow); //totals
                 mExcelView.setCellAlignment(mRow, 10, HorizontalAlignment.Right);
                 mExcelView.setCellValue(mRow, 10, "Total");
-                mExcelView.setCellValue(mRow, 11, _TotAmount);
+                mExcelView.setCellValue(mRow, 11, _TotTax);
                 // The post-increment moves past the totals row and the next increment leaves one
                 // empty row before the next section's title.
-                mExcelView.setCellValue(mRow++, 12, _TotTax);
+                mExcelView.setCellValue(mRow++, 12, _TotAmount);
 
                 mRow++;
                                
