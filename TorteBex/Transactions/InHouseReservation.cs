@@ -205,12 +205,12 @@ namespace TorteBex.Transactions
                                "AND SdTransactions.ReservationID IN " +
                                " (SELECT ReservationID FROM SdReservations WITH (NOLOCK) WHERE " +
                                " IsActive = " + DatabaseHandler.SQLBoolean(true) + " " +
-                               "     AND ReservationStatusID = " + Convert.ToString(2) +  //only inhouse, really
+                               "     AND ReservationStatusID = " + ((int)BelraBex.SdlDBEnums.ReservationStatus.CheckedIn) +  //only inhouse, really
                                "     AND ProductID IN (SELECT ProductID FROM GarletorProducts WITH (NOLOCK) " +
                                "                       RIGHT OUTER JOIN GarletorProductTypes WITH (NOLOCK) ON GarletorProducts.ProductTypeID"+
 							   " = GarletorProductTypes.ProductTypeID " +
                                "                       WHERE GarletorProductTypes.ProductTypeType" +
-							   " = " + Convert.ToString(0) + " " +
+							   " = " + ((int)TorteBex.ReportHandler.Filters.Enums.PRODUCT_TYPE.Accomodation) + " " +
                                "                       AND GarletorProducts.ProductID IS NOT NULL))";
 
                 // Only the cutoff date goes in as a parameter; the venue id and status values are

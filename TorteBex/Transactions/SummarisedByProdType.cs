@@ -622,10 +622,10 @@ namespace TorteBex.Transactions
                                 " AND SdTransactions.ReservationID IN " +
                                 " (SELECT ReservationID FROM SdReservations WITH (NOLOCK) WHERE " +
                                 " IsActive = " + DatabaseHandler.SQLBoolean(true) +
-                                "     AND ReservationStatusID = " + 2.ToString() +
+                                "     AND ReservationStatusID = " + ((int)BelraBex.SdlDBEnums.ReservationStatus.CheckedIn) +
                                 "     AND ProductID IN (SELECT ProductID FROM SdlProducts " +
                                 "                       WITH (NOLOCK) RIGHT OUTER JOIN SdlProductTypes WITH (NOLOCK) ON SdlProducts.ProductTypeID = SdlProductTypes.ProductTypeID" +
-                                "                        WHERE SdlProductTypes.ProductTypeType = " + 0.ToString() +
+                                "                        WHERE SdlProductTypes.ProductTypeType = " + ((int)TorteBex.ReportHandler.Filters.Enums.PRODUCT_TYPE.Accomodation) +
                                 "                       AND SdlProducts.ProductID IS NOT NULL))";
 
                 DBParam aParam = new DBParam();
