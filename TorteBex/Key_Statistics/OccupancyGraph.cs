@@ -101,7 +101,7 @@ namespace TorteBex.Key_Statistics
 			int mDays = ((pEndDate - pStartDate).Days + 1);
 			OccItem[] mItemArray = new OccItem[mDays];
 
-			string mQry, mQry2;
+			string mQry, mAccValueQry;
 			int mCount = 0;
 
 			DateTime mCurrentTime = pStartDate.Date;
@@ -120,7 +120,7 @@ namespace TorteBex.Key_Statistics
 					// cancelled and are tied to both a product and a reservation. The reservation
 					// filters are added as an IN subquery because this query reads SdTransactions,
 					// not SdReservations.
-					mQry2 = "SELECT SUM(Amount) FROM SdTransactions (NOLOCK) WHERE Cancel_TransactionID IS NULL AND DateEffective=@Date AND ProductID IS NOT NULL AND ReservationID IS NOT NULL";
+					mAccValueQry = "SELECT SUM(Amount) FROM SdTransactions (NOLOCK) WHERE Cancel_TransactionID IS NULL AND DateEffective=@Date AND ProductID IS NOT NULL AND ReservationID IS NOT NULL";
 
 					string mwhere = string.Empty;
 
@@ -206,10 +206,10 @@ namespace TorteBex.Key_Statistics
 
 					if (!string.IsNullOrEmpty(mwhere))
 					{
-						mQry2 = mQry2 + " AND ReservationID IN (SELECT ReservationID FROM SdReservations WITH (NOLOCK) WHERE " + mwhere + ")";
+						mAccValueQry = mAccValueQry + " AND ReservationID IN (SELECT ReservationID FROM SdReservations WITH (NOLOCK) WHERE " + mwhere + ")";
 					}
 
-					mQry2 = mQry2 + pTransWhereStr;
+					mAccValueQry = mAccValueQry + pTransWhereStr;
 
 					mQry = " SELECT COUNT(*),SUM(SdReservations.Adults),SUM(SdReservations.Child1),SUM(SdReservations.Child2),SUM(SdReservations.Child3)";
 					if (!pOccGraphStruct.Complimentary)
@@ -261,7 +261,7 @@ namespace TorteBex.Key_Statistics
 					dbParams.Add(param);
 
 					DataTable dt = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(mQry, dbParams));
-					DataTable dt2 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(mQry2, dbParams));
+					DataTable dtAccValue = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(mAccValueQry, dbParams));
 
 					// Every day is reset to zero with full capacity before reading. A day with no
 					// rows then reports empty occupancy against the whole stock.
@@ -288,9 +288,9 @@ namespace TorteBex.Key_Statistics
 						}
 					}
 
-					if (dt2.Rows.Count > 0)
+					if (dtAccValue.Rows.Count > 0)
 					{
-						foreach (DataRow dr in dt2.Rows)
+						foreach (DataRow dr in dtAccValue.Rows)
 						{
 							mItemArray[mCount].mAccValue = Utils.SQLObjectGetDecimal(dr[0]);
 						}
@@ -543,10 +543,10 @@ namespace TorteBex.Key_Statistics
 		private void viewOccDetails(OccItem[] pItemArray, List<BelraBex.Structs.TypeStruct> pProductTypes, OccGraphStruct pOccGraphStruct)
 		{
 			int mAdults = 0, mChildren = 0, mChild1 = 0, mChild2 = 0, mChild3 = 0;
-			int mRooms = 0, mFree = 0;
+			int mRooms = 0, mBeds = 0;
 			decimal mOccPC = 0, mAccVal = 0;
-			int mMaxRooms1 = 0;
-			int mMaxPax1 = 0;
+			int mMaxRoomNights = 0;
+			int mMaxBedNights = 0;
 			int mTotalR = 0, mTotalB = 0;
 
 			getTotalRooms(out mTotalR, out mTotalB, pProductTypes, pOccGraphStruct);
@@ -560,17 +560,17 @@ namespace TorteBex.Key_Statistics
 				mRooms += pItemArray[mI].mRooms;
 				// Bed nights count every guest, adults and all three child groups, as occupying
 				// one bed per night.
-				mFree += pItemArray[mI].mAdults + pItemArray[mI].mChild1 + pItemArray[mI].mChild2 + pItemArray[mI].mChild3;
+				mBeds += pItemArray[mI].mAdults + pItemArray[mI].mChild1 + pItemArray[mI].mChild2 + pItemArray[mI].mChild3;
 				mAccVal += pItemArray[mI].mAccValue;
-				mMaxRooms1 += pItemArray[mI].mMaxRooms;
-				mMaxPax1 += pItemArray[mI].mMaxPax;
+				mMaxRoomNights += pItemArray[mI].mMaxRooms;
+				mMaxBedNights += pItemArray[mI].mMaxPax;
 				mChildren += pItemArray[mI].mChild1 + pItemArray[mI].mChild2 + pItemArray[mI].mChild3;
 			}
 			pOccGraphStruct.AdultNight = mAdults;
 			pOccGraphStruct.ChildrenNight = mChildren;
 			pOccGraphStruct.AccValue = mAccVal;
 			pOccGraphStruct.RoomNights = mRooms;
-			pOccGraphStruct.BedNights = mFree;
+			pOccGraphStruct.BedNights = mBeds;
 			pOccGraphStruct.TotalRooms = mTotalR;
 			pOccGraphStruct.TotalBeds = mTotalB;
 
@@ -580,7 +580,7 @@ namespace TorteBex.Key_Statistics
 				// times the number of days. For example, 15 room nights over 3 days of 10 rooms
 				// gives 50. A zero divisor is replaced by 1 so the result stays at 0 instead of
 				// throwing.
-				mOccPC = (100m * mRooms) / (mMaxRooms1 == 0 ? 1 : mMaxRooms1);
+				mOccPC = (100m * mRooms) / (mMaxRoomNights == 0 ? 1 : mMaxRoomNights);
 				pOccGraphStruct.RoomOcc = mOccPC;
 			}
 			else
@@ -590,7 +590,7 @@ namespace TorteBex.Key_Statistics
 
 			if (mTotalB > 0)
 			{
-				mOccPC = (100m * mFree) / (mMaxPax1 == 0 ? 1 : mMaxPax1);
+				mOccPC = (100m * mBeds) / (mMaxBedNights == 0 ? 1 : mMaxBedNights);
 				pOccGraphStruct.BedOcc = mOccPC;
 			}
 			else
@@ -604,10 +604,10 @@ namespace TorteBex.Key_Statistics
 		private void printOccDetails(OccItem[] pItemArray)
 		{
 			int mAdults = 0, mChildren = 0, mChild1 = 0, mChild2 = 0, mChild3 = 0;
-			int mRooms = 0, mFree = 0;
+			int mRooms = 0, mBeds = 0;
 			decimal mAccVal = 0;
-			double mMaxRooms1 = 0;
-			double mMaxPax1 = 0;
+			double mMaxRoomNights = 0;
+			double mMaxBedNights = 0;
 
 			// View Page Setup
 			mExcelView.setPageOrientation(true);
@@ -732,13 +732,13 @@ namespace TorteBex.Key_Statistics
 				mAdults += pItemArray[mI].mAdults;
 				mChildren += pItemArray[mI].mChild1 + pItemArray[mI].mChild2 + pItemArray[mI].mChild3;
 				mRooms += pItemArray[mI].mRooms;
-				mFree += pItemArray[mI].mAdults + pItemArray[mI].mChild1 + pItemArray[mI].mChild2 + pItemArray[mI].mChild3;
+				mBeds += pItemArray[mI].mAdults + pItemArray[mI].mChild1 + pItemArray[mI].mChild2 + pItemArray[mI].mChild3;
 				mAccVal += pItemArray[mI].mAccValue;
 				mChild1 += pItemArray[mI].mChild1;
 				mChild2 += pItemArray[mI].mChild2;
 				mChild3 += pItemArray[mI].mChild3;
-				mMaxRooms1 += pItemArray[mI].mMaxRooms;
-				mMaxPax1 += pItemArray[mI].mMaxPax;
+				mMaxRoomNights += pItemArray[mI].mMaxRooms;
+				mMaxBedNights += pItemArray[mI].mMaxPax;
 			}
 
 			mCol = 1;
@@ -750,14 +750,14 @@ namespace TorteBex.Key_Statistics
 			// Skips the hidden free-room column so the totals line up under their headers. The
 			// same applies to the free-bed column below.
 			mCol++;
-			mExcelView.setCellValue(mRow, mCol++, mFree);
+			mExcelView.setCellValue(mRow, mCol++, mBeds);
 			mCol++;
 			mExcelView.setCellValue(mRow, mCol++, mAdults);
 			mExcelView.setCellValue(mRow, mCol++, mChild1);
 			mExcelView.setCellValue(mRow, mCol++, mChild2);
 			mExcelView.setCellValue(mRow, mCol++, mChild3);
-			mExcelView.setCellValue(mRow, mCol++, (mRooms / (mMaxRooms1 == 0 ? 1 : mMaxRooms1) * 100).ToString("0.00"));
-			mExcelView.setCellValue(mRow, mCol++, (mFree / (mMaxPax1 == 0 ? 1 : mMaxPax1) * 100).ToString("0.00"));
+			mExcelView.setCellValue(mRow, mCol++, (mRooms / (mMaxRoomNights == 0 ? 1 : mMaxRoomNights) * 100).ToString("0.00"));
+			mExcelView.setCellValue(mRow, mCol++, (mBeds / (mMaxBedNights == 0 ? 1 : mMaxBedNights) * 100).ToString("0.00"));
 			mExcelView.setCellValue(mRow++, mCol, mAccVal.ToString("0.00"));
 		}
 
