@@ -2,5 +2,4 @@
 global using SdlPaymentType = BelraBex.GarletorPaymentType;
 global using SdlExpenseType = BelraBex.GarletorExpenseType;
 // The reservation status enum under the other names the reports give it.
-global using ReservationStatuss = BelraBex.SdlDBEnums.ReservationStatus;
 global using ReservationStatus = BelraBex.SdlDBEnums.ReservationStatus;

@@ -89,7 +89,7 @@ namespace TorteBex.Conference
 
             // Passed as a string fragment for the stored procedure to append to its own filter.
             // Leading " AND" is needed because it is concatenated after existing conditions.
-            string whereStr = " AND IsActive=" + DatabaseHandler.SQLBoolean(false) + " AND ReservationStatusID <> " + ((int)ReservationStatuss.CANCELLED).ToString();
+            string whereStr = " AND IsActive=" + DatabaseHandler.SQLBoolean(false) + " AND ReservationStatusID <> " + ((int)ReservationStatus.CANCELLED).ToString();
 
             List<DBParam> dbparams = new List<DBParam>();
             DBParam dbp = new DBParam();

@@ -136,8 +136,8 @@ namespace TorteBex.Conference
             mRow++;
             // Keeps only active bookings that are confirmed or provisional; the first condition is
             // already implied by the second.
-            string whereStr = " AND IsActive=" + DatabaseHandler.SQLBoolean(true) + " AND ReservationStatusID <> " + ((int)ReservationStatuss.CANCELLED).ToString();
-            whereStr += " AND (ReservationStatusID=" + ((int)ReservationStatuss.CONFIRMED).ToString() + " OR ReservationStatusID=" + ((int)ReservationStatuss.PROVISIONAL).ToString() + ")";
+            string whereStr = " AND IsActive=" + DatabaseHandler.SQLBoolean(true) + " AND ReservationStatusID <> " + ((int)ReservationStatus.CANCELLED).ToString();
+            whereStr += " AND (ReservationStatusID=" + ((int)ReservationStatus.CONFIRMED).ToString() + " OR ReservationStatusID=" + ((int)ReservationStatus.PROVISIONAL).ToString() + ")";
             List<DBParam> dbparams = new List<DBParam>();
 
             DBParam dbp = new DBParam();
@@ -193,7 +193,7 @@ namespace TorteBex.Conference
                         + "R.Remarks,"
                         + "(SELECT prod.Name FROM GarletorProducts AS prod WHERE prod.ProductID = R.ProductID),"
                         + "R.CancelDate "
-                        + "FROM SdReservations R WHERE R.ReservationStatusID =" + ((int)ReservationStatuss.CANCELLED).ToString() + " AND R.IsConfRoom = " + DatabaseHandler.SQLBoolean(true)
+                        + "FROM SdReservations R WHERE R.ReservationStatusID =" + ((int)ReservationStatus.CANCELLED).ToString() + " AND R.IsConfRoom = " + DatabaseHandler.SQLBoolean(true)
                         + " AND R.DateArrival >= @DateArrivalStart AND R.DateArrival <= @DateArrivalEnd";
                     // Runs with the same parameter list, including @WhereStr and @IsCancelled,
                     // which this query does not reference.
