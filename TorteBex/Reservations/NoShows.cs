@@ -138,52 +138,52 @@ namespace TorteBex.Reservations
 			decimal guestBalance=0m;
 			decimal companyBalance=0m;
 
-			foreach (DataRow row1 in table.Rows)
+			foreach (DataRow dr in table.Rows)
 			{
-				mExcelView.setCellValue(row, 1, row1[0].SQLObjectGetId());
-				mExcelView.setCellValue(row, 2, row1[1].SQLObjectGetDateTime().ToString());
-				mExcelView.setCellValue(row, 3, row1[2].SQLObjectGetDateTime().ToString());
-				mExcelView.setCellValue(row, 4, row1[3].SQLObjectGetString());
+				mExcelView.setCellValue(row, 1, dr[0].SQLObjectGetId());
+				mExcelView.setCellValue(row, 2, dr[1].SQLObjectGetDateTime().ToString());
+				mExcelView.setCellValue(row, 3, dr[2].SQLObjectGetDateTime().ToString());
+				mExcelView.setCellValue(row, 4, dr[3].SQLObjectGetString());
 				
 				// A value of -1 stands for no value, and the cell shows 0.
-				if (row1[4].SQLObjectGetId() == -1)
+				if (dr[4].SQLObjectGetId() == -1)
 				{
 					mExcelView.setCellValue(row, 5, 0);
 				}
 				else
 				{
-					mExcelView.setCellValue(row, 5, Convert.ToInt16(row1[4]));
+					mExcelView.setCellValue(row, 5, Convert.ToInt16(dr[4]));
 				}
-				if (row1[5].SQLObjectGetId() == -1)
+				if (dr[5].SQLObjectGetId() == -1)
 				{
 					mExcelView.setCellValue(row, 6, 0);
 				}
 				else
 				{
-					mExcelView.setCellValue(row, 6, Convert.ToInt16(row1[5]));
+					mExcelView.setCellValue(row, 6, Convert.ToInt16(dr[5]));
 				}
 				
 				// A blank account name shows as booked by "Guest".
-				if (row1[6].SQLObjectGetString().Trim() == "")
+				if (dr[6].SQLObjectGetString().Trim() == "")
 				{
 					mExcelView.setCellValue(row, 7, "Guest");
 				}
 				else
 				{
-					mExcelView.setCellValue(row, 7, row1[6].SQLObjectGetString());
+					mExcelView.setCellValue(row, 7, dr[6].SQLObjectGetString());
 				}
 				
-				mExcelView.setCellValue(row, 8, row1[7].SQLObjectGetDecimal());
-				mExcelView.setCellValue(row, 9, row1[8].SQLObjectGetDecimal());
+				mExcelView.setCellValue(row, 8, dr[7].SQLObjectGetDecimal());
+				mExcelView.setCellValue(row, 9, dr[8].SQLObjectGetDecimal());
 				// Columns 10 and 11 come from query positions 10 and 11, while the creation date
 				// comes from position 9.
-				mExcelView.setCellValue(row, 10, row1[10].SQLObjectGetString());
-				mExcelView.setCellValue(row, 11, row1[11].SQLObjectGetString());
-				mExcelView.setCellValue(row, 12, row1[9].SQLObjectGetDateTime().ToString());
+				mExcelView.setCellValue(row, 10, dr[10].SQLObjectGetString());
+				mExcelView.setCellValue(row, 11, dr[11].SQLObjectGetString());
+				mExcelView.setCellValue(row, 12, dr[9].SQLObjectGetDateTime().ToString());
 
 				row++;
-				guestBalance += row1[7].SQLObjectGetDecimal();
-				companyBalance += row1[8].SQLObjectGetDecimal();
+				guestBalance += dr[7].SQLObjectGetDecimal();
+				companyBalance += dr[8].SQLObjectGetDecimal();
 			}
 			// An extra increment leaves a blank row above the totals.
 			row++;
