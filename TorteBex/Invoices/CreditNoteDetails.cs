@@ -98,17 +98,17 @@ namespace TorteBex.Invoices
 
             DataTable vDataTable = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(vSqlString, vDBParams));
 
-            foreach(DataRow vReader in vDataTable.Rows)
+            foreach(DataRow vRow in vDataTable.Rows)
             {
                 this.mCol = 1;
-                mExcelView.setCellValue(this.mRow, this.mCol++, Utils.SQLObjectGetId(vReader[0])); //invoice number
-                mExcelView.setCellValue(this.mRow, this.mCol++, Utils.SQLObjectGetId(vReader[1])); //folio
+                mExcelView.setCellValue(this.mRow, this.mCol++, Utils.SQLObjectGetId(vRow[0])); //invoice number
+                mExcelView.setCellValue(this.mRow, this.mCol++, Utils.SQLObjectGetId(vRow[1])); //folio
                 mExcelView.setCellFormat(this.mRow, this.mCol, "dd/MM/yyyy HH:mm:ss");
-                mExcelView.setCellValue(this.mRow, this.mCol++, Utils.SQLObjectGetDateTime(vReader[2]));//createddate
-                mExcelView.setCellValue(this.mRow, this.mCol++, Utils.SQLObjectGetString(vReader[4]));//account
+                mExcelView.setCellValue(this.mRow, this.mCol++, Utils.SQLObjectGetDateTime(vRow[2]));//createddate
+                mExcelView.setCellValue(this.mRow, this.mCol++, Utils.SQLObjectGetString(vRow[4]));//account
                 // The sign is flipped for display. For example, a stored sum of -150 is shown as
                 // 150 and adds 150 to the total.
-                vAmount = Utils.SQLObjectGetDecimal(vReader[3])*-1m; // amount
+                vAmount = Utils.SQLObjectGetDecimal(vRow[3])*-1m; // amount
                 vTotalAmount = vTotalAmount + vAmount;
                 mExcelView.setCellFormat(this.mRow, this.mCol, mExcelView.getCurrencyFormat());
                 // The row advances here, after the amount cell is written.

@@ -190,11 +190,11 @@ namespace TorteBex.Invoices
             decimal lGrandPaymentTotal = 0;
             decimal lGrandGrandTotal = 0;
 
-            Boolean lBool = false;
+            Boolean lHasResults = false;
             try
             {
                 // Build the query
-                var c = " SELECT SdInvoices.InvoiceID, SdInvoices.IssueDate," +
+                var lQuery = " SELECT SdInvoices.InvoiceID, SdInvoices.IssueDate," +
                         "SdInvoices.DateCreated,(SELECT SdUsers.Firstname FROM SdUsers (NOLOCK) WHERE SdUsers.UserID=SdInvoices.UserID) AS UserName, " +
                         "SdInvoices.ReservationID," +
                         "(SELECT SdReservations.DateArrival FROM SdReservations (NOLOCK) WHERE SdReservations.ReservationID = SdInvoices.ReservationID)," +
@@ -227,17 +227,17 @@ namespace TorteBex.Invoices
                         " FROM SdInvoices (NOLOCK) " +
                         "WHERE " + pDateStr + " AND SdInvoices.IsCancelled = " + DatabaseHandlers.DatabaseHandler.SQLBoolean(pIsCancelled);
 
-                var p = new System.Collections.Generic.List<BelraBex.Structs.DBParam>();
+                var lParams = new System.Collections.Generic.List<BelraBex.Structs.DBParam>();
                 // The start date is cut to midnight so invoices from any time on the first day
                 // qualify.
-                p.Add(new BelraBex.Structs.DBParam() { Name = "@StartDate", DBType = DbType.DateTime, Value = pStartDate.Date });
+                lParams.Add(new BelraBex.Structs.DBParam() { Name = "@StartDate", DBType = DbType.DateTime, Value = pStartDate.Date });
                 // The end date is stretched to the last second of its day so the whole final day
                 // is included. For example, an end date of 31/03 10:15 becomes 31/03 23:59:59.
                 // Together with the start at midnight, both ends of the range are inclusive.
-                p.Add(new BelraBex.Structs.DBParam() { Name = "@EndDate", DBType = DbType.DateTime, Value = pEndDate.Date.AddDays(1).AddSeconds(-1) });
+                lParams.Add(new BelraBex.Structs.DBParam() { Name = "@EndDate", DBType = DbType.DateTime, Value = pEndDate.Date.AddDays(1).AddSeconds(-1) });
 
                 // Get the data
-                var lReader = HelperClass.GetDataSet2(c, p);
+                var lReader = HelperClass.GetDataSet2(lQuery, lParams);
                 // The rows are read by position, not by column name.
                 var lData = HelperClass.GetDataSetTable(lReader);
 
@@ -246,7 +246,7 @@ namespace TorteBex.Invoices
                 {
                     // Marks that at least one row was read, so an empty result gets the message
                     // instead of a totals row.
-                    lBool = true; //Set that results are returned.
+                    lHasResults = true; //Set that results are returned.
 
                     //Get the variables
                     lChargeTotal = Utils.SQLObjectGetDecimal(r[12]); //Charges.
@@ -323,7 +323,7 @@ namespace TorteBex.Invoices
                 }
 
                 // Write the totals.
-                if (lBool)
+                if (lHasResults)
                 {
                     //Set the latest grand total
                     lGrandGrandTotal = lGrandChargeTotal + lGrandExpenseTotal + lGrandPaymentTotal;
