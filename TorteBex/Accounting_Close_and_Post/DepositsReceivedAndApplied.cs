@@ -110,7 +110,7 @@ namespace TorteBex.Accounting_Close_and_Post
             mCompanyTotal = mGuestTotal = 0.0M;
 
             mRow++;
-            int mInvoiceID;
+            int mReservationID;
             // The totals start in column 5 (Company Allocation), also when a section has no rows.
             int mColFlag = 5, mColTotalFlag;
             // Received deposits: exported on this close or an earlier one, with an effective date
@@ -126,9 +126,8 @@ namespace TorteBex.Accounting_Close_and_Post
                 // Ids of zero or less, which include a null id, are left blank so that no 0 shows
                 // in the Invoice # column.
                 excelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetId(dr[3]) > 0 ? Utils.SQLObjectGetId(dr[3]).ToString() : "");
-                // Column 7 of the row is ReservationID, even though the header calls it Folio and
-                // the variable names it an invoice.
-                mInvoiceID = Utils.SQLObjectGetId(dr[7]);
+                // Column 7 of the row is ReservationID, which the header calls Folio.
+                mReservationID = Utils.SQLObjectGetId(dr[7]);
                 // Records column 5, the first allocation column, for the totals row. It is the
                 // same on every row, so the totals line up under Company Allocation and Amount.
                 mColFlag = mCol;
@@ -140,7 +139,7 @@ namespace TorteBex.Accounting_Close_and_Post
                     excelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetString(dr[4]));
                     excelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetDecimal(dr[6]));
                     mCompanyTotal = mCompanyTotal + Utils.SQLObjectGetDecimal(dr[6]);
-                    excelView.setCellValue(mRow, mCol++, mInvoiceID > 0 ? mInvoiceID.ToString() : "");
+                    excelView.setCellValue(mRow, mCol++, mReservationID > 0 ? mReservationID.ToString() : "");
                 }
                 else
                 {
@@ -148,7 +147,7 @@ namespace TorteBex.Accounting_Close_and_Post
                     // amount), so each amount lands under its own Amount header.
                     mCol++;
                     mCol++;
-                    excelView.setCellValue(mRow, mCol++, mInvoiceID > 0 ? mInvoiceID.ToString() : "");
+                    excelView.setCellValue(mRow, mCol++, mReservationID > 0 ? mReservationID.ToString() : "");
                     excelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetString(dr[5]));
                     excelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetDecimal(dr[6]));
                     mGuestTotal = mGuestTotal + Utils.SQLObjectGetDecimal(dr[6]);
@@ -247,20 +246,20 @@ namespace TorteBex.Accounting_Close_and_Post
                     excelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetDateTime(dr[1]).ToString("dd/MM/yyyy"));
                     excelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetDateTime(dr[2]).ToString("dd/MM/yyyy"));
                     excelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetId(dr[3]) > 0 ? Utils.SQLObjectGetId(dr[3]).ToString() : "");
-                    int mLinkedInvoiceId = Utils.SQLObjectGetId(dr[7]);
+                    int mLinkedReservationId = Utils.SQLObjectGetId(dr[7]);
                     mColFlag = mCol;
                     if(!string.IsNullOrEmpty(Utils.SQLObjectGetString(dr[4])))
                     {
                         excelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetString(dr[4]));
                         excelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetDecimal(dr[6]));
                         mCompanyTotal = mCompanyTotal + Utils.SQLObjectGetDecimal(dr[6]);
-                        excelView.setCellValue(mRow, mCol++, mLinkedInvoiceId > 0 ? mLinkedInvoiceId.ToString() : "");
+                        excelView.setCellValue(mRow, mCol++, mLinkedReservationId > 0 ? mLinkedReservationId.ToString() : "");
                     }
                     else
                     {
                         mCol++;
                         mCol++;
-                        excelView.setCellValue(mRow, mCol++, mLinkedInvoiceId > 0 ? mLinkedInvoiceId.ToString() : "");
+                        excelView.setCellValue(mRow, mCol++, mLinkedReservationId > 0 ? mLinkedReservationId.ToString() : "");
                         excelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetString(dr[5]));
                         excelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetDecimal(dr[6]));
                         mGuestTotal = mGuestTotal + Utils.SQLObjectGetDecimal(dr[6]);
