@@ -155,7 +155,7 @@ namespace TorteBex.Conference
             }
 
             DataTable dtable;
-            DataTable dtable2;
+            DataTable dtOutOfService;
             List<DataTable> dtables = new List<DataTable>();
 
             if (mSelectedStatus == 1)
@@ -197,9 +197,9 @@ namespace TorteBex.Conference
                         + " AND R.DateArrival >= @DateArrivalStart AND R.DateArrival <= @DateArrivalEnd";
                     // Runs with the same parameter list, including @WhereStr and @IsCancelled,
                     // which this query does not reference.
-                    dtable2 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(whereStr, dbparams));
-                    if (dtable2 != null)  
-                        dtables.Add(dtable2);
+                    dtOutOfService = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(whereStr, dbparams));
+                    if (dtOutOfService != null)  
+                        dtables.Add(dtOutOfService);
                 }
             }
 
