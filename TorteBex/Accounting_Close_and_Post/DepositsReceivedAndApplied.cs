@@ -37,8 +37,8 @@ namespace TorteBex.Accounting_Close_and_Post
             }
             else
             {
-                mPreviousCloseDate = Convert.ToDateTime(pPrevCloseDate);
-                mCurrentCloseDate = Convert.ToDateTime(pCloseDate);
+                mPreviousCloseDate = pPrevCloseDate;
+                mCurrentCloseDate = pCloseDate;
             }
 
             mReportName = "Deposits Received";

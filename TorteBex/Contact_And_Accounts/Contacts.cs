@@ -76,7 +76,7 @@ namespace TorteBex.Contact_And_Accounts
 
             // Always leaves out ContactID 1 and any contact whose last name is 'Out of Service',
             // whatever the other filters are. A contact without a last name stays.
-            whereStr = " AND " + BelraBex.GarletorCache.GetSharedTableName("SdContacts") + ".ContactID != " + 1.ToString() +
+            whereStr = " AND " + BelraBex.GarletorCache.GetSharedTableName("SdContacts") + ".ContactID != " + 1 +
                     " AND ISNULL(" + BelraBex.GarletorCache.GetSharedTableName("SdContacts") + ".Lastname, '') != 'Out of Service'";
             
             if (pParams.ArrivalRadioButton || pParams.DepartureRadioButton)
