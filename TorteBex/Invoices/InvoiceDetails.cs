@@ -237,9 +237,8 @@ namespace TorteBex.Invoices
                 lParams.Add(new BelraBex.Structs.DBParam() { Name = "@EndDate", DBType = DbType.DateTime, Value = pEndDate.Date.AddDays(1).AddSeconds(-1) });
 
                 // Get the data
-                var lReader = HelperClass.GetDataSet2(lQuery, lParams);
                 // The rows are read by position, not by column name.
-                var lData = HelperClass.GetDataSetTable(lReader);
+                var lData = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(lQuery, lParams));
 
                 // Iterate
                 foreach (DataRow r in lData.Rows)
