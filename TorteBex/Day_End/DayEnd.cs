@@ -637,8 +637,8 @@ namespace TorteBex.Day_End
         private void getPayments(bool pSummarised, bool pIsSupplierPayment, bool pInclReversals)
         {
             string sForex = "";
-            decimal dAmount; int iQty = 0; decimal dAmtPayout = 0, dForex = 0, dAmtIncl = 0, dTotalAmtIncl = 0, dCashTotal = 0, dPayoutTotal = 0;
-            string paymentTypeComment = "";
+            decimal dAmount; int iQty = 0; decimal dAmtExcl = 0, dTax = 0, dAmtIncl = 0, dTotalAmtIncl = 0, dCashTotal = 0, dPayoutTotal = 0;
+            string userName = "";
             bool cashTotalWritten = false;
 
             try
@@ -762,11 +762,11 @@ namespace TorteBex.Day_End
 
                     createHeader(true);
 
-                    decimal dCash = 0, dQty = 0;
+                    decimal dCash = 0, dPayout = 0;
                     decimal TotalExcl = 0, TotalTax = 0, TotalIncl = 0;
                     decimal incl = 0, excl = 0, tax = 0;
 
-                    string tmpPaymentTypeComment = "";
+                    string tmpUserName = "";
                     bool firstRecord = true;
                     // The first group starts on the first data row, the row below the header.
                     int groupFrom = mRow + 1;
@@ -782,13 +782,12 @@ namespace TorteBex.Day_End
                         mRow++;
 
                         mCol = 1;
-                        // Index 13 is UserName. The group key is the creator's name, and the
-                        // variable keeps its existing name.
-                        tmpPaymentTypeComment = Utils.SQLObjectGetString(dr[13]).Trim();
+                        // Index 13 is UserName. The group key is the creator's name.
+                        tmpUserName = Utils.SQLObjectGetString(dr[13]).Trim();
                         if (firstRecord == true)
                         {
                             groupFrom = mRow;
-                            paymentTypeComment = tmpPaymentTypeComment;
+                            userName = tmpUserName;
                             firstRecord = false;
                         }
                         else
@@ -796,13 +795,13 @@ namespace TorteBex.Day_End
                             // When the user changes, the previous group's subtotal is written on
                             // the row just reserved for the current record. That record then moves
                             // below the subtotal block.
-                            if (paymentTypeComment != tmpPaymentTypeComment)
+                            if (userName != tmpUserName)
                             {
                                 mExcelView.setRowFontBold(mRow);
-                                mExcelView.setCellValue(mRow, 10, TotalTax);
-                                mExcelView.setCellValue(mRow, 11, TotalExcl);
+                                mExcelView.setCellValue(mRow, 10, TotalExcl);
+                                mExcelView.setCellValue(mRow, 11, TotalTax);
                                 mExcelView.setCellValue(mRow, 12, TotalIncl);
-                                mExcelView.setCellValue(mRow, 14, paymentTypeComment);
+                                mExcelView.setCellValue(mRow, 14, userName);
 
                                 // Each receipts group ends with a Cash Total, and each supplier
                                 // group ends with a Payout Total. These figures are also added to
@@ -824,8 +823,8 @@ namespace TorteBex.Day_End
                                     //Payout Total
                                     mExcelView.setRowFontBold(mRow);
                                     mExcelView.setCellValue(mRow, 10, "Payout Total");
-                                    mExcelView.setCellValue(mRow++, 12, dQty);
-                                    mPayoutsTotal += dQty;
+                                    mExcelView.setCellValue(mRow++, 12, dPayout);
+                                    mPayoutsTotal += dPayout;
                                 }
 
                                 // The outline group covers the detail rows, the subtotal and the
@@ -840,17 +839,17 @@ namespace TorteBex.Day_End
                                 TotalExcl = 0;
                                 TotalIncl = 0;
                                 dCash = 0;
-                                dQty = 0;
-                                paymentTypeComment = tmpPaymentTypeComment;
+                                dPayout = 0;
+                                userName = tmpUserName;
                             }
                         }
 
-                        // excl holds Tax1, tax holds Amount and incl holds Amount - Tax1. They are
+                        // excl holds Amount - Tax1, tax holds Tax1 and incl holds Amount. They are
                         // written to columns 10 (Amount Excl), 11 (Tax) and 12 (Amount) in that
                         // order, and the running totals follow the same contents.
-                        excl = Utils.SQLObjectGetDecimal(dr[9]);
-                        tax = Utils.SQLObjectGetDecimal(dr[10]);
-                        incl = Utils.SQLObjectGetDecimal(dr[19]);
+                        tax = Utils.SQLObjectGetDecimal(dr[9]);
+                        incl = Utils.SQLObjectGetDecimal(dr[10]);
+                        excl = Utils.SQLObjectGetDecimal(dr[19]);
 
                         // A row reversed within this same recon has all three amounts negated, so
                         // it offsets its original in the totals. For example, an Amount of 200 is
@@ -862,12 +861,12 @@ namespace TorteBex.Day_End
                             incl *= -1;
                         }
 
-                        // By content, TotalIncl accumulates Amount, TotalExcl accumulates Tax1 and
-                        // TotalTax accumulates Amount - Tax1. They are written to columns 12, 11
+                        // By content, TotalIncl accumulates Amount, TotalTax accumulates Tax1 and
+                        // TotalExcl accumulates Amount - Tax1. They are written to columns 12, 11
                         // and 10 respectively.
-                        TotalIncl += tax;
+                        TotalIncl += incl;
+                        TotalTax += tax;
                         TotalExcl += excl;
-                        TotalTax += incl;
 
                         mExcelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetId(dr[0]));
                         mExcelView.setCellFormat(mRow, mCol, "dd/MM/yyyy");
@@ -880,32 +879,32 @@ namespace TorteBex.Day_End
                         mExcelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetString(dr[6]).Trim());
                         mExcelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetString(dr[7]).Trim());
                         mExcelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetString(dr[8]).Trim());
-                        mExcelView.setCellValue(mRow, mCol++, incl);
                         mExcelView.setCellValue(mRow, mCol++, excl);
                         mExcelView.setCellValue(mRow, mCol++, tax);
+                        mExcelView.setCellValue(mRow, mCol++, incl);
                         sForex = Utils.SQLObjectGetString(dr[12]);
                         // The forex symbol is placed in front of a custom numeric format.
                         // Characters in the symbol that are .NET format specifiers would be
                         // treated as format codes rather than printed as text.
                         mExcelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetDecimal(dr[11]).ToString(sForex + " 0.00"));
-                        mExcelView.setCellValue(mRow, mCol++, tmpPaymentTypeComment);
+                        mExcelView.setCellValue(mRow, mCol++, tmpUserName);
                         mExcelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetString(dr[14]).Trim());
                         mExcelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetString(dr[15]).Trim());
                         mExcelView.setCellValue(mRow, mCol++, (Utils.SQLObjectGetId(dr[16]) != -1) ? Utils.SQLObjectGetId(dr[16]).ToString() : "");
 
                         if (Utils.SQLObjectGetId(dr[16]) > 0) { mExcelView.setRowFontColor(mRow, System.Drawing.Color.Red); } //Cancel_TransactionID
 
-                        // dQty sums the Amount of AccountsTransfer rows, which is the payout
+                        // dPayout sums the Amount of AccountsTransfer rows, which is the payout
                         // figure. dCash sums the Amount of Cash rows.
-                        if (Utils.SQLObjectGetId(dr[17]) == (int)BelraBex.Enums.PaymentTypes.AccountsTransfer) dQty += tax; //PaymentTypeID
-                        if (Utils.SQLObjectGetId(dr[17]) == (int)BelraBex.Enums.PaymentTypes.Cash) dCash += tax; //PaymentTypeID
+                        if (Utils.SQLObjectGetId(dr[17]) == (int)BelraBex.Enums.PaymentTypes.AccountsTransfer) dPayout += incl; //PaymentTypeID
+                        if (Utils.SQLObjectGetId(dr[17]) == (int)BelraBex.Enums.PaymentTypes.Cash) dCash += incl; //PaymentTypeID
 
                         // These accumulate over the whole section, across user groups, for the
-                        // "Total Receipts" row. dAmtPayout holds Amount - Tax1, dForex holds Tax1
+                        // "Total Receipts" row. dAmtExcl holds Amount - Tax1, dTax holds Tax1
                         // and dAmtIncl holds Amount.
-                        dAmtPayout += incl;
-                        dForex += excl;
-                        dAmtIncl += tax;
+                        dAmtExcl += excl;
+                        dTax += tax;
+                        dAmtIncl += incl;
                     }
 
                     // The last group's subtotal is written after the loop, because no change of
@@ -913,10 +912,10 @@ namespace TorteBex.Day_End
                     // and the group holds only the subtotal and the total row.
                     mRow++;
                     mExcelView.setRowFontBold(mRow);
-                    mExcelView.setCellValue(mRow, 10, TotalTax);
-                    mExcelView.setCellValue(mRow, 11, TotalExcl);
+                    mExcelView.setCellValue(mRow, 10, TotalExcl);
+                    mExcelView.setCellValue(mRow, 11, TotalTax);
                     mExcelView.setCellValue(mRow, 12, TotalIncl);
-                    mExcelView.setCellValue(mRow, 14, paymentTypeComment);
+                    mExcelView.setCellValue(mRow, 14, userName);
 
                     if (!pIsSupplierPayment) //Receipts and Payments
                     {
@@ -933,8 +932,8 @@ namespace TorteBex.Day_End
                         //Payout Total
                         mExcelView.setRowFontBold(mRow);
                         mExcelView.setCellValue(mRow, 10, "Payout Total");
-                        mExcelView.setCellValue(mRow++, 12, dQty);
-                        mPayoutsTotal += dQty;
+                        mExcelView.setCellValue(mRow++, 12, dPayout);
+                        mPayoutsTotal += dPayout;
                     }
                     mExcelView.group(groupFrom, mRow - 1);
 
@@ -943,15 +942,15 @@ namespace TorteBex.Day_End
                     mExcelView.setRowFontBold(mRow);
                     mExcelView.setColWidth(9, 15);
                     mExcelView.setCellValue(mRow, 9, "Total Receipts");
-                    mExcelView.setCellValue(mRow, 10, dAmtPayout);
-                    mExcelView.setCellValue(mRow, 11, dForex);
+                    mExcelView.setCellValue(mRow, 10, dAmtExcl);
+                    mExcelView.setCellValue(mRow, 11, dTax);
                     mExcelView.setCellValue(mRow, 12, dAmtIncl);
 
                     // The excl, tax and incl totals go into the run-wide totals by content: Amount
                     // - Tax1 into excl, Tax1 into tax and Amount into the total.
                     mTotalQty += iQty;
-                    mTotalExcl += dAmtPayout;
-                    mTotalTax += dForex;
+                    mTotalExcl += dAmtExcl;
+                    mTotalTax += dTax;
                     mTotal += dAmtIncl;
                 }
             }
