@@ -1314,24 +1314,24 @@ namespace TorteBex.Day_End
                         // blank for it.
                         mExcelView.setCellValue(mRow, mCol++, Utils.SQLObjectGetDateTime(dr[19]) != System.Data.SqlTypes.SqlDateTime.MinValue ? Utils.SQLObjectGetDateTime(dr[19]).ToString() : "");
 
-                        // dAmtIncl sums the negated excl value and dAmtExcl sums the negated
+                        // dAmtExcl sums the negated excl value and dAmtIncl sums the negated
                         // Amount. They are written to columns 10 and 12 respectively.
-                        dAmtIncl += Utils.SQLObjectGetDecimal(dr[20]);
+                        dAmtExcl += Utils.SQLObjectGetDecimal(dr[20]);
                         dTax += Utils.SQLObjectGetDecimal(dr[12]);
-                        dAmtExcl += Utils.SQLObjectGetDecimal(dr[13]);
+                        dAmtIncl += Utils.SQLObjectGetDecimal(dr[13]);
                     }
 
                     mRow++;
                     mExcelView.setRowFontBold(mRow);
                     mExcelView.setCellValue(mRow, 9, "Total Corrections/Reversals");
-                    mExcelView.setCellValue(mRow, 10, dAmtIncl);
+                    mExcelView.setCellValue(mRow, 10, dAmtExcl);
                     mExcelView.setCellValue(mRow, 11, dTax);
-                    mExcelView.setCellValue(mRow, 12, dAmtExcl);
+                    mExcelView.setCellValue(mRow, 12, dAmtIncl);
 
                     mTotalQty += iQty;
-                    mTotalExcl += dAmtIncl;
+                    mTotalExcl += dAmtExcl;
                     mTotalTax += dTax;
-                    mTotal += dAmtExcl;
+                    mTotal += dAmtIncl;
                 }
             }
             catch (Exception ex)
