@@ -194,7 +194,7 @@ namespace TorteBex.Cashup
                 this.mCol = 1;
                 // Sales / Revenue
 
-                foreach (BelraBex.Cashup.CashUpHeadingModel i in pData.HeaderRows)
+                foreach (BelraBex.Cashup.CashUpHeadingModel heading in pData.HeaderRows)
                 {
                     // Each heading is matched on the exact, case-sensitive text of
                     // Tag.Description. The order of sections on the sheet therefore follows the
@@ -203,12 +203,12 @@ namespace TorteBex.Cashup
                     // the row. A description that appears twice writes its block twice. The
                     // strings must stay spelled exactly as the data supplies them, including
                     // "Employee Comissions", "Payout" and "Transfer".
-                    if (i.Tag.Description == "Sales")
+                    if (heading.Tag.Description == "Sales")
                     {
                         // The sales header writes TotalSales as a decimal, so it takes the
                         // currency format set on column 9. The other section headers write a
                         // string already formatted with "0.00".
-                        this.mExcel.setCellValue(mRow, mCol++, i.Header);
+                        this.mExcel.setCellValue(mRow, mCol++, heading.Header);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
@@ -228,43 +228,43 @@ namespace TorteBex.Cashup
                         // still appears.
                         if (pData.DropDownItems.Sales.Item.Count > 0)
                         {
-                            foreach (TransCashupItem head in pData.DropDownItems.Sales.Item)
+                            foreach (TransCashupItem sale in pData.DropDownItems.Sales.Item)
                             {
                                 // mCol goes back to 1 for every detail line, because each line is
                                 // written left to right by post-increment.
                                 this.mCol = 1;
-                                this.mExcel.setCellValue(this.mRow, this.mCol++, head.CaptDate);
-                                this.mExcel.setCellValue(this.mRow, this.mCol++, head.EffDate);
-                                this.mExcel.setCellValue(this.mRow, this.mCol++, head.BankDate);
+                                this.mExcel.setCellValue(this.mRow, this.mCol++, sale.CaptDate);
+                                this.mExcel.setCellValue(this.mRow, this.mCol++, sale.EffDate);
+                                this.mExcel.setCellValue(this.mRow, this.mCol++, sale.BankDate);
                                 // ReservationID is written as text under the Folio heading.
-                                this.mExcel.setCellValue(this.mRow, this.mCol++, head.ReservationID.ToString());
+                                this.mExcel.setCellValue(this.mRow, this.mCol++, sale.ReservationID.ToString());
                                 // Trim is called on Table and ProductName, so a null in either
                                 // throws and the whole report fails through the outer catch.
                                 // Invoice, DescriptionComments, Guest and the user names are
                                 // written without trimming.
-                                this.mExcel.setCellValue(this.mRow, this.mCol++, head.Table.Trim());
-                                this.mExcel.setCellValue(this.mRow, this.mCol++, head.Invoice);
-                                this.mExcel.setCellValue(this.mRow, this.mCol++, head.ProductName.Trim());
-                                this.mExcel.setCellValue(this.mRow, this.mCol++, head.DescriptionComments);
-                                this.mExcel.setCellValue(this.mRow, this.mCol++, head.Amount);
+                                this.mExcel.setCellValue(this.mRow, this.mCol++, sale.Table.Trim());
+                                this.mExcel.setCellValue(this.mRow, this.mCol++, sale.Invoice);
+                                this.mExcel.setCellValue(this.mRow, this.mCol++, sale.ProductName.Trim());
+                                this.mExcel.setCellValue(this.mRow, this.mCol++, sale.DescriptionComments);
+                                this.mExcel.setCellValue(this.mRow, this.mCol++, sale.Amount);
                                 // A zero forex amount marks a line with no foreign-currency value,
                                 // and the cell is left blank rather than showing 0.00. Only a
                                 // non-zero amount gets a currency format built from that line's
                                 // ForexCurrSymbol. The format is set before the value and does not
                                 // advance mCol, so both land on the same cell. Lines in different
                                 // currencies each keep their own symbol in the same column.
-                                if (head.ForexAmount != decimal.Zero)
+                                if (sale.ForexAmount != decimal.Zero)
                                 {
-                                    this.mExcel.setCellFormat(this.mRow, this.mCol, this.mExcel.getCurrencyFormat(head.ForexCurrSymbol));
-                                    this.mExcel.setCellValue(this.mRow, this.mCol++, head.ForexAmount);
+                                    this.mExcel.setCellFormat(this.mRow, this.mCol, this.mExcel.getCurrencyFormat(sale.ForexCurrSymbol));
+                                    this.mExcel.setCellValue(this.mRow, this.mCol++, sale.ForexAmount);
                                 }
                                 else
                                 {
                                     this.mExcel.setCellValue(this.mRow, this.mCol++, string.Empty);
                                 }
-                                this.mExcel.setCellValue(this.mRow, this.mCol++, head.Guest);
-                                this.mExcel.setCellValue(this.mRow, this.mCol++, head.UserName);
-                                this.mExcel.setCellValue(this.mRow, this.mCol++, head.OriginalUser);
+                                this.mExcel.setCellValue(this.mRow, this.mCol++, sale.Guest);
+                                this.mExcel.setCellValue(this.mRow, this.mCol++, sale.UserName);
+                                this.mExcel.setCellValue(this.mRow, this.mCol++, sale.OriginalUser);
                                 // Detail line colours follow the section. Sales and posted sales
                                 // use dark green. Expenses, gratuities, commissions and their
                                 // posted forms use orange. Every kind of payment uses blue. The
@@ -278,7 +278,7 @@ namespace TorteBex.Cashup
                     // The extra increment leaves a blank row between the last sales line and this
                     // total. The figure is the same TotalSales already shown on the Sales header
                     // row.
-                    if (i.Tag.Description == "Total Sales")
+                    if (heading.Tag.Description == "Total Sales")
                     {
                         this.mRow++;
                         this.mCol = 1;
@@ -307,13 +307,13 @@ namespace TorteBex.Cashup
                     }
                     //Expenses
 
-                    if (i.Tag.Description == "Expenses")
+                    if (heading.Tag.Description == "Expenses")
                     {
                         // Each section starts with a blank spacer row, followed by a bold header
                         // row that carries the section's own total in column 9.
                         this.mRow++;
                         this.mCol = 1;
-                        this.mExcel.setCellValue(mRow, mCol++, i.Header);
+                        this.mExcel.setCellValue(mRow, mCol++, heading.Header);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
@@ -365,11 +365,11 @@ namespace TorteBex.Cashup
                     }
                     //Gratuities
 
-                    if (i.Tag.Description == "Gratuities")
+                    if (heading.Tag.Description == "Gratuities")
                     {
                         this.mRow++;
                         this.mCol = 1;
-                        this.mExcel.setCellValue(mRow, mCol++, i.Header);
+                        this.mExcel.setCellValue(mRow, mCol++, heading.Header);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
@@ -418,11 +418,11 @@ namespace TorteBex.Cashup
                     }
                     // Employee Commission
 
-                    if (i.Tag.Description == "Employee Comissions")
+                    if (heading.Tag.Description == "Employee Comissions")
                     {
                         this.mRow++;
                         this.mCol = 1;
-                        this.mExcel.setCellValue(mRow, mCol++, i.Header);
+                        this.mExcel.setCellValue(mRow, mCol++, heading.Header);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
@@ -473,7 +473,7 @@ namespace TorteBex.Cashup
                         }
                     }
                     // Expenses Totals
-                    if (i.Tag.Description == "Expenses Total")
+                    if (heading.Tag.Description == "Expenses Total")
                     {
                         this.mRow++;
                         // Expenses Total is worked out here instead of being read from
@@ -490,7 +490,7 @@ namespace TorteBex.Cashup
                         amt += pData.ReportTotals.TotalEmployeeCommissions;
 
                         this.mCol = 1;
-                        this.mExcel.setCellValue(mRow, mCol++, i.Header);
+                        this.mExcel.setCellValue(mRow, mCol++, heading.Header);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
@@ -511,11 +511,11 @@ namespace TorteBex.Cashup
                         this.mRow++;
                     }
                     //Total revunue
-                    if (i.Tag.Description == "Revenue")
+                    if (heading.Tag.Description == "Revenue")
                     {
                         this.mRow++;
                         this.mCol = 1;
-                        this.mExcel.setCellValue(mRow, mCol++, i.Header);
+                        this.mExcel.setCellValue(mRow, mCol++, heading.Header);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
@@ -533,14 +533,14 @@ namespace TorteBex.Cashup
                     }
 
                     //Postings
-                    if (i.Tag.Description == "Postings")
+                    if (heading.Tag.Description == "Postings")
                     {
                         // Postings is a heading row only. It writes the header text with no total
                         // and no detail lines, and stands above the posted sections that follow
                         // it.
                         this.mRow++;
                         this.mCol = 1;
-                        this.mExcel.setCellValue(mRow, mCol++, i.Header);
+                        this.mExcel.setCellValue(mRow, mCol++, heading.Header);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
@@ -559,11 +559,11 @@ namespace TorteBex.Cashup
                     }
 
                     //Posted Sales
-                    if (i.Tag.Description == "Posted Sales")
+                    if (heading.Tag.Description == "Posted Sales")
                     {
                         this.mRow++;
                         this.mCol = 1;
-                        this.mExcel.setCellValue(mRow, mCol++, i.Header);
+                        this.mExcel.setCellValue(mRow, mCol++, heading.Header);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty); ;
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
@@ -590,41 +590,41 @@ namespace TorteBex.Cashup
                         this.mRow++;
                         // There is no count check here. An empty list adds no lines, and the total
                         // row above still appears.
-                        foreach (TransCashupItem exp in pData.DropDownItems.PostedSales.Item)
+                        foreach (TransCashupItem postedSale in pData.DropDownItems.PostedSales.Item)
                         {
                             this.mCol = 1;
-                            this.mExcel.setCellValue(mRow, mCol++, exp.CaptDate);
-                            this.mExcel.setCellValue(mRow, mCol++, exp.EffDate);
-                            this.mExcel.setCellValue(mRow, mCol++, exp.BankDate);
-                            this.mExcel.setCellValue(mRow, mCol++, exp.ReservationID.ToString());
-                            this.mExcel.setCellValue(mRow, mCol++, exp.Table.Trim());
-                            this.mExcel.setCellValue(mRow, mCol++, exp.Invoice);
-                            this.mExcel.setCellValue(mRow, mCol++, exp.ProductName.Trim());
-                            this.mExcel.setCellValue(mRow, mCol++, exp.DescriptionComments);
-                            this.mExcel.setCellValue(mRow, mCol++, exp.Amount);
-                            if (exp.ForexAmount != decimal.Zero)
+                            this.mExcel.setCellValue(mRow, mCol++, postedSale.CaptDate);
+                            this.mExcel.setCellValue(mRow, mCol++, postedSale.EffDate);
+                            this.mExcel.setCellValue(mRow, mCol++, postedSale.BankDate);
+                            this.mExcel.setCellValue(mRow, mCol++, postedSale.ReservationID.ToString());
+                            this.mExcel.setCellValue(mRow, mCol++, postedSale.Table.Trim());
+                            this.mExcel.setCellValue(mRow, mCol++, postedSale.Invoice);
+                            this.mExcel.setCellValue(mRow, mCol++, postedSale.ProductName.Trim());
+                            this.mExcel.setCellValue(mRow, mCol++, postedSale.DescriptionComments);
+                            this.mExcel.setCellValue(mRow, mCol++, postedSale.Amount);
+                            if (postedSale.ForexAmount != decimal.Zero)
                             {
-                                this.mExcel.setCellFormat(this.mRow, this.mCol, this.mExcel.getCurrencyFormat(exp.ForexCurrSymbol));
-                                this.mExcel.setCellValue(this.mRow, this.mCol++, exp.ForexAmount);
+                                this.mExcel.setCellFormat(this.mRow, this.mCol, this.mExcel.getCurrencyFormat(postedSale.ForexCurrSymbol));
+                                this.mExcel.setCellValue(this.mRow, this.mCol++, postedSale.ForexAmount);
                             }
                             else
                             {
                                 this.mExcel.setCellValue(this.mRow, this.mCol++, string.Empty);
                             }
-                            this.mExcel.setCellValue(mRow, mCol++, exp.Guest);
-                            this.mExcel.setCellValue(mRow, mCol++, exp.UserName);
-                            this.mExcel.setCellValue(mRow, mCol++, exp.OriginalUser);
+                            this.mExcel.setCellValue(mRow, mCol++, postedSale.Guest);
+                            this.mExcel.setCellValue(mRow, mCol++, postedSale.UserName);
+                            this.mExcel.setCellValue(mRow, mCol++, postedSale.OriginalUser);
                             this.mExcel.setRowFontColor(this.mRow, Color.DarkGreen);
                             this.mRow++;
                         }
                     }
 
                     //Posted Expenses
-                    if (i.Tag.Description == "Posted Expenses")
+                    if (heading.Tag.Description == "Posted Expenses")
                     {
                         this.mRow++;
                         this.mCol = 1;
-                        this.mExcel.setCellValue(mRow, mCol++, i.Header);
+                        this.mExcel.setCellValue(mRow, mCol++, heading.Header);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
@@ -676,11 +676,11 @@ namespace TorteBex.Cashup
                     }
 
                     //Posted Payments
-                    if (i.Tag.Description == "Posted Payments")
+                    if (heading.Tag.Description == "Posted Payments")
                     {
                         this.mRow++;
                         this.mCol = 1;
-                        this.mExcel.setCellValue(mRow, mCol++, i.Header);
+                        this.mExcel.setCellValue(mRow, mCol++, heading.Header);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
@@ -734,11 +734,11 @@ namespace TorteBex.Cashup
                     }
 
                     //Posted Gratuities
-                    if (i.Tag.Description == "Posted Gratuities")
+                    if (heading.Tag.Description == "Posted Gratuities")
                     {
                         this.mRow++;
                         this.mCol = 1;
-                        this.mExcel.setCellValue(mRow, mCol++, i.Header);
+                        this.mExcel.setCellValue(mRow, mCol++, heading.Header);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
@@ -790,13 +790,13 @@ namespace TorteBex.Cashup
                         }
                     }
                     // Payments
-                    if (i.Tag.Description == "Payments")
+                    if (heading.Tag.Description == "Payments")
                     {
                         // Payments, like Postings, is a heading row with no total and no detail
                         // lines.
                         this.mRow++;
                         this.mCol = 1;
-                        this.mExcel.setCellValue(mRow, mCol++, i.Header);
+                        this.mExcel.setCellValue(mRow, mCol++, heading.Header);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
@@ -814,11 +814,11 @@ namespace TorteBex.Cashup
                     }
 
                     // Cash
-                    if (i.Tag.Description == "Cash")
+                    if (heading.Tag.Description == "Cash")
                     {
                         this.mRow++;
                         this.mCol = 1;
-                        this.mExcel.setCellValue(mRow, mCol++, i.Header);
+                        this.mExcel.setCellValue(mRow, mCol++, heading.Header);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
@@ -866,12 +866,12 @@ namespace TorteBex.Cashup
                     }
 
                     // PayOut
-                    if (i.Tag.Description == "Payout")
+                    if (heading.Tag.Description == "Payout")
                     {
 
                         this.mRow++;
                         this.mCol = 1;
-                        this.mExcel.setCellValue(mRow, mCol++, i.Header);
+                        this.mExcel.setCellValue(mRow, mCol++, heading.Header);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
@@ -919,7 +919,7 @@ namespace TorteBex.Cashup
                     }
 
                     //Cash On Hand
-                    if (i.Tag.Description == "Cash On Hand")
+                    if (heading.Tag.Description == "Cash On Hand")
                     {
                         this.mRow++;
                         // Cash on hand takes the absolute value of the cash total and then
@@ -931,7 +931,7 @@ namespace TorteBex.Cashup
                         // back to ReportTotals.
                         decimal amount = Math.Abs(pData.ReportTotals.TotalCash) - pData.ReportTotals.TotalPayout;
                         this.mCol = 1;
-                        this.mExcel.setCellValue(mRow, mCol++, i.Header);
+                        this.mExcel.setCellValue(mRow, mCol++, heading.Header);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
@@ -949,11 +949,11 @@ namespace TorteBex.Cashup
                     }
 
                     //Credit Card
-                    if (i.Tag.Description == "Credit Card")
+                    if (heading.Tag.Description == "Credit Card")
                     {
                         this.mRow++;
                         this.mCol = 1;
-                        this.mExcel.setCellValue(mRow, mCol++, i.Header);
+                        this.mExcel.setCellValue(mRow, mCol++, heading.Header);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
@@ -1002,11 +1002,11 @@ namespace TorteBex.Cashup
                     }
 
                     //Bank Transfer
-                    if (i.Tag.Description == "Transfer")
+                    if (heading.Tag.Description == "Transfer")
                     {
                         this.mRow++;
                         this.mCol = 1;
-                        this.mExcel.setCellValue(mRow, mCol++, i.Header);
+                        this.mExcel.setCellValue(mRow, mCol++, heading.Header);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
@@ -1055,11 +1055,11 @@ namespace TorteBex.Cashup
                     }
 
                     // Other Total Payment
-                    if (i.Tag.Description == "Other Total Payment")
+                    if (heading.Tag.Description == "Other Total Payment")
                     {
                         this.mRow++;
                         this.mCol = 1;
-                        this.mExcel.setCellValue(mRow, mCol++, i.Header);
+                        this.mExcel.setCellValue(mRow, mCol++, heading.Header);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
@@ -1108,11 +1108,11 @@ namespace TorteBex.Cashup
                     }
 
                     //Total Payments
-                    if (i.Tag.Description == "Total Payments")
+                    if (heading.Tag.Description == "Total Payments")
                     {
                         this.mRow++;
                         this.mCol = 1;
-                        this.mExcel.setCellValue(mRow, mCol++, i.Header);
+                        this.mExcel.setCellValue(mRow, mCol++, heading.Header);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
@@ -1135,13 +1135,13 @@ namespace TorteBex.Cashup
                         this.mRow++;
                     }
                     //Total balance
-                    if (i.Tag.Description == "Balance")
+                    if (heading.Tag.Description == "Balance")
                     {
                         // Balance shows TotalBalance as supplied; it is not derived from the
                         // sections above.
                         this.mRow++;
                         this.mCol = 1;
-                        this.mExcel.setCellValue(mRow, mCol++, i.Header);
+                        this.mExcel.setCellValue(mRow, mCol++, heading.Header);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
                         this.mExcel.setCellValue(mRow, mCol++, string.Empty);
