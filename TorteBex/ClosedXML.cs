@@ -78,7 +78,7 @@ namespace TorteBex
         /// </summary>
         public string getCellName(int pRow, int pCol)
         {
-            return XLHelper.GetColumnLetterFromNumber(pCol) + pRow.ToString();
+            return XLHelper.GetColumnLetterFromNumber(pCol) + pRow;
         }
 
         /// <summary>

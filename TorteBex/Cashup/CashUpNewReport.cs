@@ -41,7 +41,7 @@ namespace TorteBex.Cashup
                 {
                     // pCashUpID is an int, so the text appended to the query is only digits and
                     // possibly a minus sign.
-                    lSql = "SELECT DateCashedUp FROM SxConsCashup WHERE ConsCashUpNumber=" + pCashUpID.ToString();
+                    lSql = "SELECT DateCashedUp FROM SxConsCashup WHERE ConsCashUpNumber=" + pCashUpID;
                 }
                 else
                 {
@@ -49,7 +49,7 @@ namespace TorteBex.Cashup
                     // carry different dates. No ORDER BY is given, and only the first row returned
                     // is used.
                     lSql = "SELECT DISTINCT(DateCashedUp) FROM SdTransactions WHERE CashUpNumber=" +
-                           pCashUpID.ToString();
+                           pCashUpID;
                 }
 
                 DataTable dt = HelperClass.GetDataSetTable(HelperClass.GetDataSet1(lSql, ""));
@@ -91,7 +91,7 @@ namespace TorteBex.Cashup
                 // The workbook title uses the display name in both modes; its date is looked up as
                 // the subtitle's is.
                 this.mExcel =
-                    new ClosedXML("Cash Up " + pCashUpID.ToString() + " - " +
+                    new ClosedXML("Cash Up " + pCashUpID + " - " +
                                   getCashUpDate(pCashUpID, pIsConsolidated).ToShortDateString() + " - " +
                                   GarletorCache.UserDisplayName(pUserID));
                 this.mRow = 1;
@@ -101,7 +101,7 @@ namespace TorteBex.Cashup
                 {
                     lSubTitle = new List<string>
                                 {
-                                    "Cash Up " + pCashUpID.ToString() + " - " +
+                                    "Cash Up " + pCashUpID + " - " +
                                     getCashUpDate(pCashUpID, false).ToShortDateString() + " - " +
                                     GarletorCache.UserDisplayName(pUserID)
                                 };
@@ -113,7 +113,7 @@ namespace TorteBex.Cashup
                     lSubTitle =
                         new List<string>
                         {
-                            "Consolidated Cash Up " + pCashUpID.ToString() + " - " +
+                            "Consolidated Cash Up " + pCashUpID + " - " +
                             getCashUpDate(pCashUpID, true).ToShortDateString() + " - " +
                             GarletorCache.GetUserFirstLastName(pUserID)
                         };
@@ -1165,7 +1165,7 @@ namespace TorteBex.Cashup
                 {
                     // The condition starts with a space so it follows WHERE directly in the query
                     // text.
-                    lSql = " T.CashUpNumber=" + pCashUpID.ToString();
+                    lSql = " T.CashUpNumber=" + pCashUpID;
                 }
 
                 // The query returns one row per CashUpNumber and UserID pair found in

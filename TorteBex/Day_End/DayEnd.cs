@@ -56,7 +56,7 @@ namespace TorteBex.Day_End
                 // any get* call.
                 mExport = new BelraBex.GarletorPastelExport(pReconID, mReconDate, true);
 
-                mExcelView = new ClosedXML("Day End No: " + pReconID.ToString());
+                mExcelView = new ClosedXML("Day End No: " + pReconID);
 
                 //Period for Pastel and GL
                 if (mReconDate.Month <= mActiveVenue.YearEnd)
@@ -747,7 +747,7 @@ namespace TorteBex.Day_End
                     // inside one WHERE. A fragment containing that word anywhere else would lose
                     // it too.
                     if (pInclReversals == true)
-                    { sSQL += " WHERE ((" + mExport.GetPaymentsSQLWhere().Replace("WHERE", "").ToString() + ") OR (SdTransactions.PaymentTypeID IS NOT NULL AND " + mExport.GetReversalsSQLWhere().Replace("WHERE", "").ToString() + "))"; }
+                    { sSQL += " WHERE ((" + mExport.GetPaymentsSQLWhere().Replace("WHERE", "") + ") OR (SdTransactions.PaymentTypeID IS NOT NULL AND " + mExport.GetReversalsSQLWhere().Replace("WHERE", "") + "))"; }
                     else { sSQL += mExport.GetPaymentsSQLWhere(); }
 
                     sSQL +=
